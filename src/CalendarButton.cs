@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using gametheory.UI;
+
+/// <summary>
+/// One day cell in the calendar grid; colours and the highlight are static and shared by all cells,
+/// set by Calendar.
+/// </summary>
+public class CalendarButton : UIButton
+{
+	public UIImage[] _goalImages;
+
+	public static Image _highlight;
+
+	public static Color InProgressColor;
+
+	public static Color CompleteColor;
+
+	public static Color FailedColor;
+
+	private int _workouts;
+
+	private DateTime _date;
+
+	public static event Action<DateTime> selected;
+
+	public void Selected()
+	{
+		_highlight.rectTransform.anchoredPosition = (base.transform as RectTransform).anchoredPosition;
+		if (!_highlight.enabled)
+		{
+			_highlight.enabled = true;
+		}
+		if (CalendarButton.selected != null)
+		{
+			CalendarButton.selected(_date);
+		}
+	}
+
+	/// <summary>
+	/// Dots beyond the number of goal images are not shown. Completed workouts are CompleteColor;
+	/// incomplete ones are InProgressColor for today or later and FailedColor for past days.
+	/// </summary>
+	public void SetInformation(int day, DateTime date, List<bool> workoutCompletion)
+	{
+		_text.text = day.ToString();
+		_workouts = workoutCompletion.Count;
+		_date = date;
+		int num = 0;
+		int num2 = Mathf.Min(_workouts, _goalImages.Length);
+		for (num = 0; num < num2; num++)
+		{
+			_goalImages[num].Activate();
+			if (workoutCompletion[num])
+			{
+				_goalImages[num]._image.color = CompleteColor;
+			}
+			else if (DateTime.Now.Date <= date.Date)
+			{
+				_goalImages[num]._image.color = InProgressColor;
+			}
+			else
+			{
+				_goalImages[num]._image.color = FailedColor;
+			}
+		}
+		// Walks from the end down to the workout count, hiding unused dots; none are hidden when
+		// the workouts fill every image.
+		for (num = _goalImages.Length - 1; num >= _workouts; num--)
+		{
+			_goalImages[num].Deactivate();
+		}
+	}
+
+	protected override void OnDeactivate()
+	{
+		base.OnDeactivate();
+		// Stops at the image count when a day has more workouts than dots.
+		for (int i = 0; i < _workouts; i++)
+		{
+			if (i >= _goalImages.Length)
+			{
+				break;
+			}
+			_goalImages[i].Deactivate();
+		}
+	}
+}
