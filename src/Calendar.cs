@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using gametheory.Localization;
-using gametheory.UI;
+using dranevel.Localization;
+using dranevel.UI;
 
 /// <summary>
 /// Persistent singleton that tracks the current day and week start, raises date-change events and

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using gametheory.UI;
+using dranevel.UI;
 
 /// <summary>
 /// Shows a set of UI elements together and makes the group take input only while active.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using gametheory.UI;
+using dranevel.UI;
 
 /// <summary>
 /// One day cell in the calendar grid; colours and the highlight are static and shared by all cells,
