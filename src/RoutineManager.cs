@@ -834,7 +834,7 @@ public class RoutineManager : MonoBehaviour
 			// Between circuit rounds, a countdown is shown for the circuit's rest period.
 			if(_workoutState == Workout.State.WAIT_CIRCUIT)
 			{
-				CountdownAlert.Instance.StartCountdown(_currentWorkout.CurrentCircuit.RestPeriod, SET_TIMER);
+				CountdownAlert.Instance.StartCountdown(_currentWorkout.CurrentCircuit.RestPeriod, SET_TIMER, null);
 			}
 
 			_previousExerciseButton.Enable();
@@ -1205,7 +1205,7 @@ public class RoutineManager : MonoBehaviour
 		_database.Execute(sql, exercise.UID, exercise.ScheduledDay, exercise.ExerciseID, _miscellaneousRoutine.RoutineItem.UID, ScheduledItemStatus.COMPLETED, exercise.Sets, exercise.Reps, exercise.Length, exercise.Weight, exercise.Type, exercise.Notes, exercise.Status);
 
 		UpdateExerciseStats(exercise);	
-		TorranorAPI.Instance.PostGeneralExercise(_currentExercise.Name, exercise.Length);
+		WalgreensAPI.Instance.PostGeneralExercise(_currentExercise.Name, exercise.Length);
 		GoogleAnalyticsUtility.TrackExercise(_currentExercise.Name, value.GetInfoString());
 
 		if(singleExerciseComplete != null)
@@ -1654,7 +1654,7 @@ public class RoutineManager : MonoBehaviour
 
 		GoogleAnalytics.Client.SendEventHit("Routine", "Completed Workout", _currentWorkout.RoutineInfo.Name + " - " + DateTime.Now.ToShortDateString(), -1);
 		
-		TorranorAPI.Instance.PostGeneralExercise(
+		WalgreensAPI.Instance.PostGeneralExercise(
 			"atarifit workout", 
 			(int)(end - _workoutStart).TotalSeconds
 			);
@@ -2216,7 +2216,7 @@ public class RoutineManager : MonoBehaviour
 			_weekdayViewModels[i].Setup();
 		}
 		
-		MainViewController.BackRequiresConfirm(BACK_CONFIRM_HEADER, BACK_CONFIRM_ROUTINE, BackConfirm, exitFlag: true);
+		MainViewController.BackRequiresConfirm(BACK_CONFIRM_HEADER, BACK_CONFIRM_ROUTINE, BackConfirm, includeNavBar: true);
 	}
 	
 	private void RoutineWeekdayViewDeactivated()

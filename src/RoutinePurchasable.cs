@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using dranevel.UI;
 
-public delegate void PreviewDelegate(string id, string formattedPrice);
 
 public class RoutinePurchasable : Purchasable 
 {

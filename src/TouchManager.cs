@@ -1,13 +1,16 @@
 using UnityEngine;
 
 /// <summary>
-/// Turns the first touch into static begin/move/no-touch events and also reports a held left mouse
-/// button as a move.
+/// Sends each touch to its phase's event each frame, raises no-touch when there is none, and also
+/// reports a held left mouse button as a move. Canceled touches raise no event, so a Began may never
+/// be matched by an End.
 /// </summary>
 public class TouchManager : MonoBehaviour {
 	public static event System.Action<Touch> OnChangeTouchPos;
 	public static event System.Action<Touch> BeginTouch;
+	public static event System.Action<Touch> EndTouch;
 	public static event System.Action NoTouch;
+	public LayerMask touchInputMask;
 
 	public static Touch GetTouch() {
 		// Throws when there are no touches.
@@ -35,14 +38,18 @@ public class TouchManager : MonoBehaviour {
 	void Update() {
 		_touchCount = Input.touchCount;
 
-		// Only a single touch raises events; two or more count as no touch.
-		if (Input.touchCount > 0 && Input.touchCount < 2 ) {
-			if (Input.GetTouch(0).phase == TouchPhase.Began && BeginTouch != null) {
-				BeginTouch(Input.GetTouch(0));
-			} else {
-				// A finished touch raises no move event.
-				if(OnChangeTouchPos != null && Input.GetTouch(0).phase != TouchPhase.Ended)
-					OnChangeTouchPos(Input.GetTouch(0));
+		if(Input.touchCount > 0){
+			foreach(Touch touch in Input.touches){
+				if(touch.phase == TouchPhase.Began){
+					if(BeginTouch != null)
+						BeginTouch(touch);
+				}
+				else if(touch.phase == TouchPhase.Ended){
+					if(EndTouch != null)
+						EndTouch(touch);
+				}else if((touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Stationary) && OnChangeTouchPos != null){
+					OnChangeTouchPos(touch);
+				}
 			}
 		} else {
 			if(NoTouch != null)

@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace dranevel.UI {
+
+	public class UIView : UIBase {
+		public List<UIBase> _elements = new List<UIBase>();
+
+		public event Action activatedEvent;
+		public event Action deactivatedEvent;
+
+		internal override void Prepare() {
+			UIViewController controller = UIViewController.Instance;
+			OnInit(controller != null && controller._views.Contains(this));
+		}
+
+		internal override void Release() { CleanUp(); }
+
+		protected virtual void OnInit(bool inCurrentViewController) { }
+
+		protected virtual void CleanUp() { }
+
+		public void ActivateWithoutAnimation() { Activate(false); }
+
+		public void Activate(bool animate) {
+			gameObject.SetActive(true);
+			Setup();
+			_active = true;
+			foreach (UIBase element in _elements.ToList()) if (element) element.Activate();
+			Activation();
+			if (activatedEvent != null) activatedEvent();
+			UIViewController.PresentingView = false;
+			OnAnimateIn();
+		}
+
+		public void Deactivate(bool animate) {
+			if (!_active) return;
+			_active = false;
+			Deactivation();
+			if (deactivatedEvent != null) deactivatedEvent();
+			foreach (UIBase element in _elements.ToList()) if (element) element.Deactivate();
+			gameObject.SetActive(false);
+			UIViewController.PresentingView = false;
+			OnAnimateOut();
+		}
+
+		public void AddUIElement(UIBase element, bool activate) {
+			_elements.Add(element);
+			if (activate) element.Activate();
+		}
+
+		public void RemoveUIElement(UIBase element) { _elements.Remove(element); }
+
+		protected virtual void Activation() { }
+
+		protected virtual void Deactivation() { }
+
+		protected virtual void OnAnimateIn() { }
+
+		protected virtual void OnAnimateOut() { }
+	}
+
+	public class UIListView : UIView {
+		public List<UIBase> _listItems = new List<UIBase>();
+		public RectTransform _listTransform;
+		public UIBase _emptyListItem;
+		public Text _defaultListItemText;
+
+		public void AddElement(UIBase element) {
+			DeactivateEmptyItem();
+			if (_listTransform) element.transform.SetParent(_listTransform, false);
+			_listItems.Add(element);
+			element.Activate();
+		}
+
+		public void RemoveElement(UIBase element) {
+			_listItems.Remove(element);
+			Destroy(element.gameObject);
+		}
+
+		public void RemoveElement(int index) { RemoveElement(_listItems[index]); }
+
+		public void RemoveElements(int count) {
+			for (int i = 0; i < count && _listItems.Count > 0; i++) RemoveElement(_listItems.Count - 1);
+		}
+
+		public void ClearElements() { RemoveElements(_listItems.Count); }
+
+		public void ActivateEmptyItem() { if (_emptyListItem) _emptyListItem.Activate(); }
+
+		public void DeactivateEmptyItem() { if (_emptyListItem) _emptyListItem.Deactivate(); }
+
+		public void SetListItemStates(bool interactable) {
+			foreach (UIBase item in _listItems) {
+				if (interactable) item.Enable(); else item.Disable();
+			}
+		}
+	}
+
+	public class UIAlert : UIView {
+		internal bool _opened;
+
+		internal override void Prepare() { Init(); }
+
+		protected virtual void Init() { }
+
+		public void Open() {
+			if (!_opened) {
+				_opened = true;
+				UIAlertController.Opened();
+			}
+			Activate(true);
+			OnOpen();
+		}
+
+		public virtual void Close() {
+			if (!_opened) return;
+			_opened = false;
+			OnClose();
+			Deactivate(true);
+			UIAlertController.Closed();
+		}
+
+		public void AddElement(UIBase element) {
+			_elements.Add(element);
+			if (_active) element.Activate();
+		}
+
+		public void RemoveElement(UIBase element) { _elements.Remove(element); }
+
+		protected virtual void OnOpen() { }
+
+		protected virtual void OnClose() { }
+	}
+
+	public class UIAlertController : MonoBehaviour {
+		public static UIAlertController Instance;
+		internal static int _count;
+
+		public int AlertCount { get { return _count; } }
+
+		void Awake() { Instance = this; }
+
+		internal static void Opened() {
+			if (_count++ == 0) UIViewController.LoseFocus();
+		}
+
+		internal static void Closed() {
+			if (_count > 0 && --_count == 0) UIViewController.GainFocus();
+		}
+	}
+
+	public class UIViewController : MonoBehaviour {
+		public static UIViewController Instance;
+		public static bool PresentingView { get; set; }
+
+		public List<UIView> _views = new List<UIView>();
+		protected bool _hasFocus = true;
+		readonly List<UIBase> _managed = new List<UIBase>();
+
+		void Awake() {
+			Instance = this;
+			PresentingView = false;
+			UIAlertController._count = 0;
+			OnInit();
+			foreach (UIBase b in Resources.FindObjectsOfTypeAll<UIBase>().OrderBy(b => b is UIAlert ? 2 : b is UIView ? 1 : 0)) {
+				_managed.Add(b);
+				try { b.Setup(); }
+				catch (Exception e) { Debug.LogException(e); }
+			}
+		}
+
+		void Start() { OnActivate(); }
+
+		void OnDestroy() {
+			OnDeactivate();
+			foreach (UIBase b in _managed) b.Teardown();
+		}
+
+		protected virtual void OnInit() { }
+
+		protected virtual void OnActivate() {
+			foreach (UIView view in _views) if (view && view.gameObject.activeSelf) view.Activate(true);
+		}
+
+		protected virtual void OnDeactivate() { }
+
+		protected virtual void OnPresent(UIView view) { view.Activate(true); }
+
+		public static void PresentUIView(UIView view) {
+			if (Instance) Instance.OnPresent(view);
+			else view.Activate(true);
+		}
+
+		public static void RemoveUIView(UIView view) { view.Deactivate(true); }
+
+		public static void LoseFocus() { if (Instance) Instance._hasFocus = false; }
+
+		public static void GainFocus() { if (Instance) Instance._hasFocus = true; }
+	}
+}
