@@ -121,11 +121,30 @@ namespace LanlevexFit.Start
             Add<RoutinePurchasableAlert>("RoutinePurchasableAlert", alerts, false);
             Add<PostMessageAlert>("PostMessageAlert", alerts, false);
             Add<TeamPopUp>("TeamPopUp", alerts, false);
+            // The inside of each area's views and their wiring, one file an area.
+            WireRoutines(routines, calendar);
+            WireStatistics((StatisticsView)mvc._statsGeneralView);
+            WireAccounts(alerts);
+            WireSocial(alerts);
+            WireShop((Store)mvc._storeView, alerts);
+            WireGames(mvc._gamesListView);
+            WireRun((RunView)mvc._runView, alerts);
+            WireEffects();
+
             alerts.SetAsLastSibling();
 
             FillAll();
             mvc.gameObject.SetActive(true);
         }
+
+        static partial void WireRoutines(RoutineManager routines, Calendar calendar);
+        static partial void WireStatistics(StatisticsView statistics);
+        static partial void WireAccounts(Transform alerts);
+        static partial void WireSocial(Transform alerts);
+        static partial void WireShop(Store store, Transform alerts);
+        static partial void WireGames(UIView gamesList);
+        static partial void WireRun(RunView run, Transform alerts);
+        static partial void WireEffects();
 
         static T View<T>(string name, bool active = false) where T : UIView
         {
