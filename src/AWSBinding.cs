@@ -175,8 +175,6 @@ public class AWSBinding : MonoBehaviour {
 				TableName = USER_SYNC_KEY,
 				//the values needed for the search expression
 				ExpressionAttributeValues = new Dictionary<string, AttributeValue>{{":val", new AttributeValue {S = name}}},
-				//if we get even one result then that means the name is taken
-				Limit = 1,
 				//the expression to search for in the database
 				FilterExpression = "UserName = :val",
 				//only need to return the user name
@@ -527,7 +525,7 @@ public class AWSBinding : MonoBehaviour {
 		}
 		//not yet ready, return
 		if(!DynamoisReady()) {return;}
-		info.OwnerID = LanlevexFitUser.CurrentUser.UserId;
+		info.OwnerID = LanlevexFitUser.CurrentUser.Username;
 		info.Members.Add(info.OwnerID);
 		//save to table
 		_context.SaveAsync(info, CreateTeamCallback);
@@ -615,12 +613,12 @@ public class AWSBinding : MonoBehaviour {
 
 	/// <summary>
 	/// Restores the first full-page search state and empties the buffer. This does nothing until a
-	/// page of 20 has been filled once. After the assignment, both fields refer to the same
-	/// FeedSearchInfo object, so later paging changes it through either field.
+	/// page of 20 has been filled once. A copy is restored, so later paging leaves the saved state
+	/// as it was.
 	/// </summary>
 	public void ResetSearch() {
 		if(_initialMaxSearch != null) {
-			_currentSearch = _initialMaxSearch;
+			_currentSearch = new FeedSearchInfo(_initialMaxSearch);
 			_teamMessageData.Clear();
 		}
 	}
@@ -700,15 +698,17 @@ public class AWSBinding : MonoBehaviour {
 			} else { //no elements
 				_currentSearch.StartIndex = 0;
 			}
+			//the messages of this result not yet handed on
+			int remaining = _currentSearch.Set.Count - _currentSearch.SearchIndex;
 			//if there are less than 20 elements don't worry
-			if(_teamMessageData.Count + _currentSearch.Set.Count < 20) {
+			if(_teamMessageData.Count + remaining < 20) {
 				//just add it all
-				_teamMessageData.AddRange(_currentSearch.Set);
+				_teamMessageData.AddRange(_currentSearch.Set.GetRange(_currentSearch.SearchIndex, remaining));
 				//the index is reset
 				_currentSearch.SearchIndex = 0;
-			} else if(_teamMessageData.Count + _currentSearch.Set.Count == 20) { //got 20 exactly
+			} else if(_teamMessageData.Count + remaining == 20) { //got 20 exactly
 				//add the values
-				_teamMessageData.AddRange(_currentSearch.Set);
+				_teamMessageData.AddRange(_currentSearch.Set.GetRange(_currentSearch.SearchIndex, remaining));
 				_currentSearch.PrefixDone = true;
 				//finish the search for this prefix
 				_currentSearch.SearchIndex = 0;
@@ -718,7 +718,7 @@ public class AWSBinding : MonoBehaviour {
 				//then just get the first 20 and add to the data
 				_teamMessageData.AddRange(_currentSearch.Set.GetRange(_currentSearch.SearchIndex, _tempAmount));
 				//and save the search index for later.
-				_currentSearch.SearchIndex = _currentSearch.Set.Count - _tempAmount;
+				_currentSearch.SearchIndex += _tempAmount;
 			}
 			//if we got all of the messages that we need for this prefix, save it
 			if(_teamMessageData.Count == 20 && _initialMaxSearch == null) {
@@ -746,8 +746,8 @@ public class AWSBinding : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Does not query again. It reprocesses the Set kept from the last query into an emptied
-	/// buffer. Any exception from ProcessMessages, including a GetRange range error, is shown as
+	/// Does not query again. It hands on the rest of the Set kept from the last query, from
+	/// SearchIndex, into an emptied buffer. Any exception from ProcessMessages, including a GetRange range error, is shown as
 	/// the error alert.
 	/// </summary>
 	public void LoadMoreMessages(){

@@ -46,8 +46,12 @@ public class AppStateWatcher : MonoBehaviour {
                 }
             }
 
-            // The time resets only on resume, so the next gap is measured from this return.
             _lastDate = currentTime;
+        }
+        else
+        {
+            // The time away is measured from the moment the app is left.
+            _lastDate = DateTime.Now;
         }
     }
 

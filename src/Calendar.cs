@@ -347,7 +347,7 @@ public class Calendar : MonoBehaviour
 	/// </summary>
 	private void Load()
 	{
-		saveData = new SaveData(PlayerPrefs.GetString("8Bit_Calendar", string.Empty));
+		saveData = new SaveData("8Bit_Calendar");
 		if (saveData["8Bit_Date"] != null)
 		{
 			currentDate = DateTime.Parse((string)saveData["8Bit_Date"]);
@@ -587,10 +587,12 @@ public class Calendar : MonoBehaviour
 		}
 		if (_uiFlow == UIFlow.DATE_PICKER)
 		{
+			_normalBottom.Deactivate();
 			_datePickerBottom.Activate();
 		}
 		else
 		{
+			_datePickerBottom.Deactivate();
 			_normalBottom.Activate();
 		}
 		LoadCurrentMonth();
@@ -626,7 +628,7 @@ public class Calendar : MonoBehaviour
 		{
 			if ((_mainMenuView._listItems[i] as WorkoutButton).UUID == uuid)
 			{
-				_mainMenuView.RemoveElements(i);
+				_mainMenuView.RemoveElement(i);
 				break;
 			}
 		}
@@ -634,7 +636,7 @@ public class Calendar : MonoBehaviour
 		{
 			if ((_calendarView._listItems[j] as WorkoutButton).UUID == uuid)
 			{
-				_calendarView.RemoveElements(j);
+				_calendarView.RemoveElement(j);
 				break;
 			}
 		}

@@ -27,6 +27,8 @@ public class CustomActivityAlert : UIAlert
     [LocalizationKey("Confirm")]
     string CONFIRM_TEXT = "Log Exercise";
 
+    private CustomExerciseItem _activity = new CustomExerciseItem();
+
     protected override void Init ()
     {
         base.Init ();
@@ -36,15 +38,24 @@ public class CustomActivityAlert : UIAlert
 
     public void NameSumbit(string name)
     {
+        _activity.Name = name;
     }
 
     public void InfoSubmit(string info)
     {
+        _activity.Information = info;
     }
 
     public void Confirm()
     {
         Close();
+        if (logActivity != null && !string.IsNullOrEmpty(_activity.Name))
+        {
+            _activity.UID = System.Guid.NewGuid().ToString();
+            logActivity(_activity);
+        }
+        _activity = new CustomExerciseItem();
+        _nameField.Text = _infoField.Text = string.Empty;
     }
 
     /// <summary>

@@ -250,7 +250,7 @@ public class DeveloperAPI : APIConnection
             if (obj.HasField(IDENTITY_KEY))
             {
                 _identityId = obj.GetField<string>(IDENTITY_KEY);
-                _loggedIn = true;
+                _loggedIn = !string.IsNullOrEmpty(_identityId);
             }
         }
     }

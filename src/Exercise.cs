@@ -255,7 +255,7 @@ public class ExerciseValue
 
 
     /// <summary>
-    /// Weight, RestPeriod and Notes are not copied and come out as zero or null in the copy.
+    /// Weight and Notes are not copied and come out as zero or null in the copy.
     /// </summary>
     public ExerciseValue( ExerciseValue other)
     {
@@ -263,6 +263,7 @@ public class ExerciseValue
         Sets = other.Sets;
         Reps = other.Reps;
         Length = other.Length;
+        RestPeriod = other.RestPeriod;
         Type = other.Type;
     }
 
@@ -443,6 +444,8 @@ public class CustomExerciseItem
 
 
     public string Name { get; set; }
+
+    public string Information;
 }
 
 /// <summary>

@@ -85,8 +85,8 @@ public class ExerciseContent : UIBase
 	}
 
 	/// <summary>
-	/// Rest exercises log as REST; otherwise entered sets or reps make it SET_REP and a length
-	/// alone makes it TIME. Unreadable numbers count as 0.
+	/// Rest exercises log as REST; otherwise a length without reps makes it TIME and entered sets
+	/// or reps make it SET_REP. Unreadable numbers count as 0.
 	/// </summary>
 	public ExerciseValue GetValue()
 	{
@@ -102,13 +102,13 @@ public class ExerciseContent : UIBase
 		{
 			value.Type = Exercise.PerformanceType.REST;
 		}
+		else if(value.Length > 0 && value.Reps == 0)
+		{
+			value.Type = Exercise.PerformanceType.TIME;
+		}
 		else if(value.Sets > 0 || value.Reps > 0)
 		{
 			value.Type = Exercise.PerformanceType.SET_REP;
-		}
-		else if(value.Length > 0)
-		{
-			value.Type = Exercise.PerformanceType.TIME;
 		}
 
 		return value;

@@ -454,6 +454,7 @@ public class FitnessDatabase : MonoBehaviour
         var query = "DELETE FROM CustomExerciseItem WHERE UID = ?";
         _database.BeginTransaction();
         _database.Execute(query, uid);
+        _database.Commit();
 
         List<Exercise> customExercises = _categorizedExercises[Exercise.Category.CUSTOM];
         for(int i = 0; i < customExercises.Count; i++)

@@ -19,6 +19,9 @@ public class GameButton : UIButton {
 	public GameInfo _info;
 
 	public void Clicked() {
+		if(OnClick != null)
+			OnClick(_info);
+
 		StartCoroutine (LoadGame ());
 	}
 

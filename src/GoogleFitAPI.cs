@@ -1187,6 +1187,8 @@ public class GoogleFitAPI : MonoBehaviour {
 	#region Stats Read
 
 	public void GetStats() {
+		if (!_connected) { return; }
+
 		ListSource(WEIGHT_DATASTREAM_ID, WeightSourceCallback);
 		ListSource(HEIGHT_DATASTREAM_ID, HeightSourceCallback);
 	}

@@ -213,6 +213,7 @@ public class GooglePlusAPI : APIConnection
 	{
 		_close = false;
 		_customUrl = string.Empty;
+		_authCode = string.Empty;
 		if (_connected) 
 		{
 			// A stored, unexpired token signs in without the web page; an expired one is renewed

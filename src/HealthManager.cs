@@ -238,6 +238,9 @@ public class HealthManager : MonoBehaviour
              _caloriesSet.LifeTimeTotal += (int)calories[i].Value;
         }
 
+        _stepsSet.TotalAmount    = _stepsSet.DailyData[LAST_ITEM].Value;
+        _caloriesSet.TotalAmount = _caloriesSet.DailyData[LAST_ITEM].Value;
+
         StatisticsView.Instance.UpdateSet(_stepsSet,    StatisticsView.SetIndex.STEPS);
         StatisticsView.Instance.UpdateSet(_caloriesSet, StatisticsView.SetIndex.CALORIES);
     }

@@ -20,7 +20,6 @@ public class HighScoreView : MonoBehaviour {
 	}
 
 	void Update () {
-		print (_update);
 		if (!_update)
 			return;
 

@@ -170,6 +170,7 @@ public class LanlevexFitUser : MonoBehaviour
 			GoogleFitAPI.heightReceived += ReceivedGFHeight;
 			GoogleFitAPI.weightReceived += ReceivedWeight;
 			DeveloperAPI.loggedIn += DeveloperLogin;
+			DeveloperAPI.loggedOut += DeveloperLogout;
 			MessageView.AddFriend += SaveUserData;
 			FriendUI.delete += SaveUserData;
 			AWSBinding.loadedUserData += UserDataLoaded;
@@ -242,6 +243,7 @@ public class LanlevexFitUser : MonoBehaviour
 		MessageView.AddFriend -= SaveUserData;
 		FriendUI.delete -= SaveUserData;
 		DeveloperAPI.loggedIn -= DeveloperLogin;
+		DeveloperAPI.loggedOut -= DeveloperLogout;
 		HealthKitManager.receivedAge -= ReceivedAge;
 		HealthKitManager.receivedHeight -= ReceivedHeight;
 		HealthKitManager.receivedWeight -= ReceivedWeight;
@@ -646,7 +648,7 @@ public class LanlevexFitUser : MonoBehaviour
 		var currentLevel = Level;
 		
 		var currentExp = CalculateExpForNextLevel(currentLevel + 1);
-		while (currentExperience > currentExp)
+		while (currentExperience >= currentExp)
 		{
 			currentExp = CalculateExpForNextLevel(currentLevel + 1);
 
@@ -668,7 +670,7 @@ public class LanlevexFitUser : MonoBehaviour
 		var currentLevel = Level;
 		
 		var currentExp = CalculateExpForNextLevel(currentLevel + 1);
-		while (currentExperience > currentExp)
+		while (currentExperience >= currentExp)
 		{
 			currentExp = CalculateExpForNextLevel(currentLevel + 1);
 
@@ -1100,7 +1102,10 @@ public class LanlevexFitUser : MonoBehaviour
 		if (id != null && id != string.Empty)
 			_userInfo.UserID = id;
 		else
+		{
 			_userInfo.UserID = Guid.NewGuid().ToString();
+			_userDataset.Put(USER_KEY, _userInfo.UserID);
+		}
 		if (username != null)
 			_userInfo.UserName = username;
 		var coinStr = _userDataset.Get(COINS_KEY);
@@ -1113,6 +1118,7 @@ public class LanlevexFitUser : MonoBehaviour
 		if (expStr != null)
 		{
 			Experience = int.Parse(expStr);
+			_temporaryExp = 0;
 			UpdateExperienceEvent();
 		}
 		var levelStr = _userDataset.Get(LEVEL_KEY);

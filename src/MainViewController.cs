@@ -666,7 +666,7 @@ public class MainViewController : UIViewController {
 
 	//walkthrough
 	public void WalkthroughDone() {
-		
+		LanlevexFitUser.CurrentUser.FirstTimeHome = false;
 		LanlevexFitUser.CurrentUser.SetupCognito();
 	}
 

@@ -199,16 +199,19 @@ public class MessageView : UIListView {
 	
 	protected override void Activation() {
 		base.Activation();
-		if (_emptyListItem) {
+		if (_emptyListItem && _listItems.Count == 0) {
 			_emptyListItem.Activate();
 		}
 	}
 	
 	/// <summary>
-	/// Removes the current team invite by value from all three parallel lists and pushes the whole
+	/// Removes the current message's team invite from all three parallel lists and pushes the whole
 	/// record back to the store.
 	/// </summary>
 	private void MarkTeamInviteForDeletion() {
+		int index = _teamInviteData.GUID.IndexOf(_currentMessage.GUID);
+		_tempTeamID = _teamInviteData.TeamID[index];
+		_tempTeamName = _teamInviteData.TeamName[index];
 		_teamInviteData.TeamID.Remove(_tempTeamID);
 		_teamInviteData.TeamName.Remove(_tempTeamName);
 		_teamInviteData.GUID.Remove(_currentMessage.GUID);
@@ -332,6 +335,7 @@ public class MessageView : UIListView {
 			message = FRIEND_REQUEST_ACCEPTED;
 			_currentMessage = new PrivateMessageInfo(_senderName, header, message, _currentGuid);
 			RemoveFriendInvite(true);
+			_friendInviteDataIndex--;
 			if (AddFriend != null) {
 				if (!LanlevexFitUser.CurrentUser.FriendsList.Contains(_senderName)) {
 					LanlevexFitUser.CurrentUser.FriendsList.Add(_senderName);
@@ -475,8 +479,8 @@ public class MessageView : UIListView {
 				AlertView.Present(ON_TEAM_ERROR_HEADER, ON_TEAM_ERROR_BODY);
 				return;
 			} else if (!HasTeam()) {
-				AWSBinding.Instance.SetTeamID(_tempTeamID);
 				MarkTeamInviteForDeletion();
+				AWSBinding.Instance.SetTeamID(_tempTeamID);
 				_tempTeamID = string.Empty;
 				_tempTeamName = string.Empty;
 			}
@@ -489,8 +493,8 @@ public class MessageView : UIListView {
 			}
 			RemoveFriendInvite();
 			// RemoveFriendInvite pushes the record first, then the accept call runs with the
-			// stored user name.
-			AWSBinding.Instance.AcceptFriend(_friendName, _currentMessage.Sender);
+			// current user's name.
+			AWSBinding.Instance.AcceptFriend(LanlevexFitUser.CurrentUser.Username, _currentMessage.Sender);
 			_friendName = string.Empty;
 			_senderName = string.Empty;
 		}
@@ -583,16 +587,18 @@ public class MessageView : UIListView {
 	}
 	
 	/// <summary>
-	/// Deletes use the team and friend fields of the current message, so they act on whatever
-	/// message was loaded last.
+	/// The tapped message stands in as the current one while its invite is removed.
 	/// </summary>
 	private void DeleteMessage(string guid) {
 		PrivateMessageInfo temp = _messages.First(x=>x.GUID == guid);
+		PrivateMessageInfo shown = _currentMessage;
+		_currentMessage = temp;
 		if (temp.MessageHeader == FRIEND_REQUEST_KEY) {
 			RemoveFriendInvite();
 		} else if (temp.MessageHeader == TEAM_INVITE_KEY && LanlevexFitUser.CurrentUser != null) {
 			MarkTeamInviteForDeletion();
 		}
+		_currentMessage = shown == temp ? null : shown;
 		
 		ClearMessage(temp);
 	    

@@ -88,8 +88,25 @@ public class MiscellaneousRoutine : ScheduledRoutine
                             CustomItems.Where(e => e.ScheduledDay.Date == day.Date).ToList<ScheduledCustomExercise>());
     }
 
-    public void AddCustomExercise(CustomExerciseItem exercise, DateTime date)
+    public ScheduledCustomExercise AddCustomExercise(CustomExerciseItem exercise, DateTime date)
     {
+        ScheduledCustomExercise item = new ScheduledCustomExercise
+        {
+            UID = Guid.NewGuid().ToString(),
+            ScheduledDay = date,
+            ExerciseID = exercise.UID,
+            ScheduledProgramID = RoutineItem.UID,
+            Name = exercise.Name,
+            Information = exercise.Information,
+            Status = ScheduledItemStatus.COMPLETED
+        };
+
+        CustomItems.Add(item);
+        if(!ActiveDays.Contains(date.Date))
+        {
+            ActiveDays.Add(date.Date);
+        }
+        return item;
     }
 
     public void AddExercise(ExerciseValue value, DateTime date)

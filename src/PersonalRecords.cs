@@ -154,9 +154,15 @@ public class PersonalRecords
     /// <summary>
     /// Checks to see if the given pace, is a new personal record
     /// </summary>
-    /// <param name="pace">Pace in meters per second</param>
+    /// <param name="pace">Pace in minutes per kilometre; 0 means the run had no distance</param>
     public bool CheckPace(double pace)
     {
+
+        if (pace <= 0)
+        {
+
+            return false;
+        }
 
         // Unlike distance and duration, a smaller value wins here, and the first pace checked only
         // seeds the record.
@@ -187,7 +193,7 @@ public class PersonalRecords
     public double LongestDuration { get { return longestDuration; } set { longestDuration = value; } }
 
     /// <summary>
-    /// Gets or sets the quickest pace. The pace is measured in meters per second.
+    /// Gets or sets the quickest pace. The pace is measured in minutes per kilometre.
     /// </summary>
     /// <value>The quickest pace.</value>
     public double QuickestPace { get { return quickestPace; } set { quickestPace = value; } }

@@ -382,6 +382,7 @@ public class RoutineManager : MonoBehaviour
 		_programWeekdayView.deactivatedEvent += RoutineWeekdayViewDeactivated;
 		_mainView.activatedEvent += MainMenuActivated;
 		_workoutView.activatedEvent += WorkoutViewActivated;
+		_exerciseView.deactivatedEvent += ExerciseViewDeactivated;
 
 		// Setup
 		CustomExerciseListButton.ALERT_TITLE = CUSTOM_EXERCISE_ALERT_TITLE;
@@ -454,6 +455,7 @@ public class RoutineManager : MonoBehaviour
 		_programWeekdayView.deactivatedEvent -= RoutineWeekdayViewDeactivated;
 		_mainView.activatedEvent -= MainMenuActivated;
 		_workoutView.activatedEvent -= WorkoutViewActivated;
+		_exerciseView.deactivatedEvent -= ExerciseViewDeactivated;
 	}
 	#endregion
 
@@ -613,6 +615,7 @@ public class RoutineManager : MonoBehaviour
 			_currentFlow = UIFlow.CREATION_CUSTOM;
 		}
 		
+		_schedulingRoutine = new Routine();
 		_programCreationWeek = new RoutineWeek();
 		_programWeekActionButton.Text = FINALIZE_TEXT;
 
@@ -691,6 +694,11 @@ public class RoutineManager : MonoBehaviour
 
 			FitnessDatabase.Instance.AddCustomRoutine(_schedulingRoutine);
 		}
+		else if(MiniJSON.Json.Serialize(_programCreationWeek.ToJSON()) != MiniJSON.Json.Serialize(_schedulingRoutine.Week.ToJSON()))
+		{
+			_schedulingRoutine = new Routine(_schedulingRoutine.ToJSON()) { GUID = Guid.NewGuid().ToString(), Week = _programCreationWeek, Category = Exercise.Category.CUSTOM };
+			FitnessDatabase.Instance.AddCustomRoutine(_schedulingRoutine);
+		}
 		
 		ScheduledRoutine routine = new ScheduledRoutine(_schedulingRoutine, _scheduledDate.Date);
 		_scheduledRoutines.Add(routine);
@@ -706,6 +714,7 @@ public class RoutineManager : MonoBehaviour
 	{
 		_currentFlow = UIFlow.WORKOUT;
 		_currentExerciseIndex = _maxExerciseIndex = 0;
+		_workoutStart = DateTime.Now;
 		
 		MainViewController.ViewChangeRequiresConfirm(BACK_CONFIRM_HEADER, BACK_CONFIRM_WORKOUT, ResetWorkout);
 		
@@ -916,6 +925,12 @@ public class RoutineManager : MonoBehaviour
 				_firstContent.SlideOut();
 			}
 		}
+
+		if(_currentExerciseIndex < _storedExercises.Count)
+		{
+			ExerciseValue stored = _storedExercises[_currentExerciseIndex];
+			(_altExerciseView ? _firstContent : _secondContent).SetLog(stored.Weight, stored.Sets, stored.Reps, stored.Length, stored.RestPeriod, stored.Notes);
+		}
 	}
 	
 	/// <summary>
@@ -1031,6 +1046,7 @@ public class RoutineManager : MonoBehaviour
 
 			LoadAlert.Instance.StartLoad("Loading Plan", null, 1f, 60f, 0.15f);
 
+			CleanUpWeekDayViewModels();
 			InitializeWeekDayViewModels();
 			StartCoroutine(PopulateWeekView());
 		}
@@ -1464,12 +1480,12 @@ public class RoutineManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Set-and-rep exercises show, for example, "3 sets / 12 reps"; all other types show their
-	/// length in seconds.
+	/// Set-and-rep exercises, and any without a length, show, for example, "3 sets / 12 reps"; all
+	/// other types show their length in seconds.
 	/// </summary>
 	private string GenerateScheduledExerciseInfo(ExerciseValue exercise)
 	{
-		if(exercise.Type == Exercise.PerformanceType.SET_REP)
+		if(exercise.Type == Exercise.PerformanceType.SET_REP || exercise.Length == 0)
 		{
 			return exercise.Sets + " " + SETS + " / " + exercise.Reps + " " + REPS;
 		}
@@ -1501,10 +1517,11 @@ public class RoutineManager : MonoBehaviour
 			Reps = data.Reps,
 			Length = data.Length,
 			Rest = data.RestPeriod,
-			Notes = data.Notes
+			Notes = data.Notes,
+			Type = data.Type
 		};
 		
-		_database.Execute(sql, exercise.UID, exercise.ScheduledDay, exercise.ExerciseID, exercise.ScheduledProgramID, exercise.Status, exercise.Weight, exercise.Sets, exercise.Reps, exercise.Length, exercise.Rest, exercise.Notes);
+		_database.Execute(sql, exercise.UID, exercise.ScheduledDay, exercise.ExerciseID, exercise.ScheduledProgramID, exercise.Status, exercise.Weight, exercise.Sets, exercise.Reps, exercise.Length, exercise.Rest, exercise.Notes, exercise.Type);
 
 		return exercise;
 	}
@@ -1585,7 +1602,7 @@ public class RoutineManager : MonoBehaviour
 	{
 		DateTime end = DateTime.Now;
 
-		string sql = " INSERT INTO ScheduledExercise (UID, ScheduledDay, ExerciseID, ScheduledProgramID, Status, Weight, Sets, Reps, Length, Rest, Notes) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)";
+		string sql = " INSERT INTO ScheduledExercise (UID, ScheduledDay, ExerciseID, ScheduledProgramID, Status, Weight, Sets, Reps, Length, Rest, Notes, Type) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)";
 
 		WorkoutRecord record = new WorkoutRecord();
 
@@ -1620,7 +1637,7 @@ public class RoutineManager : MonoBehaviour
 		// The routine uid comes from the workout itself, so this lookup also finds the
 		// daily-activity routine, which is not in _scheduledRoutines.
 		ScheduledRoutine routine = GetScheduledRoutine(_currentWorkout.ScheduledRoutineUID);
-		if(routine.CheckForCompletion())
+		if(routine != null && routine.CheckForCompletion(GetCompletedExercises(routine.RoutineItem.UID)))
 		{
 			sql = "UPDATE ScheduledRoutineTableItem SET CompletionDate = ? WHERE UID = ?";
 			
@@ -1727,7 +1744,7 @@ public class RoutineManager : MonoBehaviour
 			_database.Execute(sql, routine.RoutineItem.UID);
 
 			// Update the scheduled routine exercises
-			sql = " INSERT INTO ScheduledExercise (UID, ScheduledDay, ExerciseID, ScheduledProgramID, Status, Weight, Sets, Reps, Length, Rest, Notes) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)";
+			sql = " INSERT INTO ScheduledExercise (UID, ScheduledDay, ExerciseID, ScheduledProgramID, Status, Weight, Sets, Reps, Length, Rest, Notes, Type) VALUES (?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?, ?)";
 			int index = 0;
 			DateTime now = DateTime.Now;
 
@@ -1742,7 +1759,7 @@ public class RoutineManager : MonoBehaviour
 
 					for(int sub = 0; sub < exercises.Count; sub++)
 					{
-						CreateAndSaveScheduledExercise(sql, routine.RoutineItem.UID, exercises[sub], ScheduledItemStatus.ABANDONED, now);
+						UpdateExerciseStats(CreateAndSaveScheduledExercise(sql, routine.RoutineItem.UID, exercises[sub], ScheduledItemStatus.ABANDONED, now));
 					}			
 
 					yield return null;
@@ -1955,7 +1972,7 @@ public class RoutineManager : MonoBehaviour
 			}
 			else
 			{
-				_abanCustCount++;
+				_comCustCount++;
 			}
 		}
 		else if(exercise.Status == ScheduledItemStatus.ABANDONED)
@@ -2037,9 +2054,11 @@ public class RoutineManager : MonoBehaviour
 		{
 			data[i].Clarifier = ROUTINES_CLARIFIER;
 
-			// This is an exact date match, so weekly and monthly buckets only count a completion
-			// that falls on the bucket's own start date.
-			if(routine.RoutineItem.CompletionDate.Date == data[i].Date)
+			// Weekly and monthly buckets count a completion that falls anywhere in their week or month.
+			DateTime day = routine.RoutineItem.CompletionDate.Date;
+			if(data[i].DateInterval == StatisticsData.Interval.WEEKLY) day = day.StartOfWeek();
+			if(data[i].DateInterval == StatisticsData.Interval.MONTHLY) day = day.StartOfMonth();
+			if(day == data[i].Date)
 			{
 				data[i].Value++;
 			}
@@ -2243,11 +2262,13 @@ public class RoutineManager : MonoBehaviour
 		{
 			_workoutStartButton.Activate();
 			_workoutStartButton.Text = COMPLETE_TEXT;
+			_workoutStartButton.Disable();
 		}
 		else if(!Calendar.CurrentDay.EqualityBasedOnDay(_scheduledDate))
 		{
 			_workoutStartButton.Activate();
 			_workoutStartButton.Text = NOT_DAY_TEXT;
+			_workoutStartButton.Disable();
 		}
 		else
 		{
@@ -2412,7 +2433,7 @@ public class RoutineManager : MonoBehaviour
 			return;
 		}
 		
-		_programCreationWeek = _schedulingRoutine.Week;
+		_programCreationWeek = new RoutineWeek(_schedulingRoutine.Week.ToJSON());
 		
 		_currentFlow = UIFlow.CREATION_PRESET;
 		
@@ -2469,6 +2490,8 @@ public class RoutineManager : MonoBehaviour
 		{
 			deletedRoutineItems.AddRange(_scheduledRoutines[i].RemoveExercise(id));
 		}
+		FitnessDatabase.Instance.SaveCustomRoutines();
+		_listView._listItems.RemoveAll(item => (item as ExerciseListButton).GUID == id);
 
 		// Remove it from the database
 		string sql = "DELETE FROM ScheduledExercise WHERE UID = ?";
@@ -2552,6 +2575,7 @@ public class RoutineManager : MonoBehaviour
 			}
 			
 			_currentRoutineCategory = category;
+			_currentExerciseCategory = Exercise.Category.NONE;
 		}
 	}
 	
@@ -2635,6 +2659,7 @@ public class RoutineManager : MonoBehaviour
 			}
 			
 			_currentExerciseCategory = category;
+			_currentRoutineCategory = Exercise.Category.NONE;
 		}
 	}
 	
@@ -2834,6 +2859,9 @@ public class RoutineManager : MonoBehaviour
 	#region Custom Activity Events
 	private void LogCustomExercise(CustomExerciseItem exercise)
 	{
+		ScheduledCustomExercise item = _miscellaneousRoutine.AddCustomExercise(exercise, DateTime.Now);
+		_database.Execute("INSERT INTO ScheduledCustomExercise (UID, ScheduledDay, ExerciseID, ScheduledProgramID, Status, Name, Information) VALUES (?, ?, ?, ?, ?, ?, ?)", item.UID, item.ScheduledDay, item.ExerciseID, item.ScheduledProgramID, item.Status, item.Name, item.Information);
+		UpdateExerciseStats(item);
 	}
 	#endregion
 

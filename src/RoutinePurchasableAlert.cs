@@ -65,13 +65,13 @@ public class RoutinePurchasableAlert : UIAlert
     {
         _subscriptionHeader = subscription;
 
-        _has3Month = LanlevexFitUser.CurrentUser.ValidSubscription(_subscriptionHeader + THREE_MONTHS);
+        _has3Month = LanlevexFitUser.CurrentUser.ValidSubscription(_subscriptionHeader + THREE_MONTHS, false);
         _month3.Text = _has3Month ? RENEW + " " + THREE_MONTH + " - " + price3Month : THREE_MONTH + " - " + price3Month;
         
-        _has6Month = LanlevexFitUser.CurrentUser.ValidSubscription(_subscriptionHeader + SIX_MONTHS);
+        _has6Month = LanlevexFitUser.CurrentUser.ValidSubscription(_subscriptionHeader + SIX_MONTHS, false);
         _month6.Text = _has6Month ? RENEW + " " + SIX_MONTH + " - " + price6Month : SIX_MONTH + " - " + price6Month;
 
-        _hasYear = LanlevexFitUser.CurrentUser.ValidSubscription(_subscriptionHeader + YEAR);
+        _hasYear = LanlevexFitUser.CurrentUser.ValidSubscription(_subscriptionHeader + YEAR, false);
         _month12.Text = _hasYear ? RENEW + " " + TWELVE_MONTH + " - " + price12Month : TWELVE_MONTH + " - " + price12Month;
 
         Open ();

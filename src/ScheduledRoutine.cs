@@ -106,7 +106,7 @@ public class ScheduledRoutine
         var result = new List<Workout>();
         for(int i =0; i < ActiveDays.Count; ++i)
         {
-            if(startDate.Month == ActiveDays[i].Month)
+            if(startDate.Month == ActiveDays[i].Month && startDate.Year == ActiveDays[i].Year)
             {
                 result.Add(GetWorkout(ActiveDays[i]));
             }
@@ -122,12 +122,21 @@ public class ScheduledRoutine
     public List<ScheduledExercise> RemoveExercise(string id)
     {
         var result = new List<ScheduledExercise>();
+        if(_routine != null)
+        {
+            for(int i = 0; i < _routine.Week.Days.Length; ++i)
+            {
+                _routine.Week.Days[i].RemoveValue(id);
+            }
+            ActiveDays.Clear();
+            Initialize(_routine);
+        }
        return result;
     }
 
-    public bool CheckForCompletion()
+    public bool CheckForCompletion(List<ScheduledExercise> completed)
     {
-        bool complete = true;
+        bool complete = ActiveDays.TrueForAll(day => completed.Exists(e => e.ScheduledDay.Date == day.Date));
         if(complete)
         {
             RoutineItem.CompletionDate = System.DateTime.Now;

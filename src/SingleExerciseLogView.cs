@@ -30,6 +30,7 @@ public class SingleExerciseLogView : UIView
     {
         _content.SetInfo(FitnessDatabase.Instance.GetExercise(exercise.ExerciseId));
         _content.SetLog(exercise.Weight, exercise.Sets, exercise.Reps, exercise.Length, exercise.RestPeriod, exercise.Notes);
+        _confirm.Deactivate();
     }
 
     /// <summary>

@@ -120,18 +120,18 @@ public class StatisticsSet
 
             else
             {
-                // Shifts the window left by diff. With diff=2, diffStart=5: slots 5 and 6 move to
-                // 0 and 1, then slots 4 and 5 are re-dated and zeroed.
+                // Shifts the window left by diff. With diff=2, diffStart=5: slots 2 to 6 move to
+                // 0 to 4, the two oldest buckets wrap round to 5 and 6, and slot 5 is re-dated and
+                // zeroed.
                 int diffStart = DailyData.Length - diff;
+                StatisticsData[] old = (StatisticsData[])DailyData.Clone();
 
-                for (i = 0; i < diff; ++i)
+                for (i = 0; i < DailyData.Length; ++i)
                 {
-                    // Assigns references, so after the shift the source and target slots hold the
-                    // same object until the source slot is overwritten.
-                    DailyData[i] = DailyData[diffStart + i];
+                    DailyData[i] = old[(i + diff) % DailyData.Length];
                 }
 
-                for (i = diffStart - 1; i < DailyData.Length - 1; ++i)
+                for (i = diffStart; i < DailyData.Length - 1; ++i)
                 {
                     DailyData[i].Date = today.AddDays(-(DailyData.Length - (i + 1)));
                     DailyData[i].Value = 0;
@@ -175,13 +175,14 @@ public class StatisticsSet
             else
             {
                 int diffStart = WeeklyData.Length - diff;
+                StatisticsData[] old = (StatisticsData[])WeeklyData.Clone();
 
-                for (i = 0; i < diff; ++i)
+                for (i = 0; i < WeeklyData.Length; ++i)
                 {
-                    WeeklyData[i] = WeeklyData[diffStart + i];
+                    WeeklyData[i] = old[(i + diff) % WeeklyData.Length];
                 }
 
-                for (i = diffStart - 1; i < WeeklyData.Length - 1; ++i)
+                for (i = diffStart; i < WeeklyData.Length - 1; ++i)
                 {
                     WeeklyData[i].Date = week.AddDays((WeeklyData.Length - (i + 1)) * -DAYS_IN_WEEK);
                     WeeklyData[i].Value = 0;
@@ -211,21 +212,21 @@ public class StatisticsSet
         if (month != MonthlyData[LAST_ITEM].Date)
         {
             lastMonth = new System.DateTime();
-            lastMonth = month;
+            lastMonth = month.AddDays(-1);
 
 
-            // Only the month numbers are compared, not the years, so the result depends on how
-            // Helper.MonthDifference handles year boundaries.
-            int diff = Helper.MonthDifference(today.Month, MonthlyData[LAST_ITEM].Date.Month);
+            // Counted with the years, so a gap across a year boundary or of twelve months rolls too.
+            int diff = (today.Year - MonthlyData[LAST_ITEM].Date.Year) * 12 + today.Month - MonthlyData[LAST_ITEM].Date.Month;
             int i = 0;
 
             if (diff > 6)
             {
                 // When every bucket is out of range, the older buckets are re-dated back from the
-                // current month, starting at slot 5. Their values are not zeroed here.
+                // previous month, starting at slot 5, and zeroed.
                 for (i = MonthlyData.Length - 2; i >= 0; --i)
                 {
                     MonthlyData[i].Date = DateTimeExtensions.StartOfMonth(lastMonth);
+                    MonthlyData[i].Value = 0;
                     lastMonth = DateTimeExtensions.StartOfMonth(lastMonth).AddDays(-1);
                 }
             }
@@ -233,15 +234,16 @@ public class StatisticsSet
             else
             {
                 int diffStart = MonthlyData.Length - diff;
+                StatisticsData[] old = (StatisticsData[])MonthlyData.Clone();
 
-                for (i = 0; i < diff; ++i)
+                for (i = 0; i < MonthlyData.Length; ++i)
                 {
-                    MonthlyData[i] = MonthlyData[diffStart + i];
+                    MonthlyData[i] = old[(i + diff) % MonthlyData.Length];
                 }
 
-                // Walks from slot 5 down to diffStart-1, assigning earlier months in turn while
+                // Walks from slot 5 down to diffStart, assigning earlier months in turn while
                 // lastMonth steps back.
-                for (i = MonthlyData.Length - 2; i >= diffStart - 1; --i)
+                for (i = MonthlyData.Length - 2; i >= diffStart; --i)
                 {
                     MonthlyData[i].Date = DateTimeExtensions.StartOfMonth(lastMonth);
                     MonthlyData[i].Value = 0;

@@ -49,7 +49,7 @@ public class Subscription
 
     public DateTime UpdateSubscription(int months)
     {
-        _expirationDate = _expirationDate.AddMonths (months);
+        _expirationDate = (_expirationDate < DateTime.Now.Date ? DateTime.Now.Date : _expirationDate).AddMonths (months);
         return _expirationDate;
     }
 

@@ -341,8 +341,11 @@ public class Team : UIListView {
 
 
 	public void LoadNextChunk(){
-		if(_prefixIndex >= _info.MessagePrefixes.Count)
+		if(_prefixIndex >= _info.MessagePrefixes.Count){
+			_allPrefixesLoaded = true;
+			LoadDone ();
 			return;
+		}
 		LoadAlert.Instance.StartLoad("Loading", null, 1, ITEMS_PER_LOAD, 0.15f);
 		ContinueFeedGet ();
 	}
@@ -360,8 +363,9 @@ public class Team : UIListView {
 		// Joining is kept locally but only written back for signed-in, non-guest users with a
 		// connection.
 		if(LanlevexFitUser.CurrentUser != null && !LanlevexFitUser.CurrentUser.Guest && Application.internetReachability != NetworkReachability.NotReachable){
-			_info.Members.Add (LanlevexFitUser.CurrentUser.UserId);
+			_info.Members.Add (LanlevexFitUser.CurrentUser.Username);
 			AWSBinding.Instance.UpdateTeam (_info);
+			GetFeed ();
 		}
 	}
 	private void GetTeamData (TeamInfo info) {
@@ -388,7 +392,7 @@ public class Team : UIListView {
 			_prefixIndex++;
 			ContinueFeedGet ();
 		}else{
-			StartCoroutine (DocumentToTeamMessage (messages));
+			AWSBinding.Instance.StartCoroutine (DocumentToTeamMessage (messages));
 			_prefixHasMore = false;
 			_prefixIndex++;
 			ContinueFeedGet ();
@@ -399,7 +403,7 @@ public class Team : UIListView {
 			_info.Feed = new List<TeamMessage>();
 		// Marks this batch as the end of a load so the coroutine closes the loading alert.
 		_doneLoading = true;
-		StartCoroutine (DocumentToTeamMessage (messages));
+		AWSBinding.Instance.StartCoroutine (DocumentToTeamMessage (messages));
 		if(prefixDone){
 			_prefixIndex++;
 			_prefixHasMore = false;
@@ -467,7 +471,7 @@ public class Team : UIListView {
 
 	private void LeaveConfirm () {
 		if(_info != null && _info.Members != null && LanlevexFitUser.CurrentUser != null){
-			string _userID = LanlevexFitUser.CurrentUser.UserId;
+			string _userID = LanlevexFitUser.CurrentUser.Username;
 			Debug.Log ("UserID: "+_userID);
 			_info.Members.Remove (_userID);
 			Debug.Log ("Member Count: "+_info.Members.Count);

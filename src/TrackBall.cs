@@ -47,7 +47,7 @@ public class TrackBall : MonoBehaviour
 	{
 		if(!_applyDecay)
 			return;
-		if(Mathf.Abs(_trackBallDeltas.x) <= Decay ||
+		if(Mathf.Abs(_trackBallDeltas.x) <= Decay &&
 		   Mathf.Abs(_trackBallDeltas.y) <= Decay)
 		{
 			_applyDecay = false;

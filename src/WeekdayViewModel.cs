@@ -34,11 +34,10 @@ public class WeekdayViewModel : UIBase
     private bool _canToggle;
     private bool _toggled;
     private RoutineManager.UIFlow _flowState;
-    private List<WeekdayExerciseButton> _exercises;
+    private List<WeekdayExerciseButton> _exercises = new List<WeekdayExerciseButton>();
 
     private void Start()
     {
-        _exercises = new List<WeekdayExerciseButton>();
         enabled = false;
     }
 

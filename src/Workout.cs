@@ -21,6 +21,7 @@ public class Workout
     private int _exerciseIndex;
     private int _circuitIndex;
     private int _circuitRep;
+    private int _roundStart;
     private Cycle _currentCycle;
     private ExerciseValue _currentExercise;
     private List<ExerciseValue> _totalExercises;
@@ -100,6 +101,7 @@ public class Workout
     public void Reset()
     {
         _circuitRep = 0;
+        _roundStart = 0;
         _exerciseIndex = 0;
         _circuitIndex = 0;
         _totalExercises.Clear();
@@ -124,15 +126,22 @@ public class Workout
             {
                 if (_circuitIndex != CIRCUITS_COMPLETE)
                 {
-                    if (_exerciseIndex == _currentCycle.ExerciseValues.Count)
+                    if (_exerciseIndex - _roundStart == _currentCycle.ExerciseValues.Count)
                     {
+                        _roundStart = _exerciseIndex;
                         ++_circuitRep;
                         if (_circuitRep == Circuits[_circuitIndex].Repetitions)
                         {
+                            _circuitRep = 0;
                             ++_circuitIndex;
                             if (_circuitIndex != Circuits.Count)
                             {
                                 NewCycle();
+                            }
+                            else
+                            {
+                                _circuitIndex = CIRCUITS_COMPLETE;
+                                return State.IN_PROGRESS;
                             }
                         }
                         if (Circuits[_circuitIndex].RestPeriod > 0)

@@ -28,7 +28,7 @@ namespace LanlevexFit.Tests
         }
 
         /// <summary>Ends what runs, loads SCENE as the start does and runs SECONDS of frames.</summary>
-        public static void Start(string scene = Scenes.Main, float seconds = 1f)
+        public static void Launch(string scene = Scenes.Main, float seconds = 1f)
         {
             Engine.Reset();
             Scenes.Register();

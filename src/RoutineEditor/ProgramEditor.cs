@@ -109,7 +109,7 @@ namespace RoutineEditor
 		private int _circuitOrderIndex;
 		private string _path;
 		private string _lastRoutineId;
-		private string _iconName;
+		private string _iconName = string.Empty;
 		private string _currentExerciseId;
 		private string DEFAULT_FILE_PATH;
 		private Exercise.Tag _tag;
@@ -118,6 +118,7 @@ namespace RoutineEditor
 		private UIView _currentRoutineView;
 		private UIFlow _flowState;
 		private DayOfWeek _currentDayOfWeek;
+		private DayOfWeek _copiedDay;
 		private Routine _tempRoutine;
 		private RoutineData _routineData;
 		private List<ExerciseButton> _exerciseListItems;
@@ -338,7 +339,7 @@ namespace RoutineEditor
 			if(_exerciseIndex == INVALID) {
 				var id = Guid.NewGuid().ToString();
 				var newExercise = new Exercise(_exerciseNameField.Text, _iconName, _exerciseDescriptionField.Text, id, 
-				                                _difficulty, _category, _tag, _defaultSets, _defaultReps, _defaultSets);
+				                                _difficulty, _category, _tag, _defaultSets, _defaultReps, _defaultLength);
 				_routineData.AddExercise(newExercise);
 				// AddExercise appends, so the new exercise sits at the end of the list. Later
 				// edits then target it instead of creating another one.
@@ -496,6 +497,7 @@ namespace RoutineEditor
 			newRoutine.Category = Exercise.Category.GYM;
 			newRoutine.GUID = Guid.NewGuid().ToString();
 			newRoutine.Description = string.Empty;
+			newRoutine.ProductId = string.Empty;
 			_routineLength = 1;
 			_routineData.AddRoutine(newRoutine);
 			
@@ -524,9 +526,15 @@ namespace RoutineEditor
 			_routineElements[id].selected -= ProgramChosen;
 			_routineView.RemoveElement(_routineElements[id]);
 			_routineElements.Remove(id);
-			// Only the index is cleared. _lastRoutineId still holds the deleted GUID.
 			_routineData.Routines.RemoveAt(_routineIndex);
 			_routineIndex = INVALID;
+
+			// Another program is shown (a new one when none is left), so the week never edits a deleted one.
+			if(_routineData.Routines.Count > 0) {
+				ProgramChosen(_routineData.Routines[0].GUID);
+			} else {
+				NewRoutine();
+			}
 			Save();
 		}
 
@@ -682,11 +690,10 @@ namespace RoutineEditor
 		private void OpenFolder(string path)
 		{
 			_filePathField.text = path;
-			// The file name is appended directly to the folder path. PlayerPrefs, however, stores
-			// only the folder path.
+			// The file name is appended directly to the folder path.
 			_filePathField.text += FILE_NAME;
 				
-			PlayerPrefs.SetString(FILE_KEY, path);
+			PlayerPrefs.SetString(FILE_KEY, _filePathField.text);
 			PlayerPrefs.Save();
 		}
 
@@ -1166,10 +1173,7 @@ namespace RoutineEditor
 				_routineLengthField.text = routineData.Routine.Length.ToString();
 				_routineLength = routineData.Routine.Length;
 				
-				// A null or empty ProductId leaves the field with whatever text it had before.
-				if(routineData.Routine.ProductId != null && routineData.Routine.ProductId != string.Empty) {
-					_routineProductIdField.text = routineData.Routine.ProductId;
-				}
+				_routineProductIdField.text = routineData.Routine.ProductId;
 				
 				switch(routineData.Routine.Category) {
 				case Exercise.Category.ABS:
@@ -1234,13 +1238,13 @@ namespace RoutineEditor
 		private void Copy(DayOfWeek day)
 		{
 			// Copying the same day twice in a row is a no-op. The day to copy from is kept in
-			// _currentDayOfWeek, which other callbacks also overwrite.
-			if(_currentDayOfWeek == day && _copied) {
+			// _copiedDay, which no other callback writes.
+			if(_copiedDay == day && _copied) {
 				return;
 			}
 
 			_copied = true;
-			_currentDayOfWeek = day;
+			_copiedDay = day;
 		}
 
 		private void Paste(DayOfWeek day)
@@ -1251,14 +1255,11 @@ namespace RoutineEditor
 			}
 			
 			_copied = false;
-			var routineWeekday = _routineData.Routines[_routineIndex].Week[(int)_currentDayOfWeek];
+			var routineWeekday = _routineData.Routines[_routineIndex].Week[(int)_copiedDay];
 			// The target day gets a new RoutineWeekDay built from the source day rather than the
 			// same instance.
 			_routineData.Routines[_routineIndex].Week[(int)day] = new RoutineWeekDay(routineWeekday);
-
-			for(var i = 0; i < routineWeekday.ExerciseValues.Count; i++) {
-				CreateWeekdayExercise(routineWeekday.ExerciseValues[i].ExerciseId, day);
-			}
+			CreateWeekElements();
 		}
 
 		private void AddingExerciseOnDay(DayOfWeek day)
@@ -1374,8 +1375,8 @@ namespace RoutineEditor
 		{
 			if(_flowState == UIFlow.CIRCUIT) {
 				_routineData.Cycles[_circuitIndex].RemoveValue(_circuitOrderIndex);
-				Destroy(_circuitExercises[_circuitOrderIndex].gameObject);
-				_circuitExercises.RemoveAt(_circuitOrderIndex);
+				// The rows are rebuilt, so each keeps the position of its value.
+				LoadCircuit(_routineData.Cycles[_circuitIndex]);
 			} else {
 				if(_routineIndex == -1) {
 					_tempRoutine.Week[_currentDayOfWeek].RemoveValue(_orderedIndex);

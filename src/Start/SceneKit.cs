@@ -95,7 +95,7 @@ namespace LanlevexFit.Start
         /// <summary>A button whose label is the returned Text (a view's label field), its click wired.</summary>
         public static Text Entry(Transform parent, string name, UnityEngine.Events.UnityAction onClick)
         {
-            return Button(name, parent, onClick).GetComponentInChildren<Text>();
+            return Button(name, parent, onClick).GetComponentInChildren<Text>(true);
         }
 
         /// <summary>A blank placeholder sprite with the name the art would have.</summary>

@@ -201,6 +201,10 @@ namespace LanlevexFit.Start
             s.WalgreensIn = Art("WalgreensIn"); s.WalgreensOut = Art("WalgreensOut");
             s.RunKeeperIn = Art("RunKeeperIn"); s.RunKeeperOut = Art("RunKeeperOut");
             s.FacebookIn = Art("FacebookIn"); s.FacebookOut = Art("FacebookOut");
+            // Until a service announces its saved state, each row shows "In" (not connected).
+            s._googleFitImage.sprite = s.GoogleFitIn; s._googlePlusImage.sprite = s.GooglePlusIn;
+            s._walgreensImage.sprite = s.WalgreensIn; s._runkeeperImage.sprite = s.RunKeeperIn;
+            s._facebookImage.sprite = s.FacebookIn;
         }
 
         static Image Row(SettingsView s, string name, UnityEngine.Events.UnityAction onClick)

@@ -18,7 +18,7 @@ namespace LanlevexFit.Start
             new[] { typeof(AppStateWatcher) },
             new[] { typeof(LanlevexFitUser) },
             new[] { typeof(AWSBinding), typeof(DeveloperAPI), typeof(FacebookLogin), typeof(OAuthManager), typeof(AndroidStepManager),
-                    typeof(HealthGraphAPI), typeof(GooglePlusAPI), typeof(GoogleFitAPI), typeof(WalgreensAPI), typeof(MainThreadDispatcher) },
+                    typeof(HealthGraphAPI), typeof(MainThreadDispatcher) },
             new[] { typeof(SimpleSQL.SimpleSQLManager) },
             new[] { typeof(FitnessDatabase) },
             new[] { typeof(CategoryIconUtility) },
@@ -33,6 +33,8 @@ namespace LanlevexFit.Start
                 foreach (Type t in Order[i]) Engine.ExecutionOrder[t] = i - Order.Length;
             // The UI controller inits every view after the services wake, and presents the first one last of all.
             Engine.ExecutionOrder[typeof(MainViewController)] = Engine.ExecutionOrder[typeof(UIViewController)] = 100;
+            // These announce their saved state once, as they wake: after the views have subscribed (Settings shows it).
+            Engine.ExecutionOrder[typeof(GooglePlusAPI)] = Engine.ExecutionOrder[typeof(GoogleFitAPI)] = Engine.ExecutionOrder[typeof(WalgreensAPI)] = 101;
             Engine.RegisterScene(Main, BuildMain);
             RegisterPong();
             RegisterSuperBreakout();

@@ -16,6 +16,13 @@ namespace UnityEngine.UI
             get { return m_NormalizedPosition.y; }
             set { m_NormalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
         }
+
+        // A finger dragged up the screen scrolls the list down: the screen's height spans the whole list.
+        void Update()
+        {
+            if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Moved)
+                verticalNormalizedPosition = System.Math.Clamp(verticalNormalizedPosition - Input.GetTouch(0).deltaPosition.y / Screen.height, 0f, 1f);
+        }
     }
 
     public class LayoutElement : UIBehaviour

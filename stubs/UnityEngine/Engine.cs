@@ -269,7 +269,12 @@ namespace UnityEngine
             }
             Input.EndFrame();
         }
-        public static void Wait(float seconds) { for (int i = 0, n = Math.Max(1, (int)Math.Round(seconds / Step)); i < n && !Quit; i++) Frame(); }
+        /// <summary>Runs frames; while the app is paused (left) no frame runs and the real time passes.</summary>
+        public static void Wait(float seconds)
+        {
+            if (paused) { Thread.Sleep(TimeSpan.FromSeconds(seconds)); return; }
+            for (int i = 0, n = Math.Max(1, (int)Math.Round(seconds / Step)); i < n && !Quit; i++) Frame();
+        }
         public static void WaitUntil(Func<bool> condition, float seconds = 10)
         {
             for (int i = 0; i < seconds / Step && !condition(); i++) Frame();
@@ -300,7 +305,7 @@ namespace UnityEngine
         public static bool Click(string name)
         {
             var b = Target<UI.Button>(name);
-            if (b != null) { b.Press(); Frame(); return true; }
+            if (b != null) { Handle(b.Press); Frame(); return true; }
             var h = Ordered().Where(g => g.name == name || Shown(g) == name).SelectMany(g => g.GetComponents<EventSystems.IPointerClickHandler>()).LastOrDefault();
             if (h == null) return Fail("no button " + name);
             h.OnPointerClick(new EventSystems.PointerEventData(EventSystems.EventSystem.current));
@@ -311,13 +316,13 @@ namespace UnityEngine
         {
             var f = Target<UI.InputField>(name);
             if (f == null) return Fail("no input field " + name);
-            f.Enter(text); Frame(); return true;
+            Handle(() => f.Enter(text)); Frame(); return true;
         }
         public static bool Toggle(string name)
         {
             var t = Target<UI.Toggle>(name);
             if (t == null) return Fail("no toggle " + name);
-            t.Press(); Frame(); return true;
+            Handle(t.Press); Frame(); return true;
         }
         public static bool Key(string name)
         {
@@ -348,6 +353,8 @@ namespace UnityEngine
         }
         public static void Pause() { Broadcast("OnApplicationPause", true); paused = true; Frame(); }
         public static void Resume() { paused = false; Broadcast("OnApplicationPause", false); Frame(); }
+        // As the event system does, an exception in a control's handler is logged and the app goes on.
+        static void Handle(Action press) { try { press(); } catch (Exception e) { Debug.LogException(e); } }
         static bool Fail(string why) { Out.WriteLine("? " + why); return false; }
 
         public static string Screen()

@@ -33,7 +33,12 @@ namespace UnityEngine
     {
         [field: SerializeField] public Sprite sprite { get; set; }
         [field: SerializeField] public Color color { get; set; } = Color.white;
-        internal override string Describe() { return "SpriteRenderer sprite=" + (sprite ? sprite.Label() : "none") + (color.a == 0 ? " (hidden)" : ""); }
+        internal override string Describe()
+        {
+            Vector3 p = transform.localPosition;
+            return "SpriteRenderer sprite=" + (sprite ? sprite.Label() : "none") + (color.a == 0 ? " (hidden)" : "")
+                + string.Format(System.Globalization.CultureInfo.InvariantCulture, " at {0:0.00},{1:0.00}", p.x, p.y);
+        }
     }
 
     // An orthographic camera looking down the z axis, unrotated: the screen's centre is the camera's position and

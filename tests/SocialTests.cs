@@ -1,0 +1,259 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using dranevel.UI;
+using UnityEngine;
+using Xunit;
+using static LanlevexFit.Tests.TestApp;
+
+namespace LanlevexFit.Tests
+{
+    // Friends, inbox and team (issue 13): two phones, each its own data folder, sharing one server folder.
+    [Collection("engine")]
+    public class SocialTests
+    {
+        readonly string server = Fresh(), alice = Fresh(), bob = Fresh();
+
+        // Starts the app on a phone signed in with Facebook; a new account chooses its username first.
+        void Phone(string data, string username, bool signUp = false)
+        {
+            Device(data, server);
+            // Another phone: its own Facebook session.
+            FB.Logout();
+            FB.User = "fb-" + username;
+            Launch(seconds: 3);
+            // A returning user is signed in again by the start; home is not yet presented after it.
+            if (!signUp) { MainViewController.LoadMain(); return; }
+            Press("Skip Intro");
+            Press("Log in with Facebook");
+            Engine.Wait(3);
+            Engine.Type("UserName", username);
+            Press("Confirm");
+            Engine.Wait(3);
+        }
+
+        static void Open(string entry)
+        {
+            if (entry != "Team") Press("Menu");
+            Press(entry);
+            Engine.Wait(0.5f);
+            // Each view greets a first visit.
+            if (AlertView.IsOpen) Press("OK");
+        }
+
+        static void Answer(string text)
+        {
+            Engine.Type("inputField", text);
+            Press("OK");
+            Engine.Wait(1);
+        }
+
+        static void Refresh()
+        {
+            Press("REFRESH");
+            Engine.Wait(1);
+        }
+
+        static Team TeamView { get { return (Team)((MainViewController)UIViewController.Instance)._teamView; } }
+
+        static string TeamId { get { return LanlevexFitUser.CurrentUser.GetDataFromDataSet("TeamID"); } }
+
+        static string[] Posts()
+        {
+            return Regex.Matches(Engine.Screen(), "messageText: \"([^\"]*)\"").Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        [Fact]
+        public void FriendsAddByUsernameAcceptOnBothSidesInviteToTeamAndRemove()
+        {
+            Phone(bob, "bob", true);
+            Phone(alice, "alice", true);
+            Open("Friends");
+            Press("ADD FRIEND");
+            Answer("nobody");
+            Shows("The username you entered doesn't exist.");
+            Press("OK");
+            Press("ADD FRIEND");
+            Answer("bob");
+
+            // The request reaches bob's inbox at the next timed poll.
+            Phone(bob, "bob");
+            Open("Inbox");
+            Engine.Wait(31);
+            Press("alice");
+            Engine.Wait(0.1f);
+            Shows("You have recieved a friend request from alice!");
+            Press("ACCEPT");
+            Engine.Wait(1);
+            Open("Friends");
+            Shows("Text: \"alice\"");
+
+            Phone(alice, "alice");
+            Open("Inbox");
+            Refresh();
+            Press("bob");
+            Shows("Your friend request has been accepted.");
+            Open("Team");
+            Press("CREATE TEAM");
+            Answer("Runners");
+            Open("Friends");
+            Press("bob");
+            Shows("Invite bob to your team?");
+            Press("OK");
+            Engine.Wait(1);
+            Press("deleteButton");
+            Shows("( add some friends )");
+
+            Phone(bob, "bob");
+            Open("Inbox");
+            Refresh();
+            Press("Runners");
+            Shows("You have been invited to joint team Runners!");
+        }
+
+        [Fact]
+        public void InboxAcceptDeclineAndDeleteActOnTheTappedMessage()
+        {
+            Phone(bob, "bob", true);
+            Phone(alice, "alice", true);
+            Open("Team");
+            Press("CREATE TEAM");
+            Answer("Runners");
+            string runners = TeamId;
+            // Another team's invite, a friend request and two acceptances of bob's own requests, all before bob looks.
+            var walkers = new TeamInfo { TeamID = "walkers", TeamName = "Walkers" };
+            walkers.Members.Add("carol");
+            AWSBinding.Instance.UpdateTeam(walkers);
+            foreach (var send in new System.Action[] { () => AWSBinding.Instance.InviteTeammate("bob", runners, "Runners"),
+                     () => AWSBinding.Instance.InviteTeammate("bob", "walkers", "Walkers"), () => AWSBinding.Instance.InviteFriend("alice", "bob"),
+                     () => AWSBinding.Instance.AcceptFriend("carol", "bob"), () => AWSBinding.Instance.AcceptFriend("dave", "bob") })
+            {
+                send();
+                Engine.Wait(0.2f);
+            }
+
+            Phone(bob, "bob");
+            Open("Inbox");
+            Refresh();
+            Press("dave");
+            Shows("Your friend request has been accepted.");
+            Assert.Equal(new[] { "carol", "dave" }, LanlevexFitUser.CurrentUser.FriendsList);
+            Press("Runners");
+            // Deleting rows from the bottom (dave, carol, alice's request) leaves the open invite to Runners.
+            for (int i = 0; i < 3; i++) Press("deleteButton");
+            Press("ACCEPT");
+            Engine.Wait(1);
+            Assert.Equal(runners, TeamId);
+            Refresh();
+            Assert.DoesNotContain("\"alice\"", Engine.Screen());
+            Assert.DoesNotContain("\"Runners\"", Engine.Screen());
+            Press("Walkers");
+            Press("DECLINE");
+            Engine.Wait(1);
+            Refresh();
+            Shows("( you have nothing in your inbox )");
+            Assert.Equal(runners, TeamId);
+        }
+
+        [Fact]
+        public void TeamCreateInviteJoinFromTheInboxAndLeave()
+        {
+            Phone(bob, "bob", true);
+            Phone(alice, "alice", true);
+            Open("Team");
+            Press("JOIN TEAM");
+            Shows("To join a team, you need an invitation.");
+            Press("OK");
+            Press("CREATE TEAM");
+            Shows("Team Name");
+            Answer("Runners");
+            Shows("( you have no updates )");
+            Press("INVITE MEMBER");
+            Answer("bob");
+
+            Phone(bob, "bob");
+            Open("Inbox");
+            Refresh();
+            Press("Runners");
+            Press("ACCEPT");
+            Engine.Wait(1);
+            Open("Team");
+            Shows("LEAVE TEAM");
+
+            // Bob is on alice's team for her too.
+            Phone(alice, "alice");
+            Open("Team");
+            Press("INVITE MEMBER");
+            Answer("bob");
+            Shows("This user is already a team member.");
+
+            Phone(bob, "bob");
+            Open("Team");
+            Press("LEAVE TEAM");
+            Shows("Are you sure you want to leave?");
+            Press("OK");
+            Engine.Wait(1);
+            Shows("CREATE TEAM");
+            Assert.Equal("", TeamId);
+        }
+
+        [Fact]
+        public void PostAfterAWorkoutShowsInEveryMembersFeedAndGetsALike()
+        {
+            Phone(bob, "bob", true);
+            Phone(alice, "alice", true);
+            Open("Team");
+            Press("CREATE TEAM");
+            Answer("Runners");
+            string runners = TeamId;
+
+            // Bob joins, then alice finishes a workout and posts it.
+            Phone(bob, "bob");
+            AWSBinding.Instance.SetTeamID(runners);
+            Engine.Wait(1);
+            Phone(alice, "alice");
+            GoalCompleteView.Display("Ran 5 km", 100);
+            Press("Post to Team Feed");
+            Press("DONE");
+            Open("Team");
+            Assert.Equal(new[] { "Ran 5 km" }, Posts());
+
+            Phone(bob, "bob");
+            Open("Team");
+            Assert.Equal(new[] { "Ran 5 km" }, Posts());
+            Shows("favoriteCountText: \"0\"");
+            Press("LIKE");
+            Press("LIKE");
+            Shows("favoriteCountText: \"1\"");
+
+            Phone(alice, "alice");
+            Open("Team");
+            Shows("favoriteCountText: \"1\"");
+        }
+
+        [Fact]
+        public void FeedPagesAsTheUserScrollsWithoutRepeatsOnEveryVisit()
+        {
+            Phone(alice, "alice", true);
+            Open("Team");
+            Press("CREATE TEAM");
+            Answer("Runners");
+            // 15 posts one day and 12 the next: the first page takes all of the first day and 5 of the second.
+            for (int i = 0; i < 27; i++)
+                TeamView.PostMessage(new TeamMessage { MessagePrefix = i < 15 ? "05-01-2024" : "05-02-2024", Owner = "alice", Content = "post " + i });
+            Engine.Wait(1);
+
+            Phone(alice, "alice");
+            for (int visit = 0; visit < 3; visit++)
+            {
+                Open("Team");
+                Engine.Wait(1);
+                Assert.Equal(20, Posts().Distinct().Count());
+                Engine.Drag(540, 0, 540, 1900);
+                Engine.Wait(1);
+                Assert.Equal(27, Posts().Length);
+                Assert.Equal(27, Posts().Distinct().Count());
+                Open("Calendar");
+            }
+        }
+    }
+}
