@@ -35,8 +35,8 @@ public class AndroidStepManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Steps arrive as a running total; only the increase since the last total is reported, e.g.
-	/// 1200 after 1150 reports 50.
+	/// Steps arrive as the day's running total; a total above the last one is reported, e.g.
+	/// 1200 after 1150 reports 1200.
 	/// </summary>
 	void Update()
 	{
@@ -54,7 +54,7 @@ public class AndroidStepManager : MonoBehaviour
 
 			if (newSteps > 0 && dailySteps != null)
 			{
-				dailySteps(newSteps);
+				dailySteps(_totalSteps);
 			}
 
 			// Zero means no new reading, so each value is handled once.

@@ -195,6 +195,7 @@ public class GoogleFitAPI : MonoBehaviour {
 	private ScheduledExercise _exercise;
 	private WorkoutRecord _workout;
 	private HealthItem _stepItem;
+	private bool _stepUpdate;
 	private System.Action _asyncSuccessCallback;
 	private System.Action _asyncFailureCallback;
 
@@ -330,9 +331,8 @@ public class GoogleFitAPI : MonoBehaviour {
 
 	private long SecondsSinceEpoch(DateTime dateTime) {
 		DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-		// Timestamps are rounded to whole seconds. Local DateTime values are subtracted from a UTC
-		// epoch without conversion, so the result is shifted by the UTC offset.
-		return Convert.ToInt64((dateTime - epoch).TotalSeconds);
+		// Timestamps are rounded to whole seconds. Local DateTime values are converted to UTC first.
+		return Convert.ToInt64((dateTime.ToUniversalTime() - epoch).TotalSeconds);
 	}
 
 	#endregion
@@ -409,9 +409,7 @@ public class GoogleFitAPI : MonoBehaviour {
 			data.Add(INT_VAL, values[0]);
 			data.Add(FLOAT_VAL, values[1]);
 		}
-		// The value map is serialized to a JSON string here. It is then serialized again as part
-		// of the whole body.
-		point.Add("value", Json.Serialize(data));
+		point.Add("value", new List<Dictionary<string,object>> { data });
 		return point;
 	}
 
@@ -421,13 +419,12 @@ public class GoogleFitAPI : MonoBehaviour {
 		point.Add("endTimeNanos", end);
 		point.Add("dataTypeName", type);
 		
-		var data = new Dictionary<string,object>();
-		// Every value is written under the same intVal key. Dictionary.Add throws
-		// ArgumentException on the second value, so more than one value fails.
+		// One value per field, in the order of the data type's fields.
+		var data = new List<Dictionary<string,object>>();
 		for (int i = 0; i < values.Length; i++) {
-			data.Add(INT_VAL, values[i]);
+			data.Add(new Dictionary<string,object> { { INT_VAL, values[i] } });
 		}
-		point.Add("value", Json.Serialize(data));
+		point.Add("value", data);
 		return point;
 	}
 
@@ -628,6 +625,8 @@ public class GoogleFitAPI : MonoBehaviour {
 					PostExercise(_exercise);
 				} else if (_workout != null) {
 					PostWorkout(_workout);
+				} else if (_stepItem != null) {
+					PostStepCount(_stepItem, _stepUpdate);
 				}
 			}
 		}
@@ -752,14 +751,12 @@ public class GoogleFitAPI : MonoBehaviour {
 			if (headers.HasField(ERROR_KEY)) {
 				AlertView.Present(ERROR_HEADER, ERROR_BODY);
 			} else {
-				// Must run before _exercise is cleared. AdvanceWorkoutUpload calls PostExercise,
-				// which sets _exercise to the next exercise.
+				// Cleared before the callback: AdvanceWorkoutUpload calls PostExercise, which sets
+				// _exercise to the next exercise.
+				_exercise = null;
 				if (_asyncSuccessCallback != null) {
 					_asyncSuccessCallback();
 				}
-				// Cleared after the callback, so this null also wipes the exercise that
-				// AdvanceWorkoutUpload just queued.
-				_exercise = null;
 				return;
 			}
 		}
@@ -812,7 +809,7 @@ public class GoogleFitAPI : MonoBehaviour {
 			if (headers.HasField(ERROR_KEY)) {
 				AlertView.Present(ERROR_HEADER, ERROR_BODY);
 			} else {
-				_activity = null;
+				_stepItem = null;
 			}
 		}
 	}
@@ -830,7 +827,8 @@ public class GoogleFitAPI : MonoBehaviour {
 			if (dataset.HasPoints() && dataset.Points[0].HasValues()) {
 				weight = dataset.Points[0].Values[0].FpVal.ToString();
 			}
-			if (weightReceived != null) {
+			// With no reading on Google Fit nothing is announced, so the profile keeps its own value.
+			if (weightReceived != null && weight != "N/A") {
 				weightReceived(weight);
 			}
 		}
@@ -848,7 +846,8 @@ public class GoogleFitAPI : MonoBehaviour {
 			if (dataset.HasPoints() && dataset.Points[0].HasValues()) {
 				height = dataset.Points[0].Values[0].FpVal.ToString();
 			}
-			if (heightReceived != null) {
+			// With no reading on Google Fit nothing is announced, so the profile keeps its own value.
+			if (heightReceived != null && height != "N/A") {
 				heightReceived(height);
 			}
 		}
@@ -918,7 +917,7 @@ public class GoogleFitAPI : MonoBehaviour {
 			// Each path point becomes a zero-length point, with the same start and end nanosecond.
 			points.Add(PointValue(NanosecondTimestamp(point).ToString(), NanosecondTimestamp(point).ToString(), TYPE_DISTANCE_DELTA, true, _activity.Path[i].DistanceDelta.ToString()));
 		}
-		body.Add("point", Json.Serialize(points));
+		body.Add("point", points);
 		
 		var request = new BestHTTP.HTTPRequest(new Uri(path), BestHTTP.HTTPMethods.Patch, RunDataResponse);
 		AppendAuthenticationHeaders(ref request);
@@ -961,6 +960,7 @@ public class GoogleFitAPI : MonoBehaviour {
 		if (!_connected) { return; }
 
 		// A field copy is kept for the same reason as in PostRun.
+		_stepUpdate = update;
 		_stepItem = new HealthItem() {
 			UID = stepItem.UID,
 			Value = stepItem.Value, 
@@ -977,11 +977,8 @@ public class GoogleFitAPI : MonoBehaviour {
 		var dataSource = new Dictionary<string, object>();
 		dataSource.Add(NAME_KEY, "Steps for " + _stepItem.Date.ToShortDateString());
 				
-		// On an update the stream ID is not rebuilt. The one left in _currentDataStreamId from the
-		// last call is reused, so updates depend on that call having been for the same day.
-		if (!update) {
-			CreateDataStreamID(TYPE_STEP_COUNT, _stepItem.UID);
-		}
+		// The day's stream ID is built from the item, so an update finds the source made for it.
+		CreateDataStreamID(TYPE_STEP_COUNT, _stepItem.UID);
 		_stepItemDatastreamId = _currentDataStreamId;
 		dataSource.Add(DATA_STREAM_NAME, _stepItem.UID);
 		
@@ -1002,9 +999,9 @@ public class GoogleFitAPI : MonoBehaviour {
 		dataSource.Add(TYPE_KEY, "raw");
 		
 		string path = DATA_RESOURCE;
-		// An update PUTs to the existing data source path. A new upload PUTs to the collection.
+		// An update PUTs to the existing data source path. A new upload POSTs to the collection.
 		if (update) { path += "/" + _stepItemDatastreamId; }
-		var request = new BestHTTP.HTTPRequest(new Uri(path), BestHTTP.HTTPMethods.Put, StepSourceResponse);
+		var request = new BestHTTP.HTTPRequest(new Uri(path), update ? BestHTTP.HTTPMethods.Put : BestHTTP.HTTPMethods.Post, StepSourceResponse);
 		AppendAuthenticationHeaders(ref request);
 		AppendBody(ref request, Json.Serialize(dataSource));
 		request.Send();
@@ -1022,10 +1019,8 @@ public class GoogleFitAPI : MonoBehaviour {
 		body.Add(DATA_SOURCE_KEY, _stepItemDatastreamId);
 		
 		var points = new List<Dictionary<string, object>>();
-		// Steps are sent with floatType true, so the count goes out as fpVal even though the field
-		// is declared "integer".
-		points.Add(PointValue(NanosecondTimestamp(_stepItem.Date).ToString(), NanosecondTimestamp(_stepItem.Date).ToString(), TYPE_STEP_COUNT, true, _stepItem.Value.ToString()));
-		body.Add("point", Json.Serialize(points));
+		points.Add(PointValue(NanosecondTimestamp(_stepItem.Date).ToString(), NanosecondTimestamp(_stepItem.Date).ToString(), TYPE_STEP_COUNT, false, _stepItem.Value.ToString()));
+		body.Add("point", points);
 		
 		var request = new BestHTTP.HTTPRequest(new Uri(path), BestHTTP.HTTPMethods.Patch, StepDataResponse);
 		AppendAuthenticationHeaders(ref request);
@@ -1040,8 +1035,7 @@ public class GoogleFitAPI : MonoBehaviour {
 		                            MillisecondTimestamp(_stepItem.Date.Date.AddMinutes(1439)).ToString(),
 		                            ActivityType.WALKING);
 
-		// Reuses RunSessionResponse, so success clears _activity rather than _stepItem.
-		var request = new BestHTTP.HTTPRequest(new Uri(SESSION_RESOURCE + session["id"]), BestHTTP.HTTPMethods.Put, RunSessionResponse);
+		var request = new BestHTTP.HTTPRequest(new Uri(SESSION_RESOURCE + session["id"]), BestHTTP.HTTPMethods.Put, StepSessionResponse);
 		AppendAuthenticationHeaders(ref request);
 		AppendBody(ref request, MiniJSON.Json.Serialize(session));
 		request.Send();

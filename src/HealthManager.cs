@@ -55,6 +55,7 @@ public class HealthManager : MonoBehaviour
         {
             instance = this;
             AppStateWatcher.Instance.RegisterTimeChange(UpdateDailySteps, UPDATE_MINUTES);
+            AndroidStepManager.dailySteps += DailySteps;
         }
         else
         {
@@ -81,6 +82,7 @@ public class HealthManager : MonoBehaviour
     private void OnDestroy()
     {
         AppStateWatcher.Instance.UnregisterTimeChange(UpdateDailySteps, UPDATE_MINUTES);
+        AndroidStepManager.dailySteps -= DailySteps;
     }
     #endregion
 
@@ -307,6 +309,7 @@ public class HealthManager : MonoBehaviour
                 Value       = steps,
                 UnitType    = HealthUnit.STEPS
             };
+            AndroidStepManager.GetStepItem(_stepsItem);
 
             _stepsSet.LifeTimeTotal += steps;
 

@@ -198,13 +198,14 @@ public class MainViewController : UIViewController {
 		if (_viewChangeRequiresConfirm) {
 			_viewForConfirm = view;
 			_clearStackHistoryWithConfirm = clearStackHistory;
+			PresentingView = false;
 			AlertView.Present(_backConfirmTitle, _backConfirmInfo, Confirm, Cancel, true, string.Empty);
 			return;
 		}
 
-		PresentingView = true;
-
 		if (_currentView.name == view.name) return;
+
+		PresentingView = true;
 
 		RemoveUIView(_currentView);
 		PresentUIView(view);
@@ -374,7 +375,7 @@ public class MainViewController : UIViewController {
 	}
 
 	public static bool HasHitHome() {
-		if (UIViewController.Instance != null) return (UIViewController.Instance as MainViewController)._hitHomePage;
+		if (UIViewController.Instance is MainViewController) return (UIViewController.Instance as MainViewController)._hitHomePage;
 		return false;
 	}
 
@@ -413,6 +414,7 @@ public class MainViewController : UIViewController {
 			Application.Quit();
 			return;
 		}
+		if (_viewStack.Count <= 1) return;
 
 		if (_viewChangeRequiresConfirm || _backRequiresConfirm) {
 			_viewForConfirm = null;
@@ -448,6 +450,12 @@ public class MainViewController : UIViewController {
 	//main menu button
 	public void GoToMainMenu() {
 		if (PresentingView == true || _mainView == _currentView) return;
+
+		if (_viewChangeRequiresConfirm || _backRequiresConfirm) {
+			_viewForConfirm = null;
+			AlertView.Present(_backConfirmTitle, _backConfirmInfo, TitleConfirm, TitleCancel, true, string.Empty);
+			return;
+		}
 
 		ClearStack();
 		PresentSingleView(_mainView);

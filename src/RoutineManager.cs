@@ -1675,6 +1675,7 @@ public class RoutineManager : MonoBehaviour
 			"atarifit workout", 
 			(int)(end - _workoutStart).TotalSeconds
 			);
+		GoogleFitAPI.Instance.PostWorkout(record);
 		
 		// For custom routines the completion event waits for the interstitial callback, just as
 		// scheduling does.

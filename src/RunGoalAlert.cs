@@ -52,13 +52,18 @@ public class RunGoalAlert : UIAlert {
     }
 
     /// <summary>
-    /// Cleared before base.OnOpen so each opening starts with no goal type and an empty value
-    /// field.
+    /// Cleared before base.OnOpen so each opening starts with no goal type, the type buttons and an
+    /// empty, hidden value field.
     /// </summary>
     protected override void OnOpen()
     {
         _goal.GoalType = RunGoal.Type.NONE;
         _valueField.Text = string.Empty;
+        _distanceButton.Activate();
+        _timeButton.Activate();
+        _valueField.Deactivate();
+        _confirmButton.Deactivate();
+        _valueClarifier.Deactivate();
         
         base.OnOpen();
     }

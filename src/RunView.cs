@@ -265,11 +265,10 @@ public class RunView : UIView
 		
 	/// <summary>
 	/// The path needs a start and an end point; a one-point path is padded with a copy 0.1 s apart.
-	/// An empty path throws on the index.
 	/// </summary>
 	void FinishRun ()
 	{
-		if (activity.Path.Count < 2)
+		if (activity.Path.Count == 1)
 		{
 			if (activity.Path [activity.Path.Count - 1].Type == "end")
 			{
@@ -427,13 +426,17 @@ public class RunView : UIView
 		}
 
 		// Only an active run is stopped and discarded here. Setting NONE first makes the nested
-		// FinishRun skip posting.
+		// FinishRun skip posting, so the run's controls and the paused reporting are reset here.
 		if (displayState == TrackingState.TRACKING)
 		{	
 			displayState = TrackingState.NONE;
 			StopActivity ();
 			DeleteActivity ();
 			_runStateIcon.sprite = _playSprite;
+			_completeButton.Deactivate ();
+			_completeIcon.Deactivate ();
+			HealthManager.ContinueReportingSteps ();
+			LanlevexFitUser.CurrentUser.ResumeSync ();
 			MainViewController.ClearViewConfirm ();
 		}
 	}
@@ -506,11 +509,16 @@ public class RunView : UIView
 
 		if (_canMove)
 		{
-			displayState = TrackingState.REPORT;
+			if (displayState != TrackingState.NONE)
+			{
+				displayState = TrackingState.REPORT;
+			}
 			AndroidLocationServicesBinding.StopTracking ();
-			// Marking the last point as the end lets FinishRun close the path; an empty path
-			// throws here.
-			activity.Path [activity.Path.Count - 1].Type = "end";
+			// Marking the last point as the end lets FinishRun close the path.
+			if (activity.Path.Count > 0)
+			{
+				activity.Path [activity.Path.Count - 1].Type = "end";
+			}
 			FinishRun ();
 		}
 
@@ -620,7 +628,7 @@ public class RunView : UIView
 	private void AddPoint (string point)
 	{
 		// Points arriving outside TRACKING, including while paused, are dropped.
-		if (displayState != TrackingState.TRACKING || point == string.Empty)
+		if (displayState != TrackingState.TRACKING || paused || point == string.Empty)
 		{
 			return;
 		}

@@ -341,11 +341,8 @@ public class Team : UIListView {
 
 
 	public void LoadNextChunk(){
-		if(_prefixIndex >= _info.MessagePrefixes.Count){
-			_allPrefixesLoaded = true;
-			LoadDone ();
+		if(_prefixIndex >= _info.MessagePrefixes.Count)
 			return;
-		}
 		LoadAlert.Instance.StartLoad("Loading", null, 1, ITEMS_PER_LOAD, 0.15f);
 		ContinueFeedGet ();
 	}
@@ -392,7 +389,7 @@ public class Team : UIListView {
 			_prefixIndex++;
 			ContinueFeedGet ();
 		}else{
-			AWSBinding.Instance.StartCoroutine (DocumentToTeamMessage (messages));
+			StartCoroutine (DocumentToTeamMessage (messages));
 			_prefixHasMore = false;
 			_prefixIndex++;
 			ContinueFeedGet ();
@@ -403,7 +400,7 @@ public class Team : UIListView {
 			_info.Feed = new List<TeamMessage>();
 		// Marks this batch as the end of a load so the coroutine closes the loading alert.
 		_doneLoading = true;
-		AWSBinding.Instance.StartCoroutine (DocumentToTeamMessage (messages));
+		StartCoroutine (DocumentToTeamMessage (messages));
 		if(prefixDone){
 			_prefixIndex++;
 			_prefixHasMore = false;

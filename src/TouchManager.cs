@@ -56,7 +56,7 @@ public class TouchManager : MonoBehaviour {
 				NoTouch ();
 		}
 
-		if(OnChangeTouchPos != null && Input.GetMouseButton(0)) {
+		if(OnChangeTouchPos != null && Input.touchCount == 0 && Input.GetMouseButton(0)) {
 			// Synthetic touch with only position and delta set, so its phase is the default.
 			Touch mouseTouch = new Touch();
 			mouseTouch.position = Input.mousePosition;

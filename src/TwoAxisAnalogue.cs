@@ -23,6 +23,7 @@ public class TwoAxisAnalogue : MonoBehaviour
 		TouchManager.BeginTouch += OnTouchBegin;
 		TouchManager.EndTouch += OnTouchEnd;
 		TouchManager.OnChangeTouchPos += OnChangeTouchPosition;
+		PlayerMovement.GetMovementInput += GetAnaloguePos;
 
 		_analoguePos = Vector2.zero;
 		_canMove = false;
@@ -33,6 +34,7 @@ public class TwoAxisAnalogue : MonoBehaviour
 		TouchManager.BeginTouch -= OnTouchBegin;
 		TouchManager.EndTouch -= OnTouchEnd;
 		TouchManager.OnChangeTouchPos -= OnChangeTouchPosition;
+		PlayerMovement.GetMovementInput -= GetAnaloguePos;
 
 		switch(_currentScene)
 		{

@@ -919,12 +919,14 @@ public class WalgreensAPI : APIConnection
             else
             {
 
+                _attemptingConnection = false;
                 AlertView.Present("Denied", "You were denied access to the Walgreen's servers.", null, null, true);
             }
         }
         else
         {
 
+            _attemptingConnection = false;
             AlertView.Present("Error", "Received the following error: " + redirect[ERROR_KEY], null, null, true);
         }
     }

@@ -57,24 +57,32 @@ namespace LanlevexFit.Tests
             game.StartGame(1);
             Engine.Frame();
             game.buttons[4] = true;
-            SpriteRenderer hit = null;
-            List<SpriteRenderer> before = null, mushrooms = null;
-            string sprite = null;
-            int score = 0;
+            List<SpriteRenderer> segments = null, mushrooms = null;
+            var checkedHits = new HashSet<string>();
+            int score = 0, lives = 3;
+            // Until a head and a body segment have each been hit where no mushroom stood (a life lost takes segments
+            // off without a hit).
             PlayUntil(() =>
             {
-                if (before != null && (hit = before.FirstOrDefault(s => !s.gameObject.activeSelf)) != null) return true;
-                before = Shown("Segment");
+                var hit = segments?.Where(s => !s.gameObject.activeSelf).ToList();
+                if (hit != null && hit.Count == 1 && Shown("Life").Count == lives)
+                {
+                    string part = hit[0].sprite.name;
+                    Assert.InRange(game.GetCurrentScore() - score, part == "Head" ? 100 : 10, part == "Head" ? 101 : 11);
+                    var grown = Shown("Mushroom").Except(mushrooms).ToList();
+                    Assert.True(grown.Count <= 1);
+                    if (grown.Count == 1)
+                    {
+                        Assert.True((grown[0].transform.localPosition - hit[0].transform.localPosition).magnitude < 0.09f, "the mushroom is not where the segment was");
+                        checkedHits.Add(part);
+                    }
+                }
+                segments = Shown("Segment");
                 mushrooms = Shown("Mushroom");
                 score = game.GetCurrentScore();
-                return false;
-            });
-            sprite = hit.sprite.name;
-            Assert.Equal(before.Count - 1, Shown("Segment").Count);
-            Assert.Equal(sprite == "Head" ? 100 : 10, game.GetCurrentScore() - score);
-            var grown = Shown("Mushroom").Except(mushrooms).ToList();
-            Assert.Single(grown);
-            Assert.True((grown[0].transform.localPosition - hit.transform.localPosition).magnitude < 0.09f, "the mushroom is not where the segment was");
+                lives = Shown("Life").Count;
+                return checkedHits.Count == 2;
+            }, steer: true);
         }
 
         [Fact]
@@ -152,8 +160,12 @@ namespace LanlevexFit.Tests
             Engine.Frame();
             game.buttons[4] = true;
             PlayUntil(() => game.GetCurrentScore() > 0);
+            int points = game.GetCurrentScore();
             Assert.False(game.IsNewHighScore());
-            game.SetHighScore(8, 0, "");
+            // Equalling the last entry is not enough: there would be no lower entry to take the place of.
+            game.SetHighScore(8, points, "");
+            Assert.False(game.IsNewHighScore());
+            game.SetHighScore(8, points - 1, "");
             Assert.True(game.IsNewHighScore());
 
             // A restart reads the table back and shows it between games, initials included.

@@ -149,14 +149,14 @@ namespace LanlevexFit.Tests
         public void CalendarShowsTheDaysAndTheirWorkouts()
         {
             Guest();
-            ScheduleFreePlan();
-            DateTime monday = DateTime.Today.StartOfWeek().AddDays(8);
+            int[] days = ScheduleFreePlan();
+            DateTime nextWeek = DateTime.Today.StartOfWeek().AddDays(7 + days.First(d => d != Today));
             Go("Menu", "Calendar");
-            if (monday.Month != DateTime.Today.Month) Go(">");
-            CalendarButton cell = Resources.FindObjectsOfTypeAll<Calendar>()[0]._calendarButtons.First(b => b.Active && b.Text == monday.Day.ToString());
+            if (nextWeek.Month != DateTime.Today.Month) Go(">");
+            CalendarButton cell = Resources.FindObjectsOfTypeAll<Calendar>()[0]._calendarButtons.First(b => b.Active && b.Text == nextWeek.Day.ToString());
             Assert.True(cell._goalImages[0]._image.enabled);
             Assert.False(cell._goalImages[1]._image.enabled);
-            Go(monday.Day.ToString(), FreePlan);
+            Go(nextWeek.Day.ToString(), FreePlan);
             Shows("Circuit 1 - X2 - 30sec. rest");
             Shows("Start: [Button] (disabled)\n      Text: \"NOT CURRENT DAY\"");
             Go("Menu", "Calendar", FreePlan);

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using dranevel.UI;
 using UnityEngine;
@@ -17,7 +18,9 @@ namespace LanlevexFit.Tests
         void Phone(string data, string username, bool signUp = false)
         {
             Device(data, server);
-            // Another phone: its own Facebook session.
+            // A new process: none of the sign-in statics of the last one.
+            foreach (string f in new[] { "_credentials", "_syncManager" })
+                typeof(CognitoSyncClientManager).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             FB.Logout();
             FB.User = "fb-" + username;
             Launch(seconds: 3);
@@ -134,6 +137,9 @@ namespace LanlevexFit.Tests
             Phone(bob, "bob");
             Open("Inbox");
             Refresh();
+            Open("Calendar");
+            Open("Inbox");
+            Assert.DoesNotContain("( you have nothing in your inbox )", Engine.Screen());
             Press("dave");
             Shows("Your friend request has been accepted.");
             Assert.Equal(new[] { "carol", "dave" }, LanlevexFitUser.CurrentUser.FriendsList);
@@ -205,19 +211,17 @@ namespace LanlevexFit.Tests
             Press("CREATE TEAM");
             Answer("Runners");
             string runners = TeamId;
-
-            // Bob joins, then alice finishes a workout and posts it.
-            Phone(bob, "bob");
-            AWSBinding.Instance.SetTeamID(runners);
-            Engine.Wait(1);
-            Phone(alice, "alice");
             GoalCompleteView.Display("Ran 5 km", 100);
             Press("Post to Team Feed");
             Press("DONE");
             Open("Team");
+            Engine.Wait(1);
             Assert.Equal(new[] { "Ran 5 km" }, Posts());
 
+            // Bob joins as an accepted invite does, and sees the team's feed at once.
             Phone(bob, "bob");
+            AWSBinding.Instance.SetTeamID(runners);
+            Engine.Wait(1);
             Open("Team");
             Assert.Equal(new[] { "Ran 5 km" }, Posts());
             Shows("favoriteCountText: \"0\"");

@@ -54,6 +54,12 @@ namespace dranevel.UI {
 
 		public void RemoveUIElement(UIBase element) { _elements.Remove(element); }
 
+		// A hidden view's object is inactive here, yet a view's work goes on while it is hidden: the controller runs it.
+		public new Coroutine StartCoroutine(System.Collections.IEnumerator routine) {
+			UIViewController controller = UIViewController.Instance;
+			return gameObject.activeInHierarchy || !controller ? base.StartCoroutine(routine) : controller.StartCoroutine(routine);
+		}
+
 		protected virtual void Activation() { }
 
 		protected virtual void Deactivation() { }

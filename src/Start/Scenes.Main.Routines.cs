@@ -10,8 +10,9 @@ namespace LanlevexFit.Start
     // Plans and workouts: what RoutineManager and Calendar show inside each view, their list rows, and the buttons that run them.
     public static partial class Scenes
     {
-        static partial void WireRoutines(RoutineManager r, Calendar calendar)
+        static partial void WireRoutines(RoutineManager routines, Calendar calendar)
         {
+            RoutineManager r = routines;
             r._listEvenSprite = Art("ListEven");
             r._listOddSprite = Art("ListOdd");
             UnityEngine.Object.FindObjectOfType<CategoryIconUtility>()._categorySprites = new[]

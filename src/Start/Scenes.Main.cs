@@ -130,6 +130,7 @@ namespace LanlevexFit.Start
             WireGames(mvc._gamesListView);
             WireRun((RunView)mvc._runView, alerts);
             WireEffects();
+            WireHealth();
 
             alerts.SetAsLastSibling();
 
@@ -145,6 +146,7 @@ namespace LanlevexFit.Start
         static partial void WireGames(UIView gamesList);
         static partial void WireRun(RunView run, Transform alerts);
         static partial void WireEffects();
+        static partial void WireHealth();
 
         static T View<T>(string name, bool active = false) where T : UIView
         {

@@ -158,7 +158,7 @@ namespace LanlevexFit.Start
             EdPick(categories.transform, "Cardio", Exercise.Category.CARDIO);
             EdPick(categories.transform, "Gym", Exercise.Category.GYM);
             EdPick(categories.transform, "Sports", Exercise.Category.SPORTS);
-            Button("Cancel", categories.transform, categories.Close);
+            Button("Cancel", categories.transform, categories.Close).onClick.AddListener(ed.CloseExerciseCategories);
             var list = ed._exerciseListView = Add<UIAlert>("ExerciseList", alerts, false);
             ed._exerciseCategoryListItem = EdList(list.transform, "Exercises");
             Button("Cancel", list.transform, list.Close);

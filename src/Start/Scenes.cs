@@ -41,12 +41,14 @@ namespace LanlevexFit.Start
             RegisterCentipede();
             RegisterRoutineEditor();
             RegisterBoot();
+            RegisterRollingBall();
         }
         static partial void RegisterPong();
         static partial void RegisterSuperBreakout();
         static partial void RegisterCentipede();
         static partial void RegisterRoutineEditor();
         static partial void RegisterBoot();
+        static partial void RegisterRollingBall();
 
         /// <summary>What every scene with the maker's UI holds: localization, the alert controller and the common alerts.</summary>
         public static Transform Framework(Transform canvas)

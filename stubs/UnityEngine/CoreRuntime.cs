@@ -134,14 +134,16 @@ namespace UnityEngine
         static Object LoadFile(string file)
         {
             Object o;
-            if (cache.TryGetValue(file, out o)) return o;
+            // A file changed on disk is read again, as the editor re-imports a changed asset.
+            string key = file + "@" + File.GetLastWriteTimeUtc(file).Ticks;
+            if (cache.TryGetValue(key, out o)) return o;
             string ext = Path.GetExtension(file).ToLowerInvariant();
             if (ext == ".png" || ext == ".jpg")
                 o = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
             else
                 o = new TextAsset(File.ReadAllText(file));
             o.name = Path.GetFileNameWithoutExtension(file);
-            return cache[file] = o;
+            return cache[key] = o;
         }
         static IEnumerable<string> Files(string path)
         {

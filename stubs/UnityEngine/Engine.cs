@@ -249,6 +249,7 @@ namespace UnityEngine
                 foreach (Component c in behaviours.ToList()) if (live.Contains(c) && started.Add(c)) Call(c, "Start");
                 Time.fixedPhase = true;
                 Broadcast("FixedUpdate");
+                Rigidbody.Step();
                 Time.fixedPhase = false;
                 Broadcast("Update");
                 foreach (InvokeCall i in invokes.Where(x => Time.time >= x.time - 0.0001f).ToList())

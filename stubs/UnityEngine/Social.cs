@@ -29,9 +29,10 @@ namespace UnityEngine
 {
     public static class Social
     {
+        // The phone's player is signed in to the platform's game service, as on a device set up for it.
         class LocalUser : ILocalUser
         {
-            public bool authenticated { get; private set; }
+            public bool authenticated { get; private set; } = true;
             public void Authenticate(Action<bool> callback) { authenticated = true; Engine.Post(() => callback?.Invoke(true)); }
         }
         class Entry { public long Value { get; set; } public DateTime Date { get; set; } }

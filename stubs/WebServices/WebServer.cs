@@ -1,5 +1,6 @@
 // Stand-in for the outside web services' hosts: one server answering `/HOST/PATH?Q` for `https://HOST/PATH?Q`
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -24,6 +25,9 @@ namespace WebServices
 
         public static string Address(WebApplication app) { return app.Urls.First(); }
 
+        // One lock a store file, whichever service opens it.
+        internal static readonly ConcurrentDictionary<string, object> Gates = new ConcurrentDictionary<string, object>();
+
         static WebApplication Build(string[] args)
         {
             WebApplicationBuilder builder = WebApplication.CreateBuilder(args);
@@ -34,6 +38,9 @@ namespace WebServices
             if (app.Configuration["google-user"] != null) GoogleAccounts.User = app.Configuration["google-user"];
             Accounts.Map(app, data);
             GoogleAccounts.Map(app, data);
+            GoogleFitness.Map(app, data);
+            RunKeeper.Map(app, data);
+            Walgreens.Map(app, data);
             return app;
         }
     }
@@ -42,9 +49,13 @@ namespace WebServices
     public sealed class JsonFile<T> where T : new()
     {
         readonly string path;
-        readonly object gate = new object();
+        readonly object gate;
 
-        public JsonFile(string data, string name) { path = Path.Combine(data, "web", name); }
+        public JsonFile(string data, string name)
+        {
+            path = Path.GetFullPath(Path.Combine(data, "web", name));
+            gate = WebServer.Gates.GetOrAdd(path, _ => new object());
+        }
 
         public R Use<R>(Func<T, R> work)
         {
