@@ -747,8 +747,8 @@ public class AWSBinding : MonoBehaviour {
 
 	/// <summary>
 	/// Does not query again. It hands on the rest of the Set kept from the last query, from
-	/// SearchIndex, into an emptied buffer. Any exception from ProcessMessages, including a GetRange range error, is shown as
-	/// the error alert.
+	/// SearchIndex, into an emptied buffer. Any exception from ProcessMessages, including a
+	/// GetRange range error, is shown as the error alert.
 	/// </summary>
 	public void LoadMoreMessages(){
 		if(_teamMessages != null) {

@@ -948,6 +948,7 @@ public class LanlevexFitUser : MonoBehaviour
 
 	private void ProcessWeight(string weight, bool setData = false)
 	{
+		double.TryParse(weight, out _weight);
 		StatisticsView.Instance.UpdateWeight(weight);
 		if (setData)
 			UpdateWeight(weight);
@@ -1240,7 +1241,6 @@ public class LanlevexFitUser : MonoBehaviour
 	private void FacebookLoggedIn()
 	{
 		CognitoSyncClientManager.CognitoAWSCredentialsInstance.AddLogin(FACEBOOK_KEY, FB.AccessToken);
-		_lastStatus = _userStatus;
 		_userStatus = UserStatus.AUTHENTICATED;
 		_syncFromLogin = true;
 		_setupCognito = true;

@@ -341,8 +341,11 @@ public class Team : UIListView {
 
 
 	public void LoadNextChunk(){
-		if(_prefixIndex >= _info.MessagePrefixes.Count)
+		if(_prefixIndex >= _info.MessagePrefixes.Count){
+			_allPrefixesLoaded = true;
+			LoadDone ();
 			return;
+		}
 		LoadAlert.Instance.StartLoad("Loading", null, 1, ITEMS_PER_LOAD, 0.15f);
 		ContinueFeedGet ();
 	}

@@ -38,7 +38,8 @@ namespace LanlevexFit.Tests
         // Plays frames until the condition holds; steering the shooter under the lowest segment when asked.
         void PlayUntil(Func<bool> done, bool steer = false, float seconds = 300)
         {
-            for (int i = 0; i < seconds / Engine.Step && !done(); i++)
+            bool reached = false;
+            for (int i = 0; !(reached = done()) && i < seconds / Engine.Step; i++)
             {
                 if (steer && Shown("Shooter").Count > 0)
                 {
@@ -48,7 +49,7 @@ namespace LanlevexFit.Tests
                 }
                 Engine.Frame();
             }
-            Assert.True(done(), "not reached in " + seconds + " s");
+            Assert.True(reached, "not reached in " + seconds + " s");
         }
 
         [Fact]

@@ -131,10 +131,11 @@ namespace LanlevexFit.Tests
         [Fact]
         public void GoogleFitReceivesTheDaysStepsAsOnePointAndARunWithItsPath()
         {
-            Guest();
+            string phone = Guest();
             Connect("GoogleFit");
             Steps(1200);
             Go("DONE");
+            Restart(phone);
             Steps(1500);
             Run();
 
@@ -286,14 +287,15 @@ namespace LanlevexFit.Tests
             Assert.Equal(Helper.CaloriesBurnedForSteps(1500), Rows(HealthUnit.CALORIES).Single().Value, 3);
         }
 
-        // Past midnight the day's rows are closed and new ones begin; back after ten minutes away, the app asks for the
-        // steps of the day it is, not of the day it started.
+        // The app started with the day's 8000 steps and runs past midnight: that day's rows are closed and new ones begin;
+        // back after ten minutes away, the app asks for the steps of the day it is, not of the day it started.
         [Fact]
         public void ANewDayStartsNewRows_AndTheStepsAskedForAfterTenMinutesAwayAreThatDays()
         {
-            Guest();
+            string phone = Guest();
             Steps(8000);
             Go("DONE");
+            Restart(phone);
             DateTime yesterday = DateTime.Today.AddDays(-1);
             var manager = UnityEngine.Object.FindObjectOfType<HealthManager>();
             foreach (string f in new[] { "_stepsItem", "_caloriesItem" })
@@ -313,18 +315,24 @@ namespace LanlevexFit.Tests
             Assert.Equal(2, Rows(HealthUnit.CALORIES).Count);
         }
 
-        // An upload with an expired token refreshes it first and then goes on; a refresh the server refuses is reported.
+        // An expired token is refreshed on coming back to the app, and before an upload, which then goes on; a refresh the
+        // server refuses is reported.
         [Fact]
-        public void AnExpiredGoogleFitTokenIsRefreshedBeforeTheUpload_ARefusedRefreshIsReported()
+        public void AnExpiredGoogleFitTokenIsRefreshedOnReturnAndBeforeAnUpload_ARefusedRefreshIsReported()
         {
             string phone = Guest();
             Connect("GoogleFit");
             string token = Expire(phone);
+            Engine.Pause();
+            Engine.Resume();
+            Engine.Wait(1);
+            Assert.NotEqual(token, Token());
+
+            token = Expire(phone);
             Steps(1200);
             Go("DONE");
             Assert.Equal(1200, Fit.Sources.Single().Points.Single().Value.Single().IntVal);
-            GoogleAccounts.Grant grant = Store<List<GoogleAccounts.Grant>>("google.json").Single();
-            Assert.NotEqual(token, grant.AccessToken);
+            Assert.NotEqual(token, Token());
 
             Expire(phone);
             // The user ends the app's access from the Google account.
@@ -332,6 +340,8 @@ namespace LanlevexFit.Tests
             Steps(1500);
             WaitFor("invalid_grant");
         }
+
+        string Token() { return Store<List<GoogleAccounts.Grant>>("google.json").Single().AccessToken; }
 
         // The saved token, its expiry moved an hour back, as a phone finds it after an hour away; returns the old token.
         string Expire(string phone)

@@ -24,8 +24,8 @@ namespace LanlevexFit.Tests
             FB.Logout();
             FB.User = "fb-" + username;
             Launch(seconds: 3);
-            // A returning user is signed in again by the start; home is not yet presented after it.
-            if (!signUp) { MainViewController.LoadMain(); return; }
+            // A returning user is signed in again by the start and goes home.
+            if (!signUp) return;
             Press("Skip Intro");
             Press("Log in with Facebook");
             Engine.Wait(3);
@@ -256,6 +256,28 @@ namespace LanlevexFit.Tests
                 Engine.Wait(1);
                 Assert.Equal(27, Posts().Length);
                 Assert.Equal(27, Posts().Distinct().Count());
+                Open("Calendar");
+            }
+        }
+
+        [Fact]
+        public void AFeedWhoseFirstPageHoldsItAllStillScrollsOnLaterVisits()
+        {
+            Phone(alice, "alice", true);
+            Open("Team");
+            Press("CREATE TEAM");
+            Answer("Runners");
+            for (int i = 0; i < 22; i++)
+                TeamView.PostMessage(new TeamMessage { MessagePrefix = "05-01-2024", Owner = "alice", Content = "post " + i });
+            Engine.Wait(1);
+
+            Phone(alice, "alice");
+            for (int visit = 0; visit < 2; visit++)
+            {
+                Open("Team");
+                Engine.Drag(540, 0, 540, 1900);
+                Engine.Wait(1);
+                Assert.True(TeamView._scrollRect.enabled);
                 Open("Calendar");
             }
         }

@@ -4,8 +4,8 @@ using UnityEngine;
 
 public static class FB
 {
-    // The Facebook account signed in on this phone; tests may set another.
-    public static string User = "fb-user";
+    // The Facebook account signed in on this phone: the setting LANLEVEXFIT_FACEBOOK_USER, else "fb-user"; tests may set another.
+    public static string User = System.Environment.GetEnvironmentVariable("LANLEVEXFIT_FACEBOOK_USER") ?? "fb-user";
 
     public static bool IsInitialized { get; private set; }
     public static bool IsLoggedIn { get; private set; }

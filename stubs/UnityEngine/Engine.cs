@@ -408,6 +408,8 @@ namespace UnityEngine
                 }
                 catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException) { Fail("usage: " + line); }
             }
+            // A phone app is left (paused) before it ends.
+            if (!paused) Broadcast("OnApplicationPause", true);
             Broadcast("OnApplicationQuit");
         }
         // A name with spaces is written in quotes: type "User Name" text
