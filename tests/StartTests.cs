@@ -21,7 +21,15 @@ namespace LanlevexFit.Tests
         [Fact]
         public void FirstStartShowsIntroThenLoginAndGuestReachesHome_RestartSkipsBoth()
         {
-            ToHomeAsGuest();
+            Device(Fresh());
+            Launch();
+            Shows("Skip Intro");
+            // Swiping to the last page turns Skip into Done.
+            for (int i = 0; i < 3; i++) Engine.Drag(900, 1000, 300, 1000);
+            Assert.DoesNotContain("Skip Intro", Engine.Screen());
+            Press("DONE");
+            Press("Continue as Guest");
+            Engine.Wait(1);
             Shows("NavBar");
             Assert.DoesNotContain("Continue as Guest", Engine.Screen());
 

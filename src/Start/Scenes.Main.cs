@@ -177,13 +177,12 @@ namespace LanlevexFit.Start
             intro.MarkerPrefab = Prefab<UIImage>("Marker");
             intro.SkipText = Add<UIButton>("Skip", intro.transform);
             intro._donebutton = Add<UIButton>("Done", intro.transform);
-            intro._donebutton._startsDisabled = false;
             Fill(intro.SkipText);
             Fill(intro._donebutton);
             Wire(intro.SkipText, mvc.WalkthroughDone);
             Wire(intro._donebutton, mvc.WalkthroughDone);
             intro._elements.Add(intro.SkipText);
-            intro._donebutton.gameObject.SetActive(false);
+            intro._donebutton.PresentVisuals(false);
         }
 
         // Settings: a connect row per outside service, with the in/out sprites that show its state.
