@@ -12,22 +12,11 @@ namespace LanlevexFit.Tests
 {
     // Sign-in by e-mail, Facebook and Google+, the synced user data, the username, coins, levels and subscriptions (issues 12 and 5).
     [Collection("engine")]
-    public class AccountsTests : IDisposable
+    public class AccountsTests : WebTest
     {
-        readonly string server = Fresh();
-        readonly WebApplication web;
-
-        public AccountsTests()
+        public override void Dispose()
         {
-            web = WebServer.Start(server);
-            Environment.SetEnvironmentVariable("LANLEVEXFIT_WEB", WebServer.Address(web));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("LANLEVEXFIT_WEB", null);
-            web.DisposeAsync().AsTask().Wait();
-            Forget();
+            base.Dispose();
             FB.User = "fb-user";
         }
 
@@ -43,17 +32,7 @@ namespace LanlevexFit.Tests
 
         static void Restart()
         {
-            Forget();
             Launch();
-        }
-
-        // A new process starts without what the AWS sample and the sign-in SDKs keep in statics.
-        static void Forget()
-        {
-            foreach (string f in new[] { "_credentials", "_syncManager" })
-                typeof(CognitoSyncClientManager).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            LanlevexFitCredentials.DeveloperId = false;
-            FB.Logout();
         }
 
         static void WaitFor(string text)
@@ -102,6 +81,10 @@ namespace LanlevexFit.Tests
             ChooseUsername("ann");
             AtHome();
             Assert.Equal("ann", User.Username);
+            // The statistics screen names the signed-in user.
+            Press("Menu");
+            Press("Stats");
+            Assert.Equal("ann", Engine.Target<UnityEngine.UI.Text>("Statistics/Username").text);
             Settings();
             Press("LOG OUT");
             Shows("LOG IN");

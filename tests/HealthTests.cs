@@ -15,21 +15,11 @@ namespace LanlevexFit.Tests
     // The health services (Google Fit, RunKeeper, Walgreens) connected from Settings and fed the app's runs, steps and
     // workouts, and the step counter (issue 19).
     [Collection("engine")]
-    public class HealthTests : IDisposable
+    public class HealthTests : WebTest
     {
-        readonly string server = Fresh();
-        readonly WebApplication web;
-
-        public HealthTests()
+        public override void Dispose()
         {
-            web = WebServer.Start(server);
-            Environment.SetEnvironmentVariable("LANLEVEXFIT_WEB", WebServer.Address(web));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("LANLEVEXFIT_WEB", null);
-            web.DisposeAsync().AsTask().Wait();
+            base.Dispose();
             Walgreens.User = "walgreens-user";
         }
 

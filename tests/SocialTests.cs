@@ -18,10 +18,6 @@ namespace LanlevexFit.Tests
         void Phone(string data, string username, bool signUp = false)
         {
             Device(data, server);
-            // A new process: none of the sign-in statics of the last one.
-            foreach (string f in new[] { "_credentials", "_syncManager" })
-                typeof(CognitoSyncClientManager).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            FB.Logout();
             FB.User = "fb-" + username;
             Launch(seconds: 3);
             // A returning user is signed in again by the start and goes home.

@@ -167,39 +167,6 @@ namespace LanlevexFit.Tests
         }
 
         [Fact]
-        public void ASignedInUsersNameIsOnTheScreen()
-        {
-            string server = Fresh();
-            var web = WebServices.WebServer.Start(server);
-            Environment.SetEnvironmentVariable("LANLEVEXFIT_WEB", WebServices.WebServer.Address(web));
-            try
-            {
-                Device(Fresh(), server);
-                Launch();
-                Press("Skip Intro");
-                Press("Log in with Email");
-                Engine.Type("Email", "ann@example.com");
-                Engine.Type("Password", "secret1");
-                Press("SignUpTab");
-                Press("Submit");
-                Engine.WaitUntil(() => Engine.Screen().Contains("Create a Username"), 20);
-                Engine.Type("UserName", "ann");
-                Press("Confirm");
-                Engine.WaitUntil(() => MainViewController.HasHitHome() && !LoadAlert.Instance.Active, 20);
-                OpenStatistics();
-                Assert.Equal("ann", Text("Statistics/Username"));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("LANLEVEXFIT_WEB", null);
-                web.DisposeAsync().AsTask().Wait();
-                LanlevexFitCredentials.DeveloperId = false;
-                foreach (string f in new[] { "_credentials", "_syncManager" }) // what a new process would not keep
-                    typeof(CognitoSyncClientManager).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            }
-        }
-
-        [Fact]
         public void ARollOverShiftsEachBucketByTheDaysWeeksOrMonthsPassed()
         {
             StatisticsSet set = Counted(Today.AddDays(-1));

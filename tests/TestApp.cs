@@ -1,7 +1,10 @@
 using System;
 using System.IO;
+using System.Reflection;
 using LanlevexFit.Start;
+using Microsoft.AspNetCore.Builder;
 using UnityEngine;
+using WebServices;
 using Xunit;
 
 namespace LanlevexFit.Tests
@@ -30,6 +33,11 @@ namespace LanlevexFit.Tests
         /// <summary>Ends what runs, loads SCENE as the start does and runs SECONDS of frames.</summary>
         public static void Launch(string scene = Scenes.Main, float seconds = 1f)
         {
+            // A new process starts without what the AWS sample and the sign-in SDK keep in statics.
+            foreach (string f in new[] { "_credentials", "_syncManager" })
+                typeof(CognitoSyncClientManager).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            LanlevexFitCredentials.DeveloperId = false;
+            FB.Logout();
             Engine.Reset();
             Scenes.Register();
             Engine.LoadScene(scene);
@@ -45,6 +53,25 @@ namespace LanlevexFit.Tests
         {
             string screen = Engine.Screen();
             Assert.True(screen.Contains(text), "'" + text + "' is not on\n" + screen);
+        }
+    }
+
+    // Tests that reach the outside web services: the web stand-in hosted on this machine for each test.
+    public abstract class WebTest : IDisposable
+    {
+        protected readonly string server = TestApp.Fresh();
+        readonly WebApplication web;
+
+        protected WebTest()
+        {
+            web = WebServer.Start(server);
+            Environment.SetEnvironmentVariable("LANLEVEXFIT_WEB", WebServer.Address(web));
+        }
+
+        public virtual void Dispose()
+        {
+            Environment.SetEnvironmentVariable("LANLEVEXFIT_WEB", null);
+            web.DisposeAsync().AsTask().Wait();
         }
     }
 }
