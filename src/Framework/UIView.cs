@@ -29,9 +29,17 @@ namespace dranevel.UI {
 			gameObject.SetActive(true);
 			Setup();
 			_active = true;
-			foreach (UIBase element in _elements.ToList()) if (element) element.Activate();
+			List<UIBase> elements = _elements.ToList();
+			bool[] startsDisabled = elements.Select(e => e && e._startsDisabled).ToArray();
+			foreach (UIBase element in elements) if (element) element.Activate();
 			Activation();
 			if (activatedEvent != null) activatedEvent();
+			// An activated handler may decide how an element starts: apply what it changed.
+			for (int i = 0; i < elements.Count; i++) {
+				if (elements[i] && elements[i].Active && elements[i]._startsDisabled != startsDisabled[i]) {
+					if (elements[i]._startsDisabled) elements[i].Disable(); else elements[i].Enable();
+				}
+			}
 			UIViewController.PresentingView = false;
 			OnAnimateIn();
 		}
