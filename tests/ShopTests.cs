@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 using static LanlevexFit.Tests.TestApp;
@@ -137,6 +138,15 @@ namespace LanlevexFit.Tests
             Engine.Wait(0.5f);
             Shows("The purchase was not paid.");
             Assert.Equal(expiry, LanlevexFitUser.CurrentUser.ClosestSubscriptionExpiration());
+        }
+
+        // Only the phone's native plug-ins message the app: a typed send to the shop grants nothing (issue 24).
+        [Fact]
+        public void ATypedSendToTheShopGrantsNoCoins()
+        {
+            ToHomeAsGuest();
+            Engine.Run(new StringReader("send Shop SendEvent coins.chest\n"));
+            Assert.Equal(0, LanlevexFitUser.CurrentUser.Coins);
         }
 
         // A custom plan's scheduling, and its workout's start and end, each wait for an interstitial ad to close.

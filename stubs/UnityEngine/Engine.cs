@@ -346,8 +346,11 @@ namespace UnityEngine
                 Frame();
             }
         }
+        // Only the phone's native plug-ins message the app: the step counter and the location service.
+        static readonly string[] NativeMessages = { "AndroidStepManager ProcessStepData", "Run GetLocationData", "Run Accuracy" };
         public static bool Send(string obj, string method, string text)
         {
+            if (!NativeMessages.Contains(obj + " " + method)) return Fail("no native plug-in sends " + obj + " " + method);
             GameObject go = gameObjects.LastOrDefault(g => !g.destroyed && g.name == obj);
             if (go == null) return Fail("no object " + obj);
             go.SendMessage(method, text); Frame(); return true;
