@@ -129,7 +129,9 @@ namespace LanlevexFit.Tests
         public void CreateACustomPlan()
         {
             string data = Guest();
-            Go("Workout", "Choose a Workout Plan", "Create your own Plan", Days[Today], ((DayOfWeek)Today) + "/Add", "Abs", "Crunch", "ADD", "FINALIZE");
+            Go("Workout", "Choose a Workout Plan", "Create your own Plan");
+            Shows("Action: [Button] (disabled)\n      Text: \"FINALIZE\"");
+            Go(Days[Today], ((DayOfWeek)Today) + "/Add", "Abs", "Crunch", "ADD", "FINALIZE");
             Engine.Type("Name", "Morning Core");
             Engine.Type("Description", "Crunches before breakfast");
             Engine.Type("Weeks", "3");
