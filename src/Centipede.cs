@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// Centipede simulation on a 28 by 30 grid of 8-pixel cells, stepped at a fixed 60 Hz and drawn with
-// sprites cut from TileSet; keeps an 8-entry high-score table with initials in PlayerPrefs.
+/// <summary>
+/// Centipede simulation on a 28 by 30 grid of 8-pixel cells, stepped at a fixed 60 Hz and drawn with
+/// sprites cut from TileSet; keeps an 8-entry high-score table with initials in PlayerPrefs.
+/// </summary>
 public class Centipede : MonoBehaviour {
 	public bool[] buttons = new bool[5];
 	public float analogX, analogY;

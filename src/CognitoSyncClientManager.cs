@@ -3,7 +3,9 @@ using Amazon.CognitoIdentity;
 using Amazon.CognitoSync;
 using Amazon.CognitoSync.SyncManager;
 
-// Holds the app's Cognito credentials and sync manager, made once by init().
+/// <summary>
+/// Holds the app's Cognito credentials and sync manager, made once by init().
+/// </summary>
 public static class CognitoSyncClientManager
 {
 	private static LanlevexFitCredentials _credentials;

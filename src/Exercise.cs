@@ -445,7 +445,7 @@ public class CustomExerciseItem
 
     public string Name { get; set; }
 
-    public string Information;
+    public string Information { get; set; }
 }
 
 /// <summary>

@@ -2,7 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-// Runs coroutines handed over from worker threads on the main thread.
+/// <summary>
+/// Runs coroutines handed over from worker threads on the main thread.
+/// </summary>
 public class MainThreadDispatcher : MonoBehaviour
 {
 	private static readonly Queue<IEnumerator> _queue = new Queue<IEnumerator>();

@@ -1,10 +1,12 @@
 using UnityEngine;
 
-// Super Breakout on a 224 by 256 integer field, stepped at a fixed 60 Hz and drawn with sprites cut
-// from TileSet, which is laid out as Pong's: a white block at the origin, digit n at x = 20n + 20.
-// Modes: Progressive (the wall steps down and grows at the top), Double (two paddles, two balls) and
-// Cavity (two balls held in hollows of the wall until a way out is broken). Points are multiplied by
-// the number of balls in play.
+/// <summary>
+/// Super Breakout on a 224 by 256 integer field, stepped at a fixed 60 Hz and drawn with sprites cut
+/// from TileSet, which is laid out as Pong's: a white block at the origin, digit n at x = 20n + 20.
+/// Modes: Progressive (the wall steps down and grows at the top), Double (two paddles, two balls) and
+/// Cavity (two balls held in hollows of the wall until a way out is broken). Points are multiplied by
+/// the number of balls in play.
+/// </summary>
 public class SuperBreakout : MonoBehaviour {
 	public const int GameModeDouble         = 1;
 	private const int PROGRESSIVE           = 0;

@@ -4,6 +4,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using dranevel.UI;
 
+/// <summary>
+/// A message alert with a title, a confirm button and an optional cancel button; alerts presented
+/// while one is open wait in a queue and open in turn.
+/// </summary>
 public class AlertView : UIAlert {
 	public Text _title;
 	public Text _message;
@@ -43,9 +47,13 @@ public class AlertView : UIAlert {
 		if (label) label.text = text;
 	}
 
-	void Confirm() { Answer(_confirm); }
+	void Confirm() {
+		Answer(_confirm);
+	}
 
-	void Cancel() { Answer(_cancel); }
+	void Cancel() {
+		Answer(_cancel);
+	}
 
 	void Answer(Action answer) {
 		Close();
@@ -54,6 +62,9 @@ public class AlertView : UIAlert {
 	}
 }
 
+/// <summary>
+/// An alert showing a loading message; when the timeout runs out it closes and calls the timeout callback.
+/// </summary>
 public class LoadAlert : UIAlert {
 	public static LoadAlert Instance;
 	public Text _message;
@@ -87,6 +98,9 @@ public class LoadAlert : UIAlert {
 	}
 }
 
+/// <summary>
+/// An alert asking for one line of text; confirm passes the text entered, cancel is optional.
+/// </summary>
 public class SingleInputAlert : UIAlert {
 	public static SingleInputAlert Instance;
 	public Text _title;
@@ -130,6 +144,9 @@ public class SingleInputAlert : UIAlert {
 	}
 }
 
+/// <summary>
+/// A loading label, shown with a message and hidden when done.
+/// </summary>
 public class Loader : MonoBehaviour {
 	public Text _label;
 
@@ -138,9 +155,14 @@ public class Loader : MonoBehaviour {
 		gameObject.SetActive(true);
 	}
 
-	public void Done() { gameObject.SetActive(false); }
+	public void Done() {
+		gameObject.SetActive(false);
+	}
 }
 
+/// <summary>
+/// A list button that carries a GUID beside its text.
+/// </summary>
 public class ListItem : UIButton {
 	protected string _guid;
 

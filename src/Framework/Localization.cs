@@ -6,15 +6,22 @@ using UnityEngine;
 
 namespace dranevel.Localization {
 
+	/// <summary>
+	/// Marks a string field as localized under the given key.
+	/// </summary>
 	[AttributeUsage(AttributeTargets.Field)]
 	public class LocalizationKeyAttribute : Attribute {
 		public readonly string Key;
 
-		public LocalizationKeyAttribute(string key) { Key = key; }
+		public LocalizationKeyAttribute(string key) {
+			Key = key;
+		}
 	}
 
-	// Texts come from the optional Resources file "Localization", one "Class.Key=Text" a line
-	// (routines and exercises as "GUID.Name=" and "GUID.Description="); a key without text keeps the field's own value.
+	/// <summary>
+	/// Texts come from the optional Resources file "Localization", one "Class.Key=Text" a line
+	/// (routines and exercises as "GUID.Name=" and "GUID.Description="); a key without text keeps the field's own value.
+	/// </summary>
 	public class LocalizationDictionary : MonoBehaviour {
 		public static LocalizationDictionary Instance;
 		public static event Action languageChanged;

@@ -4,6 +4,10 @@ using UnityEngine.UI;
 
 namespace dranevel.UI {
 
+	/// <summary>
+	/// The base of every UI element: set up once, then activated, enabled or disabled, and deactivated
+	/// by its view.
+	/// </summary>
 	public class UIBase : MonoBehaviour {
 		public bool _startsDisabled;
 		protected bool _init;
@@ -11,9 +15,13 @@ namespace dranevel.UI {
 
 		public bool Active { get { return _active; } }
 
-		void Awake() { if (UIViewController.Instance) Setup(); }
+		void Awake() {
+			if (UIViewController.Instance) Setup();
+		}
 
-		void OnDestroy() { Teardown(); }
+		void OnDestroy() {
+			Teardown();
+		}
 
 		internal void Setup() {
 			if (_init) return;
@@ -28,9 +36,13 @@ namespace dranevel.UI {
 			Release();
 		}
 
-		internal virtual void Prepare() { OnInit(); }
+		internal virtual void Prepare() {
+			OnInit();
+		}
 
-		internal virtual void Release() { OnCleanUp(); }
+		internal virtual void Release() {
+			OnCleanUp();
+		}
 
 		protected virtual void OnInit() { }
 
@@ -51,9 +63,13 @@ namespace dranevel.UI {
 			OnDeactivate();
 		}
 
-		public void Enable() { Enabled(); }
+		public void Enable() {
+			Enabled();
+		}
 
-		public void Disable() { Disabled(); }
+		public void Disable() {
+			Disabled();
+		}
 
 		public virtual void PresentVisuals(bool display) { }
 
@@ -66,6 +82,9 @@ namespace dranevel.UI {
 		protected virtual void Disabled() { }
 	}
 
+	/// <summary>
+	/// A UI element wrapping a button and its label; enabled means interactable.
+	/// </summary>
 	public class UIButton : UIBase {
 		public Button _button;
 		public Text _text;
@@ -97,6 +116,9 @@ namespace dranevel.UI {
 		}
 	}
 
+	/// <summary>
+	/// A UI element wrapping a text label.
+	/// </summary>
 	public class UIText : UIBase {
 		public Text _text;
 
@@ -111,6 +133,9 @@ namespace dranevel.UI {
 		}
 	}
 
+	/// <summary>
+	/// A UI element wrapping an image.
+	/// </summary>
 	public class UIImage : UIBase {
 		public Image _image;
 
@@ -125,6 +150,10 @@ namespace dranevel.UI {
 		}
 	}
 
+	/// <summary>
+	/// A UI element wrapping an input field, its placeholder and a label; OnSubmitData is called when
+	/// editing ends.
+	/// </summary>
 	public class UIInputField : UIBase {
 		public InputField _inputField;
 		public Text _label;
@@ -135,7 +164,10 @@ namespace dranevel.UI {
 		}
 
 		public string PlaceholderText {
-			set { Text placeholder = _inputField.placeholder as Text; if (placeholder) placeholder.text = value; }
+			set {
+				Text placeholder = _inputField.placeholder as Text;
+				if (placeholder) placeholder.text = value;
+			}
 		}
 
 		internal override void Prepare() {
@@ -168,6 +200,9 @@ namespace dranevel.UI {
 		}
 	}
 
+	/// <summary>
+	/// A UI element wrapping a toggle; enabled means interactable.
+	/// </summary>
 	public class UIToggle : UIBase {
 		public Toggle _toggle;
 

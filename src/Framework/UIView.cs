@@ -6,6 +6,9 @@ using UnityEngine.UI;
 
 namespace dranevel.UI {
 
+	/// <summary>
+	/// A screen of UI elements that are activated and deactivated with it.
+	/// </summary>
 	public class UIView : UIBase {
 		public List<UIBase> _elements = new List<UIBase>();
 
@@ -17,13 +20,17 @@ namespace dranevel.UI {
 			OnInit(controller != null && controller._views.Contains(this));
 		}
 
-		internal override void Release() { CleanUp(); }
+		internal override void Release() {
+			CleanUp();
+		}
 
 		protected virtual void OnInit(bool inCurrentViewController) { }
 
 		protected virtual void CleanUp() { }
 
-		public void ActivateWithoutAnimation() { Activate(false); }
+		public void ActivateWithoutAnimation() {
+			Activate(false);
+		}
 
 		public void Activate(bool animate) {
 			gameObject.SetActive(true);
@@ -60,7 +67,9 @@ namespace dranevel.UI {
 			if (activate) element.Activate();
 		}
 
-		public void RemoveUIElement(UIBase element) { _elements.Remove(element); }
+		public void RemoveUIElement(UIBase element) {
+			_elements.Remove(element);
+		}
 
 		// A hidden view's object is inactive here, yet a view's work goes on while it is hidden: the controller runs it.
 		public new Coroutine StartCoroutine(System.Collections.IEnumerator routine) {
@@ -77,6 +86,9 @@ namespace dranevel.UI {
 		protected virtual void OnAnimateOut() { }
 	}
 
+	/// <summary>
+	/// A view that keeps a list of items under a list transform, with an optional item for an empty list.
+	/// </summary>
 	public class UIListView : UIView {
 		public List<UIBase> _listItems = new List<UIBase>();
 		public RectTransform _listTransform;
@@ -95,17 +107,25 @@ namespace dranevel.UI {
 			Destroy(element.gameObject);
 		}
 
-		public void RemoveElement(int index) { RemoveElement(_listItems[index]); }
+		public void RemoveElement(int index) {
+			RemoveElement(_listItems[index]);
+		}
 
 		public void RemoveElements(int count) {
 			for (int i = 0; i < count && _listItems.Count > 0; i++) RemoveElement(_listItems.Count - 1);
 		}
 
-		public void ClearElements() { RemoveElements(_listItems.Count); }
+		public void ClearElements() {
+			RemoveElements(_listItems.Count);
+		}
 
-		public void ActivateEmptyItem() { if (_emptyListItem) _emptyListItem.Activate(); }
+		public void ActivateEmptyItem() {
+			if (_emptyListItem) _emptyListItem.Activate();
+		}
 
-		public void DeactivateEmptyItem() { if (_emptyListItem) _emptyListItem.Deactivate(); }
+		public void DeactivateEmptyItem() {
+			if (_emptyListItem) _emptyListItem.Deactivate();
+		}
 
 		public void SetListItemStates(bool interactable) {
 			foreach (UIBase item in _listItems) {
@@ -114,10 +134,15 @@ namespace dranevel.UI {
 		}
 	}
 
+	/// <summary>
+	/// A view opened over the others as an alert; while any alert is open the view controller loses focus.
+	/// </summary>
 	public class UIAlert : UIView {
 		internal bool _opened;
 
-		internal override void Prepare() { Init(); }
+		internal override void Prepare() {
+			Init();
+		}
 
 		protected virtual void Init() { }
 
@@ -143,20 +168,27 @@ namespace dranevel.UI {
 			if (_active) element.Activate();
 		}
 
-		public void RemoveElement(UIBase element) { _elements.Remove(element); }
+		public void RemoveElement(UIBase element) {
+			_elements.Remove(element);
+		}
 
 		protected virtual void OnOpen() { }
 
 		protected virtual void OnClose() { }
 	}
 
+	/// <summary>
+	/// Counts the open alerts; the view controller loses focus while any is open.
+	/// </summary>
 	public class UIAlertController : MonoBehaviour {
 		public static UIAlertController Instance;
 		internal static int _count;
 
 		public int AlertCount { get { return _count; } }
 
-		void Awake() { Instance = this; }
+		void Awake() {
+			Instance = this;
+		}
 
 		internal static void Opened() {
 			if (_count++ == 0) UIViewController.LoseFocus();
@@ -167,6 +199,10 @@ namespace dranevel.UI {
 		}
 	}
 
+	/// <summary>
+	/// Sets up every UI element in the scene when it wakes, activates its active views at start, and
+	/// presents and removes views.
+	/// </summary>
 	public class UIViewController : MonoBehaviour {
 		public static UIViewController Instance;
 		public static bool PresentingView { get; set; }
@@ -187,7 +223,9 @@ namespace dranevel.UI {
 			}
 		}
 
-		void Start() { OnActivate(); }
+		void Start() {
+			OnActivate();
+		}
 
 		void OnDestroy() {
 			OnDeactivate();
@@ -202,17 +240,25 @@ namespace dranevel.UI {
 
 		protected virtual void OnDeactivate() { }
 
-		protected virtual void OnPresent(UIView view) { view.Activate(true); }
+		protected virtual void OnPresent(UIView view) {
+			view.Activate(true);
+		}
 
 		public static void PresentUIView(UIView view) {
 			if (Instance) Instance.OnPresent(view);
 			else view.Activate(true);
 		}
 
-		public static void RemoveUIView(UIView view) { view.Deactivate(true); }
+		public static void RemoveUIView(UIView view) {
+			view.Deactivate(true);
+		}
 
-		public static void LoseFocus() { if (Instance) Instance._hasFocus = false; }
+		public static void LoseFocus() {
+			if (Instance) Instance._hasFocus = false;
+		}
 
-		public static void GainFocus() { if (Instance) Instance._hasFocus = true; }
+		public static void GainFocus() {
+			if (Instance) Instance._hasFocus = true;
+		}
 	}
 }

@@ -2,8 +2,10 @@ using UnityEngine;
 
 namespace RoutineEditor
 {
-	// Sits on a difficulty toggle of the editor with the Exercise.Difficulty it stands for. Its Toggle's
-	// onValueChanged calls ToggleChanged; only turning on is reported, not the "off" a ToggleGroup sends.
+	/// <summary>
+	/// Sits on a difficulty toggle of the editor with the Exercise.Difficulty it stands for. Its Toggle's
+	/// onValueChanged calls ToggleChanged; only turning on is reported, not the "off" a ToggleGroup sends.
+	/// </summary>
 	public class ExerciseDifficultyToggle : dranevel.UI.UIToggle
 	{
 		public static event System.Action<Exercise.Difficulty> selectedDifficulty;
@@ -12,7 +14,7 @@ namespace RoutineEditor
 
 		public void ToggleChanged(bool isOn)
 		{
-			if (isOn && selectedDifficulty != null)
+			if(isOn && selectedDifficulty != null)
 			{
 				selectedDifficulty(_difficulty);
 			}

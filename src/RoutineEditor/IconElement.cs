@@ -2,8 +2,10 @@ using UnityEngine;
 
 namespace RoutineEditor
 {
-	// One cell of the icon picker: its button's image is the icon. Picking it makes it the
-	// selected element, which ProgramEditor.CloseIconSelector reads, and moves the highlight onto it.
+	/// <summary>
+	/// One cell of the icon picker: its button's image is the icon. Picking it makes it the
+	/// selected element, which ProgramEditor.CloseIconSelector reads, and moves the highlight onto it.
+	/// </summary>
 	public class IconElement : dranevel.UI.UIButton
 	{
 		public static RectTransform _highlight;
@@ -14,7 +16,7 @@ namespace RoutineEditor
 		{
 			base.OnActivate();
 
-			if (_button && _button.image && _button.image.sprite)
+			if(_button && _button.image && _button.image.sprite)
 			{
 				_button.name = _button.image.sprite.name;
 			}
@@ -24,7 +26,7 @@ namespace RoutineEditor
 		{
 			_selectedElement = this;
 
-			if (_highlight)
+			if(_highlight)
 			{
 				_highlight.SetParent(transform, false);
 				_highlight.anchoredPosition = Vector2.zero;
