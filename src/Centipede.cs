@@ -54,8 +54,10 @@ public class Centipede : MonoBehaviour {
 		Transform field = this.gameObject.transform.parent;
 		for(int i = 0; i < ScoreTiles.Length; ++i)
 			ScoreTiles[i] = Tile("ScoreTile", field, i * CELL, 0);
-		for(int i = 0; i < LIVES; ++i)
+		for(int i = 0; i < LIVES; ++i) {
 			LifeTiles[i] = Tile("Life", field, (COLS - 1 - i) * CELL, 0);
+			LifeTiles[i].sprite = Tiles[0];
+		}
 		Shooter = Tile("Shooter", field, 0, 0);
 		Shooter.sprite = Tiles[0];
 		Shot = Tile("Shot", field, 0, 0);

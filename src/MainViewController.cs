@@ -272,7 +272,7 @@ public class MainViewController : UIViewController {
 
 		if (!LanlevexFitUser.CurrentUser.AppHasLoaded) LanlevexFitUser.CurrentUser.AppHasLoaded = true;
 
-		if (!m._hitHomePage) {
+		if (m && !m._hitHomePage) {
 
 			if (m._topView) m._topView.Activate(false);
 			if (m._navView) m._navView.Activate(false);

@@ -225,6 +225,11 @@ namespace LanlevexFit.Tests
             TestApp.Shows("HighScore1");
             string row = string.Concat(GameObject.Find("HighScore1").GetComponentsInChildren<SpriteRenderer>().Select(r => r.sprite.name));
             Assert.Equal(score + "ZED", row);
+
+            // The games list shows the kept score when the game's tile is tapped.
+            TestApp.Launch();
+            foreach (string b in new[] { "Skip Intro", "Continue as Guest", "Games", "OK", "Centipede" }) TestApp.Press(b);
+            Assert.Equal("1.  " + score + "\n", Engine.Target<UnityEngine.UI.Text>("HighScoreDisplay").text);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using dranevel.UI;
@@ -15,6 +17,10 @@ namespace LanlevexFit.Start
             fade._image.color = new Color(1, 1, 1, 0);
             fade._image.enabled = false;
             Add<HighScoreView>("HighScores", gamesList.transform);
+            // The scores the games keep: Super Breakout the player's best, Centipede its table.
+            Games[1].HighScores = new List<int>();
+            if (PlayerPrefs.HasKey("PlayerHighScoreBreakout")) Games[1].HighScores.Add(PlayerPrefs.GetInt("PlayerHighScoreBreakout"));
+            Games[2].HighScores = Enumerable.Range(1, 8).Select(r => PlayerPrefs.GetInt("CentipedeHighScore" + r)).Where(s => s > 0).ToList();
             foreach (GameInfo info in Games)
             {
                 var tile = Add<GameButton>(info.Title, gamesList.transform);
