@@ -680,14 +680,15 @@ public class MainViewController : UIViewController {
 
 	//uiviews
 	void Confirm() {
+		UIView view = _viewForConfirm;
 		_includeNavBar = false;
 		_viewChangeRequiresConfirm = false;
 		_backRequiresConfirm = false;
 		if (confirmedBack != null) confirmedBack();
 		confirmedBack = null;
 
-		if (_viewForConfirm == null) Back();
-		else PresentSingleView(_viewForConfirm, _clearStackHistoryWithConfirm);
+		if (view == null) Back();
+		else PresentSingleView(view, _clearStackHistoryWithConfirm);
 	}
 
 	void Cancel() {

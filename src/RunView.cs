@@ -355,6 +355,7 @@ public class RunView : UIView
 		displayState = TrackingState.WAITING;
 		HealthManager.ContinueReportingSteps ();
 		LanlevexFitUser.CurrentUser.ResumeSync ();
+		MainViewController.ClearViewConfirm ();
 	}
 
 	public void CompleteActivity ()

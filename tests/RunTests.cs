@@ -80,6 +80,23 @@ namespace LanlevexFit.Tests
             Shows("If you go back you will stop and delete you current run.");
             Press("CANCEL");
             Assert.True(Shown("FINISH"));
+            // A nav-bar button confirmed during a run goes where it was pressed.
+            Press("Menu");
+            Press("OK");
+            Shows("\n  Menu\n");
+        }
+
+        [Fact]
+        public void ARunEndedByTheLocationServiceIsLeftWithoutAsking()
+        {
+            Guest();
+            StartRun();
+            Point(0, 0, "start");
+            Point(600, 1000, "end");
+            Shows("You completed a run of");
+            Press("DONE");
+            Engine.Key("Escape");
+            Shows("\n  LogExercise\n");
         }
 
         [Fact]
