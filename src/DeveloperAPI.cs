@@ -250,7 +250,7 @@ public class DeveloperAPI : APIConnection
             if (obj.HasField(IDENTITY_KEY))
             {
                 _identityId = obj.GetField<string>(IDENTITY_KEY);
-                _loggedIn = !string.IsNullOrEmpty(_identityId);
+                _loggedIn = true;
             }
         }
     }
@@ -264,7 +264,7 @@ public class DeveloperAPI : APIConnection
         Dictionary<string, object> data = new Dictionary<string, object>();
         data.Add(EMAIL_FIELD, _email);
         data.Add(PASSWORD_FIELD, _password);
-        data.Add(IDENTITY_KEY, _identityId);
+        if (!string.IsNullOrEmpty(_identityId)) data.Add(IDENTITY_KEY, _identityId);
 
         PlayerPrefs.SetString(DATA_KEY, Json.Serialize(data));
         PlayerPrefs.Save();

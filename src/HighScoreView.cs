@@ -20,6 +20,7 @@ public class HighScoreView : MonoBehaviour {
 	}
 
 	void Update () {
+		print (_update);
 		if (!_update)
 			return;
 

@@ -648,7 +648,7 @@ public class LanlevexFitUser : MonoBehaviour
 		var currentLevel = Level;
 		
 		var currentExp = CalculateExpForNextLevel(currentLevel + 1);
-		while (currentExperience >= currentExp)
+		while (currentExperience > currentExp)
 		{
 			currentExp = CalculateExpForNextLevel(currentLevel + 1);
 
@@ -670,7 +670,7 @@ public class LanlevexFitUser : MonoBehaviour
 		var currentLevel = Level;
 		
 		var currentExp = CalculateExpForNextLevel(currentLevel + 1);
-		while (currentExperience >= currentExp)
+		while (currentExperience > currentExp)
 		{
 			currentExp = CalculateExpForNextLevel(currentLevel + 1);
 

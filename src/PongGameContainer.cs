@@ -118,8 +118,8 @@ public class PongGameContainer : MonoBehaviour {
 			Vector3 newTouchPoint = Camera.main.ScreenToWorldPoint(touch.position);
 			float y = newTouchPoint.y;
 			newTouchPoint = _pongTransform.InverseTransformPoint(newTouchPoint);
-			// Divides by the field's 2.46 world height to get a 0 to -1 fraction.
-			newTouchPoint.y /= 2.46f;
+			// Divides by the field's 2.24 world height to get a 0 to -1 fraction.
+			newTouchPoint.y /= 2.24f;
 
 			// Keeps a 5% margin at each end so the slider stays inside the field.
 			if(newTouchPoint.y <= -.05f && newTouchPoint.y >= -.95f) {

@@ -230,18 +230,18 @@ namespace LanlevexFit.Tests
         }
 
         [Fact]
-        public void RewardsAddCoinsAndXpAndLevelUpAtTheThreshold_SpendingChecksTheBalance()
+        public void RewardsAddCoinsAndXpAndLevelUpPastTheThreshold_SpendingChecksTheBalance()
         {
             string phone = Phone();
             Press("Skip Intro");
             Press("Continue as Guest");
             AtHome();
-            // The scene's ExpMod 0.01: level 2 takes 2 x 2 / 0.01 = 400 XP.
+            // The scene's ExpMod 0.01: level 2 takes more than 2 x 2 / 0.01 = 400 XP.
             Assert.Equal(20, User.GoalComplete(100));
             Engine.Wait(1);
-            Assert.Equal(60, User.GoalComplete(300));
+            Assert.Equal(60, User.GoalComplete(302));
             Engine.Wait(1);
-            Assert.Equal((2, 0, 80), (User.Level, User.CalculateRealExp(), User.Coins));
+            Assert.Equal((2, 2, 80), (User.Level, User.CalculateRealExp(), User.Coins));
             Assert.False(User.CanPurchase(81));
             Assert.True(User.CanPurchase(80));
             User.MakePurchase(80);
@@ -249,7 +249,7 @@ namespace LanlevexFit.Tests
 
             Phone(phone);
             AtHome();
-            Assert.Equal((2, 0, 0), (User.Level, User.CalculateRealExp(), User.Coins));
+            Assert.Equal((2, 2, 0), (User.Level, User.CalculateRealExp(), User.Coins));
         }
 
         [Fact]

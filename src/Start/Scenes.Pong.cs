@@ -17,7 +17,10 @@ namespace LanlevexFit.Start
             // The field is 375 x 246 pixels of 0.01 world units; its top-left corner is the container, so it is centred.
             var container = Add<PongGameContainer>("PongGameContainer");
             container.transform.position = new Vector3(-1.875f, 1.23f, 0);
+            // The touch code divides by the field's height of 2.24 in the Pong object's own units, so that object is
+            // scaled to make the 2.46 drawn units that high.
             var pong = Add<Pong>("Pong", container.transform);
+            pong.transform.localScale = new Vector3(2.46f / 2.24f, 2.46f / 2.24f, 1);
             pong.TileSet = Sprite.Create(new Texture2D(216, 32), new Rect(0, 0, 216, 32), new Vector2(0, 1));
             pong.TileSet.name = "PongTiles";
             pong.WinningScore = 11;

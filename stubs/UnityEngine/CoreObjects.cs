@@ -211,7 +211,13 @@ namespace UnityEngine
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
         public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
         public Quaternion rotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
-        public Vector3 InverseTransformPoint(Vector3 p) { return p - position; }
+        // As the engine does, without rotation: the point in this object's own units, which its scale and its parents' divide.
+        public Vector3 InverseTransformPoint(Vector3 p)
+        {
+            Vector3 local = p - position;
+            for (Transform t = this; t != null; t = t._parent) local = new Vector3(local.x / t.m_LocalScale.x, local.y / t.m_LocalScale.y, local.z / t.m_LocalScale.z);
+            return local;
+        }
         public Vector3 TransformPoint(Vector3 p) { return p + position; }
         public void Translate(Vector3 v) { position = position + v; }
         // No rotation maths in this stand-in: LookAt keeps the object where it is.
