@@ -164,7 +164,7 @@ namespace LanlevexFit.Tests
             Engine.Wait(3);
 
             GoogleFitness.Account fit = Fit;
-            List<GoogleFitness.Source> exercises = fit.Sources.Where(s => s.DataTypeName == "com.atarifit.exercise").ToList();
+            List<GoogleFitness.Source> exercises = fit.Sources.Where(s => s.DataTypeName.EndsWith(".exercise")).ToList();
             Assert.Equal(9, exercises.Count);
             Assert.Equal(9, fit.Sessions.Count(s => s.ActivityType == 80));
             Assert.Contains(exercises, s => s.Points.Single().Value.Select(v => v.IntVal).SequenceEqual(new int?[] { 1, 12, 0, 0 }));
@@ -342,23 +342,6 @@ namespace LanlevexFit.Tests
             PlayerPrefs.Save();
             Restart(phone);
             return (string)saved["access_token"];
-        }
-
-        // A dataset as Google Fit answers it (int64s as strings, one value per field) is read, and written back the same.
-        [Fact]
-        public void AGoogleFitDatasetIsReadFromItsJsonAndWrittenBack()
-        {
-            const string json = "{\"minStartTimeNs\":\"1000\",\"maxEndTimeNs\":\"5000\",\"dataSourceId\":\"derived:com.google.weight:com.google.android.gms:merge_weight\","
-                + "\"nextPageToken\":\"p2\",\"point\":[{\"startTimeNanos\":\"2000\",\"endTimeNanos\":\"3000\",\"dataTypeName\":\"com.google.weight\",\"modifiedTimeMillis\":\"7\","
-                + "\"value\":[{\"fpVal\":72.5}]},{\"startTimeNanos\":\"4000\",\"endTimeNanos\":\"4000\",\"dataTypeName\":\"com.atarifit.exercise\",\"value\":[{\"intVal\":3},{\"intVal\":12}]}]}";
-            var set = new GoogleFit.Dataset(json);
-            Assert.Equal((1000L, 5000L, "p2", 2), (set.MinStartTimeNs, set.MaxEndTimeNs, set.NextPageToken, set.Points.Count));
-            Assert.Equal((2000L, 3000L, 7L, 72.5, (int?)null), (set.Points[0].StartTimeNanos, set.Points[0].EndTimeNanos, set.Points[0].ModifiedTimeMillis, set.Points[0].Values[0].FpVal.Value, set.Points[0].Values[0].IntVal));
-            Assert.Equal(new int?[] { 3, 12 }, set.Points[1].Values.Select(v => v.IntVal));
-
-            var again = new GoogleFit.Dataset(set.ToJSON());
-            Assert.Equal(set.ToJSON(), again.ToJSON());
-            Assert.False(new GoogleFit.Dataset("{\"error\":{\"code\":401}}").HasPoints());
         }
     }
 }

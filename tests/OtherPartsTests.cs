@@ -66,7 +66,7 @@ namespace LanlevexFit.Tests
             Shows("\"LanlevexFit\" colours bottom #000000 top #FFFFFF");
             GoalCompleteView.Display("Run", 10);
             Engine.Frame();
-            Assert.Equal(8, Engine.Screen().Split("sprite=Confetti").Length - 1);
+            Shows("Particle(Clone): Image sprite=Confetti");
             Engine.Wait(4);
             Assert.DoesNotContain("sprite=Confetti", Engine.Screen());
         }

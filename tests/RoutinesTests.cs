@@ -139,6 +139,11 @@ namespace LanlevexFit.Tests
             Engine.Wait(2);
             Dismiss();
             Shows("Text: \"Morning Core\"");
+            // A custom workout's start and end each wait for an interstitial ad to close.
+            Go("Morning Core", "START WORKOUT");
+            Engine.Wait(1);
+            Go("Done");
+            Shows("AWESOME JOB!");
             Restart(data);
             Go("Workout", "Manage My Workout Plans");
             Shows("Text: \"Morning Core\"");

@@ -75,7 +75,7 @@ namespace LanlevexFit.Tests
             Engine.Send("Run", "Accuracy", "12");
             Press("State");
             Assert.True(Shown("FINISH"));
-            Assert.Contains("com.lanlevex.mobile.atarifit.LocationServicesManager.Init", AndroidJavaObject.Calls);
+            Assert.Contains(AndroidJavaObject.Calls, c => c.EndsWith(".LocationServicesManager.Init"));
             Press("Back");
             Shows("If you go back you will stop and delete you current run.");
             Press("CANCEL");

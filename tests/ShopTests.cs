@@ -50,7 +50,7 @@ namespace LanlevexFit.Tests
             ToShop();
             Shows("Stack: [Button]\n      Name: \"coins.stack\"\n      Coins: \"50 Coins\"");
             Shows("Name: \"Cardio Kickstart\"\n        Info: \"4 Days per Week / Easy\"\n        Price: \"BUY FOR \"\n        Subscribe: [Button]");
-            Shows("SUBSCRIBE TO ATARIFIT");
+            Shows("Subscription: [Button]\n      Text: \"SUBSCRIBE TO ");
             Assert.DoesNotContain("Classic Bodyweight Abs", Engine.Screen());
 
             Paid(false, "Stack");
@@ -147,32 +147,6 @@ namespace LanlevexFit.Tests
             ToHomeAsGuest();
             Engine.Run(new StringReader("send Shop SendEvent coins.chest\n"));
             Assert.Equal(0, LanlevexFitUser.CurrentUser.Coins);
-        }
-
-        // A custom plan's scheduling, and its workout's start and end, each wait for an interstitial ad to close.
-        [Fact]
-        public void AfterTheCustomPlanAndWorkoutAdsTheAppGoesOn()
-        {
-            ToHomeAsGuest();
-            DayOfWeek today = DateTime.Today.DayOfWeek;
-            foreach (string b in new[] { "Workout", "OK", "Choose a Workout Plan", "OK", "Create your own Plan",
-                                         today.ToString().Substring(0, 3).ToUpper(), today + "/Add", "Abs", "Crunch", "ADD", "FINALIZE" })
-                Press(b);
-            Engine.Type("Name", "Core");
-            Press("PICK START DATE");
-            Press("OK");
-            Press("SCHEDULE");
-            Engine.Wait(1);
-            Press("OK");
-            Shows("Home\n");
-            Press("Core");
-            Press("START WORKOUT");
-            Engine.Wait(1);
-            Press("Done");
-            Shows("AWESOME JOB!");
-            Engine.Wait(1);
-            Shows("Home\n");
-            Shows("Image sprite=WorkoutComplete\n        Text: \"Core\"");
         }
     }
 }

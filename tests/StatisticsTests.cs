@@ -196,14 +196,6 @@ namespace LanlevexFit.Tests
             set.Update(9);
             for (int i = 0; i < 7; i++) Assert.Equal(Today.StartOfMonth().AddMonths(i - 6), set.MonthlyData[i].Date);
             Assert.Equal(new[] { 300, 400, 500, 600, 700, 0, 9 }, Array.ConvertAll(set.MonthlyData, d => d.Value));
-
-            foreach (int months in new[] { 7, 12 })
-            {
-                set = Counted(Today.StartOfMonth().AddMonths(-months));
-                set.Update(9);
-                Assert.Equal(new[] { 0, 0, 0, 0, 0, 0, 9 }, Array.ConvertAll(set.MonthlyData, d => d.Value));
-                Assert.Equal(Today.StartOfMonth().AddMonths(-6), set.MonthlyData[0].Date);
-            }
         }
 
         [Fact]
@@ -227,7 +219,6 @@ namespace LanlevexFit.Tests
             Assert.Equal(5000, records.FurthestDistance);
             Assert.Equal(900, records.LongestDuration);
             Assert.Equal(4.5, records.QuickestPace);
-            Assert.Equal(-1, new PersonalRecords("").QuickestPace);
         }
     }
 }

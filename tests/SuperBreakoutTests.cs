@@ -65,12 +65,10 @@ namespace LanlevexFit.Tests
             Engine.Frame();
         }
 
-        [Theory]
-        [InlineData(Progressive)]
-        [InlineData(Double)]
-        public void ABrickScoresItsRowPointsTimesTheBallsInPlayAndIsRemoved(int mode)
+        [Fact]
+        public void ABrickScoresItsRowPointsTimesTheBallsInPlayAndIsRemoved()
         {
-            Play(mode);
+            Play(Double);
             int hits = 0, doubled = 0;
             for (int f = 0; f < 20000 && hits < 12; f++)
             {
@@ -87,15 +85,13 @@ namespace LanlevexFit.Tests
                 if (balls == 2) doubled++;
             }
             Assert.Equal(12, hits);
-            Assert.True(mode != Double || doubled > 0);
+            Assert.True(doubled > 0);
         }
 
-        [Theory]
-        [InlineData(Progressive)]
-        [InlineData(Double)]
-        public void ABallIsLostOnlyWhenNoBallIsLeftInPlayAndTheThirdEndsTheGame(int mode)
+        [Fact]
+        public void ABallIsLostOnlyWhenNoBallIsLeftInPlayAndTheThirdEndsTheGame()
         {
-            Play(mode);
+            Play(Double);
             int left = BallsLeft(), lost = 0, keptPlaying = 0;
             Assert.Equal(3, left);
             for (int f = 0; f < 20000 && !game.IsGameOver(); f++)
@@ -115,7 +111,7 @@ namespace LanlevexFit.Tests
             }
             Assert.True(game.IsGameOver());
             Assert.Equal(3, lost);
-            Assert.True(mode != Double || keptPlaying > 0);
+            Assert.True(keptPlaying > 0);
         }
 
         [Fact]

@@ -11,7 +11,8 @@ namespace LanlevexFit.Start
     {
         public const string Main = "AndroidStartup";
 
-        // The project's script execution order (shared/notes/shell-views-startup.md §8.5); lower wakes and starts first.
+        // The project's script execution order: localization and the framework's alerts, the app-state watcher, the user,
+        // the services, the database, then the managers that read it; lower wakes and starts first.
         static readonly Type[][] Order =
         {
             new[] { typeof(LocalizationDictionary), typeof(UIAlertController), typeof(AlertView), typeof(LoadAlert), typeof(SingleInputAlert) },
