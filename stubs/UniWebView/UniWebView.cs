@@ -35,7 +35,7 @@ public class UniWebView : MonoBehaviour
     }
 
     // Follows redirects itself so that every navigation raises OnLoadBegin; a URL outside
-    // http(s) (the app's own scheme, e.g. atft://) is handed to the app and not loaded.
+    // http(s) (the app's own scheme) is handed to the app and not loaded.
     private void Fetch(HttpClient client, string target)
     {
         string html = null, error = null;
