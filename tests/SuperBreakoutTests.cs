@@ -181,8 +181,6 @@ namespace LanlevexFit.Tests
         {
             TestApp.Device(TestApp.Fresh());
             TestApp.Launch("SuperBreakout");
-            // The score is saved and reported for a signed-in player only (nothing in the app signs in yet).
-            Social.localUser.Authenticate(null);
             LanlevexFitUser.CurrentUser.AddCoins(20);
             TestApp.Press("Start");
             TestApp.Press("Yes");

@@ -55,8 +55,6 @@ public static class Helper {
 
 	public static double CaloriesBurnedForSteps(int steps) { return 0.57 * WeightInPounds() * steps / 2000; }
 
-	public static int MonthDifference(int month, int earlierMonth) { return (month - earlierMonth + 12) % 12; }
-
 	public static string ColorFormattedString(string clarifier, string value, bool clarifierFirst) {
 		string colored = "<color=#3FA9F5>" + value + "</color>";
 		return clarifierFirst ? clarifier + colored : colored + clarifier;

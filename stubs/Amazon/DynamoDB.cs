@@ -30,13 +30,11 @@ namespace Amazon.DynamoDBv2
     {
         public AmazonDynamoDBClient(AWSCredentials credentials, RegionEndpoint region) { }
 
-        // DynamoDB reads Limit items first, then filters them.
         public void ScanAsync(ScanRequest request, AmazonServiceCallback<ScanRequest, ScanResponse> callback)
         {
             Call(callback, () =>
             {
                 IEnumerable<Dictionary<string, AttributeValue>> items = Tables.Items(request.TableName);
-                if (request.Limit > 0) items = items.Take(request.Limit);
                 return new ScanResponse { Count = items.Count(i => Expressions.Matches(i, request.FilterExpression, request.ExpressionAttributeValues)) };
             });
         }
@@ -187,7 +185,6 @@ namespace Amazon.DynamoDBv2.Model
     {
         public string TableName { get; set; }
         public Dictionary<string, AttributeValue> ExpressionAttributeValues { get; set; }
-        public int Limit { get; set; }
         public string FilterExpression { get; set; }
         public string ProjectionExpression { get; set; }
     }

@@ -17,8 +17,6 @@ namespace UnityEngine
         public static float timeScale = 1f;
         public static float deltaTime { get { return (fixedPhase ? fixedDeltaTime : Engine.Step) * timeScale; } }
         public static float fixedDeltaTime { get { return Engine.Step; } }
-        public static float unscaledDeltaTime { get { return Engine.Step; } }
-        public static float realtimeSinceStartup { get { return time; } }
         internal static void BeginFrame() { frameCount++; time += Engine.Step; }
         internal static void Reset() { time = 0; frameCount = 0; timeScale = 1f; }
     }
@@ -63,15 +61,12 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        public static string persistentDataPath { get { return Engine.DataPath; } }
         public static string dataPath { get { return Engine.DataPath; } }
         public static string loadedLevelName { get; internal set; }
         public static int loadedLevel { get { return Engine.SceneIndex(loadedLevelName); } }
         public static readonly List<string> openedUrls = new List<string>();
         public static void LoadLevel(string name) { Engine.RequestLoad(name, null); }
-        public static void LoadLevel(int index) { Engine.RequestLoad(Engine.SceneName(index), null); }
         public static AsyncOperation LoadLevelAsync(string name) { var op = new AsyncOperation(); Engine.RequestLoad(name, op); return op; }
-        public static AsyncOperation LoadLevelAsync(int index) { return LoadLevelAsync(Engine.SceneName(index)); }
         public static void OpenURL(string url) { openedUrls.Add(url); }
         public static void Quit() { Engine.Quit = true; }
     }
@@ -99,21 +94,16 @@ namespace UnityEngine
         public static void Save() { File.WriteAllText(Path.Combine(Engine.DataPath, "PlayerPrefs.json"), System.Text.Json.JsonSerializer.Serialize(Prefs)); }
         internal static void Reload() { _prefs = null; }
         public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-        public static void DeleteKey(string key) { Prefs.Remove(key); Save(); }
-        public static void DeleteAll() { Prefs.Clear(); Save(); }
         public static string GetString(string key, string defaultValue = "") { object v; return Prefs.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
         public static int GetInt(string key, int defaultValue = 0) { object v; return Prefs.TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { object v; return Prefs.TryGetValue(key, out v) ? Convert.ToSingle(v) : defaultValue; }
         public static void SetString(string key, string value) { Set(key, value); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
     }
 
     public class TextAsset : Object
     {
         public TextAsset(string text) { this.text = text; }
         public string text { get; private set; }
-        public byte[] bytes { get { return Encoding.UTF8.GetBytes(text); } }
     }
 
     public static class Resources
@@ -172,7 +162,6 @@ namespace UnityEngine
         internal bool done;
     }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     public abstract class CustomYieldInstruction : IEnumerator
     {
         public abstract bool keepWaiting { get; }
@@ -183,14 +172,12 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 
     public class WWWForm
     {
         internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
     }
 
     public class WWW : IDisposable
@@ -202,7 +189,6 @@ namespace UnityEngine
         public string text { get; private set; }
         public byte[] bytes { get; private set; }
         public string error { get; private set; }
-        public WWW(string url) : this(url, (WWWForm)null) { }
         public WWW(string url, WWWForm form)
         {
             this.url = url;
@@ -220,7 +206,6 @@ namespace UnityEngine
                 Engine.Post(() => { bytes = data ?? new byte[0]; text = Encoding.UTF8.GetString(bytes); error = err; _done = true; });
             });
         }
-        public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
         public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace('+', ' ')); }
         public void Dispose() { }
     }
@@ -231,11 +216,7 @@ namespace UnityEngine
         protected readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; Calls.Add("new " + className); }
         static T Default<T>(string name) { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(name) : default(T); }
-        public void Call(string method, params object[] args) { Calls.Add(className + "." + method); }
-        public T Call<T>(string method, params object[] args) { Calls.Add(className + "." + method); return Default<T>(method); }
         public void CallStatic(string method, params object[] args) { Calls.Add(className + "." + method); }
-        public T CallStatic<T>(string method, params object[] args) { Calls.Add(className + "." + method); return Default<T>(method); }
-        public T Get<T>(string field) { return Default<T>(field); }
         public T GetStatic<T>(string field) { return Default<T>(field); }
         public void Dispose() { }
     }
@@ -246,7 +227,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     public abstract class UnityEventBase
     {
@@ -266,12 +246,10 @@ namespace UnityEngine.Events
         protected void Add(Delegate d) { listeners.Add(d); }
         protected void Remove(Delegate d) { listeners.Remove(d); }
         public void RemoveAllListeners() { listeners.Clear(); }
-        public int GetPersistentEventCount() { return listeners.Count; }
     }
     [Serializable] public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke() { foreach (UnityAction d in listeners.ToList()) d(); }
     }
     [Serializable] public abstract class UnityEvent<T0> : UnityEventBase
@@ -279,11 +257,5 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) { Add(call); }
         public void RemoveListener(UnityAction<T0> call) { Remove(call); }
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> d in listeners.ToList()) d(arg0); }
-    }
-    [Serializable] public abstract class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { Remove(call); }
-        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> d in listeners.ToList()) d(arg0, arg1); }
     }
 }

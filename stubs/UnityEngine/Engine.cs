@@ -282,10 +282,6 @@ namespace UnityEngine
         }
 
         // ---- the touch panel: the typed commands as calls ----
-        static IEnumerable<T> Visible<T>() where T : Component
-        {
-            return gameObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.transform.Walk().Take(1)).SelectMany(t => t.gameObject.GetComponents<T>());
-        }
         static IEnumerable<GameObject> Ordered()
         {
             return gameObjects.Where(g => g.transform._parent == null && g.activeInHierarchy).SelectMany(g => g.transform.Walk()).Where(t => t.gameObject.activeInHierarchy).Select(t => t.gameObject);

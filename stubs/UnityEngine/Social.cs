@@ -13,7 +13,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         bool authenticated { get; }
-        void Authenticate(Action<bool> callback);
     }
 }
 
@@ -32,8 +31,7 @@ namespace UnityEngine
         // The phone's player is signed in to the platform's game service, as on a device set up for it.
         class LocalUser : ILocalUser
         {
-            public bool authenticated { get; private set; } = true;
-            public void Authenticate(Action<bool> callback) { authenticated = true; Engine.Post(() => callback?.Invoke(true)); }
+            public bool authenticated { get; } = true;
         }
         class Entry { public long Value { get; set; } public DateTime Date { get; set; } }
 

@@ -31,12 +31,9 @@ namespace WebServices
 
             app.MapGet(Host + ".well-known/openid-configuration", () => Results.Json(new
             {
-                issuer = "https://accounts.google.com",
                 authorization_endpoint = Web + "o/oauth2/auth",
                 token_endpoint = Web + "o/oauth2/token",
                 revocation_endpoint = Web + "o/oauth2/revoke",
-                response_types_supported = new[] { "code" },
-                scopes_supported = new[] { "openid", "email" },
             }));
 
             // The consent page answers at once with a code for the user: sent to redirect_uri with the state, or for the

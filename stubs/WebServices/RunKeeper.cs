@@ -92,8 +92,7 @@ namespace WebServices
                 string user = UserOf(s, request);
                 if (user == null) return Results.StatusCode(401);
                 uint id = BitConverter.ToUInt32(SHA256.HashData(Encoding.UTF8.GetBytes(user)), 0) % 100000000;
-                return Results.Json(new { userID = id, profile = "/profile", settings = "/settings", fitness_activities = "/fitnessActivities",
-                    strength_training_activities = "/strengthTrainingActivities", weight = "/weight", records = "/records" });
+                return Results.Json(new { userID = id, profile = "/profile", settings = "/settings", fitness_activities = "/fitnessActivities" });
             }));
 
             // A new activity: its type, a start time as RunKeeper writes it and an optional GPS path; it is kept under a new URI.
