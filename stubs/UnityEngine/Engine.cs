@@ -209,7 +209,6 @@ namespace UnityEngine
 
         // ---- scenes ----
         public static void RegisterScene(string name, Action build) { if (!scenes.ContainsKey(name)) sceneOrder.Add(name); scenes[name] = build; }
-        internal static string SceneName(int index) { return index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null; }
         internal static int SceneIndex(string name) { return sceneOrder.IndexOf(name); }
         internal static void RequestLoad(string name, AsyncOperation op) { pendingScene = name; pendingLoad = op; }
         /// <summary>Destroys what is not kept and builds the named scene, then wakes it in script execution order.</summary>
@@ -282,10 +281,6 @@ namespace UnityEngine
         }
 
         // ---- the touch panel: the typed commands as calls ----
-        static IEnumerable<T> Visible<T>() where T : Component
-        {
-            return gameObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.transform.Walk().Take(1)).SelectMany(t => t.gameObject.GetComponents<T>());
-        }
         static IEnumerable<GameObject> Ordered()
         {
             return gameObjects.Where(g => g.transform._parent == null && g.activeInHierarchy).SelectMany(g => g.transform.Walk()).Where(t => t.gameObject.activeInHierarchy).Select(t => t.gameObject);
