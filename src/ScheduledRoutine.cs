@@ -185,7 +185,7 @@ public class ScheduledRoutine
         _lastDate = RoutineItem.StartDate.AddDays((_routine.Length-1) * 7);
         if((int)RoutineItem.StartDate.DayOfWeek > lastDay)
         {
-            _lastDate = _lastDate.AddDays((int)RoutineItem.StartDate.DayOfWeek - lastDay);  //next week
+            _lastDate = _lastDate.AddDays(lastDay - (int)RoutineItem.StartDate.DayOfWeek);  //earlier that week
         }
         else
         {

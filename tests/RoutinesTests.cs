@@ -293,7 +293,8 @@ namespace LanlevexFit.Tests
             Shows("Three weeks of short cardio sessions");
         }
 
-        // Active days run from the start weekday to the end of the first week, then every plan day of the later weeks.
+        // Active days run from the start weekday to the end of the first week, then every plan day of the later weeks;
+        // ActiveOnDay agrees with them.
         [Fact]
         public void ScheduledDaysFollowTheStartDate()
         {
@@ -304,6 +305,10 @@ namespace LanlevexFit.Tests
             Assert.Equal(new[] { 30 }, fromWednesday.GetMonthlyWorkouts(new DateTime(2026, 12, 1)).Select(w => w.Date.Day));
             Assert.Empty(fromWednesday.GetMonthlyWorkouts(new DateTime(2027, 12, 1)));
             Assert.Equal(new[] { 28, 30, 1 }, new ScheduledRoutine(plan, new DateTime(2026, 12, 26, 15, 0, 0)).ActiveDays.Select(d => d.Day));
+            var mondays = new Routine("Mondays") { Length = 2 };
+            mondays.Week.Days[1].AddValue(new ExerciseValue("ex.crunch"));
+            var fromSaturday = new ScheduledRoutine(mondays, new DateTime(2026, 12, 26));
+            Assert.Equal(fromSaturday.ActiveDays, Enumerable.Range(0, 21).Select(d => new DateTime(2026, 12, 26).AddDays(d)).Where(fromSaturday.ActiveOnDay));
         }
 
         // A day lists its open workouts before its completed ones, and only that date's.
