@@ -78,6 +78,7 @@ public class FitnessActivity {
 		
 		if(data.ContainsKey(START_TIME)) {
 			start_time = (string)data[START_TIME];
+			DateTime.TryParse(start_time, out _startDate);
 		}
 		if(data.ContainsKey(TOTAL_DISTANCE)) {
 			total_distance = System.Convert.ToDouble(data[TOTAL_DISTANCE]);
@@ -113,6 +114,7 @@ public class FitnessActivity {
 	}
 
 	public FitnessActivity(double distance, double time, int day) {
+		path = new List<FitnessActivityPathPoint>();
 		total_distance = distance;
 		duration = time;
 
