@@ -11,6 +11,7 @@ public class MiscellaneousRoutine : ScheduledRoutine
 
     public MiscellaneousRoutine()
     {
+        ExerciseItems = new List<ScheduledExercise>();
         CustomItems = new List<ScheduledCustomExercise>();
         _routine = new Routine();
     }
