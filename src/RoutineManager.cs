@@ -1099,7 +1099,7 @@ public class RoutineManager : MonoBehaviour
 			}
 
 			// The banner is created once and then shown again on later visits. BackConfirm and
-			// Schedule destroy it.
+			// Schedule destroy it, so the next visit creates it again.
 			if(_bannerAd == null)
 			{
 				_bannerAd = new BannerView(BANNER_CUSTOM_ROUTINE, AdSize.Banner, AdPosition.Top);
@@ -1562,6 +1562,7 @@ public class RoutineManager : MonoBehaviour
 			if(_bannerAd != null)
 			{
 				_bannerAd.Destroy();
+				_bannerAd = null;
 			}
 
 			LoadAlert.Instance.Done();
@@ -2249,6 +2250,7 @@ public class RoutineManager : MonoBehaviour
 		if(_bannerAd != null)
 		{
 			_bannerAd.Destroy();
+			_bannerAd = null;
 		}
 	}
 
