@@ -451,7 +451,7 @@ public class Calendar : MonoBehaviour
 		int num = -1;
 		// Hides the today highlight when leaving the current month; flag then stops today from
 		// being re-highlighted below.
-		if (_highlight.enabled && currentDate.Month != _currentDisplayDate.Month)
+		if (_highlight.enabled && (currentDate.Month != _currentDisplayDate.Month || currentDate.Year != _currentDisplayDate.Year))
 		{
 			flag = false;
 			_highlight.enabled = false;
@@ -636,6 +636,7 @@ public class Calendar : MonoBehaviour
 		{
 			if ((_calendarView._listItems[j] as WorkoutButton).UUID == uuid)
 			{
+				_normalBottom._uiElements.Remove(_calendarView._listItems[j]);
 				_calendarView.RemoveElement(j);
 				break;
 			}

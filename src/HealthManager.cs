@@ -363,7 +363,7 @@ public class HealthManager : MonoBehaviour
         {
 
             // An unchanged count returns here before anything is written, rewarded or posted.
-            int diff = Mathf.Abs(steps - (int)_stepsItem.Value);
+            int diff = steps - (int)_stepsItem.Value;
 
             if (diff == 0)
             {

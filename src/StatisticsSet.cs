@@ -107,9 +107,9 @@ public class StatisticsSet
         
         if (today != DailyData[LAST_ITEM].Date)
         {
-            // A gap of seven or more days leaves no bucket still in range, so every older bucket
-            // is re-dated and zeroed.
-            if (diff > LAST_ITEM)
+            // A gap of seven or more days, or a clock set back, leaves no bucket still in range,
+            // so every older bucket is re-dated and zeroed.
+            if (diff > LAST_ITEM || diff < 0)
             {
                 for (i = 0; i < DailyData.Length - 1; ++i)
                 {
@@ -163,7 +163,7 @@ public class StatisticsSet
             int diff = Mathf.RoundToInt((float)(week - WeeklyData[LAST_ITEM].Date).TotalDays) / DAYS_IN_WEEK;
             int i = 0;
 
-            if (diff > LAST_ITEM)
+            if (diff > LAST_ITEM || diff < 0)
             {
                 for (i = 0; i < WeeklyData.Length - 1; ++i)
                 {
@@ -219,10 +219,10 @@ public class StatisticsSet
             int diff = (today.Year - MonthlyData[LAST_ITEM].Date.Year) * 12 + today.Month - MonthlyData[LAST_ITEM].Date.Month;
             int i = 0;
 
-            if (diff > 6)
+            if (diff > 6 || diff < 0)
             {
-                // When every bucket is out of range, the older buckets are re-dated back from the
-                // previous month, starting at slot 5, and zeroed.
+                // When every bucket is out of range, or the clock was set back, the older buckets
+                // are re-dated back from the previous month, starting at slot 5, and zeroed.
                 for (i = MonthlyData.Length - 2; i >= 0; --i)
                 {
                     MonthlyData[i].Date = DateTimeExtensions.StartOfMonth(lastMonth);

@@ -187,6 +187,16 @@ namespace LanlevexFit.Tests
             Assert.Equal(new int[7], Array.ConvertAll(set.DailyData, d => d.Value));
             Assert.Equal(new[] { 20, 30, 40, 50, 60, 70, 0 }, Array.ConvertAll(set.WeeklyData, d => d.Value));
             for (int i = 0; i < 7; i++) Assert.Equal(Today.StartOfWeek().AddDays(7 * (i - 6)), set.WeeklyData[i].Date);
+
+            // The phone's clock set back over a month: the windows end today again.
+            set = Counted(Today.AddMonths(1).AddDays(7));
+            set.Update(4);
+            Assert.Equal(new[] { 0, 0, 0, 0, 0, 0, 4 }, Array.ConvertAll(set.DailyData, d => d.Value));
+            Assert.Equal(new[] { 0, 0, 0, 0, 0, 0, 4 }, Array.ConvertAll(set.WeeklyData, d => d.Value));
+            Assert.Equal(new[] { 0, 0, 0, 0, 0, 0, 4 }, Array.ConvertAll(set.MonthlyData, d => d.Value));
+            for (int i = 0; i < 7; i++) Assert.Equal(Today.AddDays(i - 6), set.DailyData[i].Date);
+            Assert.Equal(Today.StartOfWeek(), set.WeeklyData[6].Date);
+            Assert.Equal(Today.StartOfMonth().AddMonths(-6), set.MonthlyData[0].Date);
         }
 
         [Fact]
