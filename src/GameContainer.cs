@@ -26,6 +26,7 @@ public class GameContainer : MonoBehaviour {
 	
 	int _playerHighScore;
 	int _currentScore;
+	bool _pausedOnLeave;
 
 	void Awake() {
 		TrackBall.SetUpEvents (Application.loadedLevelName);
@@ -43,10 +44,12 @@ public class GameContainer : MonoBehaviour {
 	}
 
 	void OnApplicationPause(bool paused) {
-		// Pausing here toggles, so a pause event that arrives while already paused resumes the
-		// game.
-		if(!centipede.IsGameOver())
-			PauseGame ();
+		// Leaving pauses a running game and coming back resumes only that game, so a game the
+		// player paused stays paused; StartGame swaps the icon too.
+		if(paused ? !centipede.IsGameOver() && !centipede.IsPaused() : _pausedOnLeave) {
+			StartGame ();
+			_pausedOnLeave = paused;
+		}
 	}
 
 	void OnDisable() {

@@ -30,6 +30,7 @@ public class PongGameContainer : MonoBehaviour {
 	Transform _pongTransform;
 
 	Vector3 _touchPoint;
+	bool _pausedOnLeave;
 
 	void Start() {
 		_pongTransform = transform.Find("Pong");
@@ -42,8 +43,12 @@ public class PongGameContainer : MonoBehaviour {
 	}
 
 	void OnApplicationPause(bool paused) {
-		if(!pong.IsGameOver())
-			PauseGame ();
+		// Leaving pauses a running game and coming back resumes only that game, so a game the
+		// player paused stays paused; StartGame swaps the icon too.
+		if(paused ? !pong.IsGameOver() && !pong.IsPaused() : _pausedOnLeave) {
+			StartGame ();
+			_pausedOnLeave = paused;
+		}
 	}
 
 	void OnDisable() {

@@ -34,6 +34,7 @@ public class SuperBreakoutGameContainer : MonoBehaviour
   public static event GetAnaloguePosEvent GetAnaloguePos;
   private Transform _breakoutTransform;
   private int _playerHighScore;
+  private bool _pausedOnLeave;
 
   /// <summary>
   /// Handlers added here are removed in OnDisable.
@@ -62,13 +63,15 @@ public class SuperBreakoutGameContainer : MonoBehaviour
   }
 
   /// <summary>
-  /// This toggles rather than sets, so a pause followed by a resume leaves the state as it was.
+  /// Leaving pauses a running game and coming back resumes only that game, so a pause followed by
+  /// a resume leaves the state as it was; StartGame swaps the icon too.
   /// </summary>
   void OnApplicationPause(bool paused)
   {
-    if (!superBreakout.IsGameOver())
+    if (paused ? !superBreakout.IsGameOver() && !superBreakout.IsPaused() : _pausedOnLeave)
     {
-      superBreakout.Pause(!superBreakout.IsPaused());
+      StartGame();
+      _pausedOnLeave = paused;
     }
   }
 

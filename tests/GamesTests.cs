@@ -55,7 +55,15 @@ namespace LanlevexFit.Tests
             Engine.WaitUntil(() => Score() != "_ 0 _ 0", 30);
             Assert.NotEqual("_ 0 _ 0", Score());
 
+            // Leaving the app pauses the game and coming back resumes it; a game the player paused stays paused.
+            Engine.Pause();
+            Shows("Icon: Image sprite=Start");
+            Engine.Resume();
+            Shows("Icon: Image sprite=Pause");
             Press("Start");
+            Engine.Pause();
+            Assert.True(UnityEngine.Object.FindObjectOfType<Pong>().IsPaused());
+            Engine.Resume();
             Vector3 ball = Drawn("Ball")[0].transform.localPosition;
             Engine.Wait(2);
             Assert.Equal(ball, Drawn("Ball")[0].transform.localPosition);

@@ -197,6 +197,13 @@ namespace LanlevexFit.Tests
             int score = game.GetCurrentScore();
             Assert.True(score > 0, "no brick scored");
 
+            // A game the player paused stays paused while the app is left.
+            TestApp.Press("Start");
+            Engine.Pause();
+            Assert.True(game.IsPaused());
+            Engine.Resume();
+            TestApp.Press("Start");
+
             // Touches off the slider serve the balls that are lost, until none is left.
             for (int i = 0; i < 2000 && !game.IsGameOver(); i++) Engine.Touch(270, 300);
             Assert.True(game.IsGameOver());
