@@ -18,16 +18,17 @@ public class SingleAxisAnalogue: MonoBehaviour {
 		// Takes its size from the image rect. The center is moved to each new touch.
 		_analogueArea = new Bounds(AnalogueArea.rectTransform.position, (Vector3)AnalogueArea.rectTransform.rect.size);
 		
-		// Subscribes only if enabled at Awake. OnDisable unsubscribes, and nothing subscribes
-		// again afterwards.
-		if(enabled) {
-			TouchManager.BeginTouch += OnTouchBegin;
-			TouchManager.EndTouch += OnTouchEnd;
-			TouchManager.OnChangeTouchPos += OnChangeTouchPosition;
-		}
-		
 		_analoguePos = 0;
 		_canMove = false;
+	}
+	
+	private void OnEnable() {
+		// Subscribes whenever enabled, since OnDisable unsubscribes, and hooks again the container
+		// that SetUpEvents hooked before.
+		TouchManager.BeginTouch += OnTouchBegin;
+		TouchManager.EndTouch += OnTouchEnd;
+		TouchManager.OnChangeTouchPos += OnChangeTouchPosition;
+		SetUpEvents(_currentScene);
 	}
 	
 	private void OnDisable() {
@@ -84,7 +85,7 @@ public class SingleAxisAnalogue: MonoBehaviour {
 	
 	/// <summary>
 	/// Only "Pong" and "SuperBreakout" hook a provider. The scene is stored so OnDisable can unhook
-	/// the same one.
+	/// the same one and OnEnable hook it again.
 	/// </summary>
 	public void SetUpEvents(string scene) {
 		switch(scene) {

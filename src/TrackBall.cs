@@ -21,14 +21,18 @@ public class TrackBall : MonoBehaviour
 
 	private void Awake()
 	{
-		TouchManager.BeginTouch += BeginTouch;
-		TouchManager.OnChangeTouchPos += OnTouchChangePos;
-
 		_canMove = false;
 		_trackBallArea = new Bounds(
 			Camera.main.WorldToScreenPoint(TrackBallArea.transform.position),
 			TrackBallArea.rectTransform.rect.size);
 		_trackBallDeltas = Vector2.zero;
+	}
+
+	private void OnEnable()
+	{
+		// Subscribes whenever enabled, since OnDisable unsubscribes.
+		TouchManager.BeginTouch += BeginTouch;
+		TouchManager.OnChangeTouchPos += OnTouchChangePos;
 	}
 
 	private void OnDisable()

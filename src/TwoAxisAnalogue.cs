@@ -20,13 +20,18 @@ public class TwoAxisAnalogue : MonoBehaviour
 	{
 		_analogueArea = new Bounds(AnalogueArea.rectTransform.position,
 			AnalogueArea.rectTransform.rect.size);
+
+		_analoguePos = Vector2.zero;
+		_canMove = false;
+	}
+
+	private void OnEnable()
+	{
+		// Subscribes whenever enabled, since OnDisable unsubscribes.
 		TouchManager.BeginTouch += OnTouchBegin;
 		TouchManager.EndTouch += OnTouchEnd;
 		TouchManager.OnChangeTouchPos += OnChangeTouchPosition;
 		PlayerMovement.GetMovementInput += GetAnaloguePos;
-
-		_analoguePos = Vector2.zero;
-		_canMove = false;
 	}
 
 	private void OnDisable()

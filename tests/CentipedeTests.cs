@@ -206,6 +206,14 @@ namespace LanlevexFit.Tests
             Engine.Wait(0.5f);
             Assert.True(Drawn("Shooter").localPosition.x > lifted + 0.1f, "the trackball stopped at once");
 
+            // The trackball still rolls after its area was turned off and on again.
+            GameObject area = GameObject.Find("TrackBallArea");
+            area.SetActive(false);
+            area.SetActive(true);
+            x = Drawn("Shooter").localPosition.x;
+            Engine.Drag(900, 450, 600, 450);
+            Assert.True(Drawn("Shooter").localPosition.x < x, "the shooter did not move back");
+
             var game = UnityEngine.Object.FindObjectOfType<Centipede>();
             for (int i = 0; i < 200 && game.GetCurrentScore() == 0; i++) Engine.Touch(180, 450);
             Assert.True(game.GetCurrentScore() > 0, "no points from firing");
