@@ -213,11 +213,15 @@ public class UIParticleSystem : MonoBehaviour
         particle.SetRecalculateTime(CalculateTime());
         particle.UpdateVelocity(CalculateVelocity());
 
+        // A constant velocity keeps a decay of 1, so it never shrinks.
         if (ConstantVelocity)
+        {
+            particle.SetVelocityDecay(1);
             return;
+        }
 
-        // Min 0.5 and max 0.9 give 0.5 to 1.9. Values above 1 make the velocity grow.
-        float vDecay = ConstantVelDecay ? MaxVelDecay : Random.Range(MinVelDecay, MaxVelDecay + 1);
+        // Min 0.5 and max 0.9 give 0.5 to 0.9.
+        float vDecay = ConstantVelDecay ? MaxVelDecay : Random.Range(MinVelDecay, MaxVelDecay);
         particle.SetVelocityDecay(vDecay);
     }
     

@@ -71,11 +71,50 @@ namespace LanlevexFit.Tests
             Assert.DoesNotContain("sprite=Confetti", Engine.Screen());
         }
 
+        // Ten fixed steps of particles sent off at (2, 2): a constant velocity keeps it; a decay of 0.5 halves it
+        // while both parts are above 0.9.
+        [Fact]
+        public void ParticlesOfConstantVelocityKeepItAndDecayingOnesOnlySlowDown()
+        {
+            Device(Fresh());
+            Engine.Reset();
+            var prefab = new GameObject("Particle");
+            Engine.MarkAsset(prefab);
+            var particle = prefab.AddComponent<UIParticle>();
+            particle.ParticleImage = prefab.GetComponent<UnityEngine.UI.Image>();
+            foreach (bool constant in new[] { true, false })
+            {
+                var go = new GameObject("Confetti");
+                go.SetActive(false);
+                var system = go.AddComponent<UIParticleSystem>();
+                system.NumParticles = 20;
+                system.ParticlePrefab = particle;
+                system.ConstantDecay = true;
+                system.MaxDecay = 5;
+                system.ConstantVelocity = constant;
+                system.MinVelDecay = system.MaxVelDecay = 0.5f;
+                system.MinParticleVelocity = system.MaxParticleVelocity = new Vector2(2, 2);
+                system.UseRecalculateTimer = true;
+                system.RecalculateTime = new Vector2(10, 10);
+                go.SetActive(true);
+                system.ActivateSystem();
+                var particles = go.GetComponentsInChildren<UIParticle>();
+                var start = Array.ConvertAll(particles, p => p.transform.position.x);
+                Engine.Wait(10 * Engine.Step);
+                for (int i = 0; i < particles.Length; i++)
+                    Assert.Equal(constant ? 20 : 2 + 1 + 8 * 0.5f, particles[i].transform.position.x - start[i], 3);
+            }
+        }
+
         [Fact]
         public void BallPushedByTheStickDiesAndStartsAgainThenReachesTheGoal()
         {
             Device(Fresh());
             Launch("RollingBall", 0.1f);
+            // The stick still works after it was turned off and on again.
+            GameObject stick = GameObject.Find("Stick");
+            stick.SetActive(false);
+            stick.SetActive(true);
             Engine.Drag(800, 200, 900, 200);
             Engine.Wait(0.5f);
             Assert.True(GameObject.Find("Ball").transform.position.x < -0.1f);
