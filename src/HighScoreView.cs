@@ -15,7 +15,7 @@ public class HighScoreView : MonoBehaviour {
 		_update = false;
 	}
 
-	void Start () {
+	void OnEnable () {
 		GameButton.OnClick += GetHighScores;
 	}
 
@@ -24,9 +24,9 @@ public class HighScoreView : MonoBehaviour {
 		if (!_update)
 			return;
 
+		// The text is cleared first, so only the last game's list is shown.
+		HighScoreDisplay.text = "";
 		for(int i = 0; i < _highScores.Count; ++i) {
-			// Appends to the existing text, so earlier lists stay unless the text is cleared
-			// elsewhere.
 			HighScoreDisplay.text += (i+1) + ".  "+ _highScores[i] + '\n';
 		}
 

@@ -69,6 +69,27 @@ namespace LanlevexFit.Tests
             Shows("Coins\n      text: \"15\"");
         }
 
+        // The list under the tiles is the last pressed game's high scores, also after leaving the games list and coming back.
+        [Fact]
+        public void TheHighScoresShownAreThoseOfTheLastGamePressed()
+        {
+            Device(Fresh());
+            PlayerPrefs.SetInt("PlayerHighScoreBreakout", 900);
+            PlayerPrefs.SetInt("CentipedeHighScore1", 5000);
+            Launch();
+            Press("Skip Intro");
+            Press("Continue as Guest");
+            Engine.Wait(1);
+            Press("Games");
+            Press("OK");
+            Press("Menu");
+            Press("Games");
+            Press("Super Breakout");
+            Shows("HighScoreDisplay: \"1.  900\\n\"");
+            Press("Centipede");
+            Shows("HighScoreDisplay: \"1.  5000\\n\"");
+        }
+
         [Fact]
         public void WithTooFewCoinsPongDoesNotStart()
         {
