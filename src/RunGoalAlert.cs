@@ -83,12 +83,18 @@ public class RunGoalAlert : UIAlert {
     }
 
     /// <summary>
-    /// Precondition: _valueField.Text must hold a number float.Parse accepts.
+    /// A value that is not a number keeps the alert open, so another can be entered.
     /// </summary>
     public void Confirm()
     {
+        float value;
+        if (!float.TryParse (_valueField.Text, out value))
+        {
+            return;
+        }
+
         Close();
-        _goal.Value = float.Parse (_valueField.Text);
+        _goal.Value = value;
 
         if (setGoal != null)
         {

@@ -211,6 +211,11 @@ namespace LanlevexFit.Tests
             string data = Guest();
             OpenRun();
             Press("DISTANCE");
+            // A value that is not a number is not taken: the alert stays for another.
+            Press("CONFIRM");
+            Engine.Type("Value", "x");
+            Press("CONFIRM");
+            Shows("Choose Your Goal");
             Engine.Type("Value", "3");
             Press("CONFIRM");
             Assert.Equal("3", Figure("Goal"));
