@@ -55,7 +55,8 @@ public class DisplayGameInfo : UIAlert
     }
 
     /// <summary>
-    /// Each opening takes title and price from CurrentUser.CurrentGame.
+    /// Each opening takes title and price from CurrentUser.CurrentGame; GetDisplayInfo then shows and
+    /// charges the game passed to it.
     /// </summary>
     protected override void OnOpen()
     {
@@ -74,10 +75,10 @@ public class DisplayGameInfo : UIAlert
 
     public void GetDisplayInfo(GameInfo info)
     {
+        Open();
         _displayInfo = info;
         _title.text = _displayInfo.Title;
         _price.text = _displayInfo.Price.ToString();
-        Open();
     }
 
     /// <summary>
