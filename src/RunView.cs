@@ -607,9 +607,8 @@ public class RunView : UIView
 	{
 		int processedStatus = 0;
 		int.TryParse (status, out processedStatus);
-		// Only status 3, which is Authorized or AuthorizedAlways, turns tracking on; WhenInUse (4)
-		// is ignored.
-		if (!_canMove && processedStatus == (int)CLAuthorizationStatus.kCLAuthorizationStatusAuthorized)
+		// Status 3, which is Authorized or AuthorizedAlways, and WhenInUse (4) turn tracking on.
+		if (!_canMove && (processedStatus == (int)CLAuthorizationStatus.kCLAuthorizationStatusAuthorized || processedStatus == (int)CLAuthorizationStatus.kCLAuthorizationStatusAuthorizedWhenInUse))
 		{
 			_canMove = true;
 			Input.location.Start ();
