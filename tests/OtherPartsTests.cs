@@ -48,6 +48,15 @@ namespace LanlevexFit.Tests
             Engine.Resume();
         }
 
+        // Uses the app for MINUTES (the watcher's clock is moved back from the last return), then leaves it for a moment.
+        static void Used(int minutes)
+        {
+            FieldInfo last = typeof(AppStateWatcher).GetField("_lastDate", BindingFlags.NonPublic | BindingFlags.Instance);
+            last.SetValue(AppStateWatcher.Instance, DateTime.Now.AddMinutes(-minutes));
+            Engine.Pause();
+            Engine.Resume();
+        }
+
         [Fact]
         public void BackgroundIsPickedAgainOnlyAfterFiveMinutesAway()
         {
@@ -55,6 +64,7 @@ namespace LanlevexFit.Tests
             string first = Background();
             Assert.Contains("Background: Image sprite=Background", first);
             for (int i = 0; i < 20; i++) { Away(1); Assert.Equal(first, Background()); }
+            for (int i = 0; i < 20; i++) { Used(10); Assert.Equal(first, Background()); }
             for (int i = 0; i < 20 && Background() == first; i++) Away(6);
             Assert.NotEqual(first, Background());
         }
