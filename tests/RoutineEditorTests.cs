@@ -86,6 +86,17 @@ namespace LanlevexFit.Tests
             Shows("Name: InputField \"Squat\"");
             Shows("Icon: Image sprite=Squat");
 
+            // An exercise picked for a day is then chosen here as any other, and its edits are its own.
+            Press("Back");
+            Press("Programs");
+            Press("Week");
+            AddToDay("Monday", "Abs", "Crunch");
+            Press("Back");
+            Press("Exercises");
+            Press("Crunch");
+            Engine.Type("Reps", "20");
+            Assert.Equal("20 15", string.Join(" ", new[] { "Crunch", "Squat" }.Select(n => (string)Named(Saved(data), "Exercises", n).Element("Reps"))));
+
             Press("New Exercise");
             Engine.Type("Name", "Kettlebell Swing");
             Engine.Type("Description", "Swing the bell to shoulder height.");
@@ -269,6 +280,39 @@ namespace LanlevexFit.Tests
                 Press("Save File");
             });
             Assert.True(XNode.DeepEquals(XDocument.Parse(first), XDocument.Load(browsed)), File.ReadAllText(browsed));
+        }
+
+        [Fact]
+        public void ReloadReadsTheFileAgainAndLeavesNoFormOnAPositionOfTheDataBefore()
+        {
+            string data = Fresh();
+            Device(data);
+            Launch(Editor);
+            Press("Circuits");
+            Press("New Circuit");
+            Engine.Type("Name", "Leg Burner");
+            Press("Back");
+            Press("Programs");
+            Press("Week");
+            AddToDay("Sunday", "Abs", "Crunch");
+            Press("Reload");
+            Assert.Empty(Shown("ProgramWeek/Sunday/Exercises"));
+            Press("Back");
+            Press("Circuits");
+            Assert.Contains("Leg Burner", Shown("CircuitView/List"));
+            Press("Back");
+
+            // A new file (the bundled data) while the form shows the exercise moved up by a delete.
+            Press("Exercises");
+            Press("Push-Up");
+            Press("Delete Exercise");
+            string other = Path.Combine(data, "other.xml");
+            Engine.Type("Path", other);
+            Press("Reload");
+            Engine.Type("Reps", "20");
+            Press("Save File");
+            XElement saved = XDocument.Load(other).Root;
+            Assert.Equal("10 15", string.Join(" ", new[] { "Push-Up", "Squat" }.Select(n => (string)Named(saved, "Exercises", n).Element("Reps"))));
         }
 
         [Fact]

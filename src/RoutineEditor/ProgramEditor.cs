@@ -111,6 +111,7 @@ namespace RoutineEditor
 		private string _lastRoutineId;
 		private string _iconName = string.Empty;
 		private string _currentExerciseId;
+		private string _pickedExerciseId;
 		private string DEFAULT_FILE_PATH;
 		private Exercise.Tag _tag;
 		private Exercise.Category _category;
@@ -658,6 +659,10 @@ namespace RoutineEditor
 			_routineElements.Clear();
 			_circuitView.ClearElements();
 			_circuitElements.Clear();
+			// The first program is shown again and the exercise form emptied, so neither keeps a
+			// position in the data read before.
+			_lastRoutineId = null;
+			NewExercise();
 			Load();
 		}
 
@@ -705,14 +710,15 @@ namespace RoutineEditor
 
 		#region Data Loading/Saving
 		/// <summary>
-		/// Reads the bundled "Routines" TextAsset, not the file at _filePathField.
+		/// Reads the file at _filePathField, or the bundled "Routines" TextAsset while that file does
+		/// not exist.
 		/// ReadToNextSibling only moves forward, so the child elements must appear in exactly the
 		/// order read here. An element that is out of order is not found.
 		/// </summary>
 		private void LoadPresetRoutines()
 		{
 			var xml = Resources.Load<TextAsset>("Routines");
-			var reader = new StringReader(xml.text);
+			var reader = new StringReader(File.Exists(_filePathField.text) ? File.ReadAllText(_filePathField.text) : xml.text);
 			
 			using(var xmlReader = XmlReader.Create(reader)) {
 				xmlReader.ReadToDescendant("Routines");
@@ -948,7 +954,7 @@ namespace RoutineEditor
 				CreateExerciseListElement(exercisesByCategory[i]);
 			}
 
-			// Makes sure a program is always selected. With no bundled programs, one is created.
+			// Makes sure a program is always selected. With no programs loaded, one is created.
 			if (_routineData.Routines.Count > 0)
             {
                 ProgramChosen(_routineData.Routines[0].GUID);
@@ -1340,7 +1346,7 @@ namespace RoutineEditor
 		private void ExerciseSelected(string guid)
 		{
 			_exerciseListView.Close();
-			_currentExerciseId = guid;
+			_pickedExerciseId = guid;
 		}
 
 		private void ExerciseConfirmed(ExerciseValue value)
@@ -1355,9 +1361,9 @@ namespace RoutineEditor
 					_routineData.Routines[_routineIndex].Week[_currentDayOfWeek].AddValue(value);
 				}
 				
-				// The row is built from _currentExerciseId, which ExerciseSelected set when the
+				// The row is built from _pickedExerciseId, which ExerciseSelected set when the
 				// exercise was picked from the list.
-				CreateWeekdayExercise(_currentExerciseId, _currentDayOfWeek);
+				CreateWeekdayExercise(_pickedExerciseId, _currentDayOfWeek);
 			}
 		}
 
