@@ -515,11 +515,11 @@ public class GoogleFitAPI : MonoBehaviour {
 		uri.AddField("client_id", CLIENT_ID);
 		uri.AddField("scope", ACTIVITY_READ + "+" + ACTIVITY_WRITE + "+" + BODY_READ + "+" + BODY_WRITE + "+" + LOCATION_READ + "+" + LOCATION_WRITE);
 
-		// A view added at runtime gets no JavaScript listener. JavascriptEvaulated is never called
-		// for it, so no code is read.
+		// A view added at runtime gets the same listeners as one assigned in the scene.
 		if (WebView == null) {
 			WebView = gameObject.AddComponent<UniWebView>();
 			WebView.OnLoadComplete 				+= WebpageLoadComplete;
+			WebView.OnEvalJavaScriptFinished	+= JavascriptEvaulated;
 			WebView.OnWebViewShouldClose		+= WebViewShouldClose;
 		}
 		WebView.CleanCache();

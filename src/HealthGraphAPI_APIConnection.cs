@@ -47,6 +47,9 @@ public class HealthGraphAPI : APIConnection
 	
 	private HealthGraphUser HGUser;
 	
+	// A run finished before the user resource gave the activities path; posted when it arrives.
+	private FitnessActivity _activity;
+	
 	private SaveData saveData;
 	
 	private string authCode = string.Empty;
@@ -275,6 +278,12 @@ public class HealthGraphAPI : APIConnection
 				HGUser.SetData(response.DataAsText);
 				
 				connectedToHG = true;
+				
+				if(_activity != null && HGUser.FitnessActivities_URI != string.Empty)
+				{
+					PostActivity(_activity);
+					_activity = null;
+				}
 			}
 			else
 			{
@@ -351,6 +360,14 @@ public class HealthGraphAPI : APIConnection
 	{
 		if(_accountConnected)
 		{
+			// Without the activities path the run would go to the API root; it waits for the user resource.
+			if(HGUser.FitnessActivities_URI == string.Empty)
+			{
+				_activity = new FitnessActivity(activity);
+				GetUser();
+				return;
+			}
+			
 			HTTPRequest r = new HTTPRequest(new Uri(BASE_URI + HGUser.FitnessActivities_URI), HTTPMethods.Post, FitnessActivityPostResponse);
 			AppendAuthenticationHeaders(ref r, NEW_FITNESS_ACTIVITY_CONTENT);
 

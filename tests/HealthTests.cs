@@ -116,6 +116,11 @@ namespace LanlevexFit.Tests
             Shows("sprite=GoogleFitIn");
             Restart(phone);
             Assert.False(GoogleFitAPI.Instance.Connected);
+
+            // With no web view assigned, Connect adds its own, which reads the code as well.
+            UnityEngine.Object.Destroy(GoogleFitAPI.Instance.WebView);
+            GoogleFitAPI.Instance.WebView = null;
+            Connect("GoogleFit");
         }
 
         [Fact]
@@ -200,8 +205,15 @@ namespace LanlevexFit.Tests
         [Fact]
         public void RunKeeperConnects_ReceivesAFinishedRun_AndDisconnects()
         {
-            Guest();
+            string phone = Guest();
             Connect("RunKeeper");
+            // The phone starts offline, so RunKeeper's user is not read; the run finished back online still reaches it.
+            string web = Environment.GetEnvironmentVariable("LANLEVEXFIT_WEB");
+            Environment.SetEnvironmentVariable("LANLEVEXFIT_WEB", "http://127.0.0.1:1");
+            Restart(phone);
+            Shows("Could not get your user account.");
+            Dismiss();
+            Environment.SetEnvironmentVariable("LANLEVEXFIT_WEB", web);
             Run();
             RunKeeper.Activity run = Store<RunKeeper.Store>("runkeeper.json").Activities.Single();
             Assert.Equal(("Running", 600.0), (run.Type, run.Duration));
