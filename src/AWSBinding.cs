@@ -193,6 +193,12 @@ public class AWSBinding : MonoBehaviour {
 	}
 
 	private void NameScanCallback(AmazonServiceResult<ScanRequest, ScanResponse> responseObj) {
+		//a failed scan has no response: show the error and drop the callback
+		if(responseObj.Exception != null) {
+			UserExists = null;
+			PresentError(responseObj.Exception.Message);
+			return;
+		}
 		//send a response if there is one
 		if(UserExists != null) {
 			UserExists(responseObj.Response.Count > 0);
@@ -677,6 +683,11 @@ public class AWSBinding : MonoBehaviour {
 	}
 	//callback from the query request
 	private void MessageQueryCallback(AmazonServiceResult<QueryRequest, QueryResponse> responseObj) {
+		//a failed query has no response
+		if(responseObj.Exception != null) {
+			PresentError(responseObj.Exception.Message);
+			return;
+		}
 		//save the response
 		_currentSearch.Set = responseObj.Response.Items;
 		//and process it
@@ -724,6 +735,8 @@ public class AWSBinding : MonoBehaviour {
 			if(_teamMessageData.Count == 20 && _initialMaxSearch == null) {
 				_initialMaxSearch = new FeedSearchInfo(_currentSearch);
 			}
+		} else { //nothing new: nothing to hand on from the buffer
+			_currentSearch.StartIndex = _teamMessageData.Count;
 		}
 		SendTeamMessages();
 	}

@@ -177,6 +177,12 @@ namespace LanlevexFit.Tests
             Press("OK");
             ChooseUsername("eve");
             WaitFor("Username Already Exists");
+            // With no network the check shows the error, and the name can be sent again.
+            Application.internetReachability = NetworkReachability.NotReachable;
+            ChooseUsername("fay");
+            WaitFor("We experienced an error when connecting to the database.");
+            Press("OK");
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             ChooseUsername("fay");
             AtHome();
             Assert.Equal("fay", User.Username);

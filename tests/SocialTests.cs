@@ -1,6 +1,10 @@
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json;
 using System.Text.RegularExpressions;
+using Amazon.DynamoDBv2.Model;
 using dranevel.UI;
 using UnityEngine;
 using Xunit;
@@ -276,6 +280,38 @@ namespace LanlevexFit.Tests
                 Assert.True(TeamView._scrollRect.enabled);
                 Open("Calendar");
             }
+        }
+
+        [Fact]
+        public void AFeedDayWithNoPostsIsPassedWhileScrolling_APageWithoutNetworkShowsTheError()
+        {
+            Phone(alice, "alice", true);
+            Open("Team");
+            Press("CREATE TEAM");
+            Answer("Runners");
+            // 15, 5, 1 and 2 posts on four days: the first page ends with the second day.
+            for (int i = 0; i < 23; i++)
+                TeamView.PostMessage(new TeamMessage { MessagePrefix = "05-0" + (i < 15 ? 1 : i < 20 ? 2 : i < 21 ? 3 : 4) + "-2024", Owner = "alice", Content = "post " + i });
+            Engine.Wait(1);
+            // The third day's post is gone from the server, so that day finds nothing.
+            string table = Path.Combine(server, "aws", "dynamodb", "MessageData.json");
+            var items = JsonSerializer.Deserialize<List<Dictionary<string, AttributeValue>>>(File.ReadAllText(table));
+            items.RemoveAll(m => m["MessagePrefix"].S.EndsWith("05-03-2024"));
+            File.WriteAllText(table, JsonSerializer.Serialize(items));
+
+            Phone(alice, "alice");
+            Open("Team");
+            Engine.Wait(1);
+            Engine.Drag(540, 0, 540, 1900);
+            Engine.Wait(1);
+            Assert.Equal(22, Posts().Distinct().Count());
+
+            Open("Calendar");
+            Open("Team");
+            Application.internetReachability = NetworkReachability.NotReachable;
+            Engine.Drag(540, 0, 540, 1900);
+            Engine.Wait(1);
+            Shows("We experienced an error when connecting to the database.");
         }
     }
 }

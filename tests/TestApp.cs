@@ -37,6 +37,7 @@ namespace LanlevexFit.Tests
             foreach (string f in new[] { "_credentials", "_syncManager" })
                 typeof(CognitoSyncClientManager).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             LanlevexFitCredentials.DeveloperId = false;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             FB.Logout();
             Engine.Reset();
             Scenes.Register();
