@@ -38,7 +38,7 @@ public class LanlevexFitCredentials : CognitoAWSCredentials
     /// <summary>
     /// Performs identity refresh.
     /// </summary>
-    /// <returns>The identity.</returns>
+    /// <returns>The identity, or null when the login failed.</returns>
     public override IdentityState RefreshIdentity()
     {
         // If using our own developer API, we need to handle refresh
@@ -75,6 +75,13 @@ public class LanlevexFitCredentials : CognitoAWSCredentials
         // Get response from network
         WWW www = DeveloperAPI.Instance.CreateLogin();
         yield return www;
+
+        // A failed login gives no identity state
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            callback.Invoke(null);
+            yield break;
+        }
 
         // Convert to JSON
         JsonObject json = new JsonObject(www.text);
