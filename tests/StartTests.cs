@@ -43,7 +43,7 @@ namespace LanlevexFit.Tests
         public void MenuEntriesOpenTheirViewsAndTheBackKeyWalksHome()
         {
             ToHomeAsGuest();
-            foreach (var entry in new[] { ("Settings", "SettingsView"), ("Stats", "Statistics"), ("Calendar", "CalendarView"),
+            foreach (var entry in new[] { ("Settings", "SettingsView"), ("Stats", "Statistics"), ("Calendar", "Calendar View"),
                                           ("Shop", "Shop"), ("Friends", "FriendsView"), ("Inbox", "Inbox"), ("Inbox", "Inbox") })
             {
                 Press("Menu");

@@ -84,7 +84,7 @@ namespace LanlevexFit.Start
             mvc._createProgramView = routines._presetRoutineSummaryView = View<RoutineSummaryView>("PlanSummary");
             mvc._exerciseView = routines._exerciseView = View<UIView>("Exercise");
             mvc._alternateExerciseView = View<UIView>("AlternateExercise");
-            mvc._calendarView = calendar._calendarView = View<UIListView>("CalendarView");
+            mvc._calendarView = calendar._calendarView = View<UIListView>("Calendar View");
             mvc._workoutView = routines._workoutView = View<UIListView>("WorkoutDay");
             mvc._programWeekdayView = routines._programWeekdayView = View<SetRoutineWeekdaysView>("Weekdays");
             mvc._gamesListView = View<UIView>("GamesList");
