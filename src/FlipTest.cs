@@ -33,7 +33,7 @@ public class FlipTest : MonoBehaviour {
 		// on.
 		if(scroll.normalizedPosition.y <= BOTTOM_FLIP_POS && scroll.enabled) {
 			scroll.enabled = false;
-			team.LoadNextChunk();
+			StartCoroutine(LoadChunk());
 		}
 	}
 	

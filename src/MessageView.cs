@@ -250,16 +250,14 @@ public class MessageView : UIListView {
 	}
 	
 	/// <summary>
-	/// A null result is swapped for an empty TeamInvite, so later code can read its counts without
-	/// a null check.
+	/// A null result or a record with no teams is swapped for an empty TeamInvite, so later code can
+	/// read its counts without a null check.
 	/// </summary>
 	private void GetInviteData(TeamInvite inviteData) {
 		_teamInviteData = inviteData;
 		_instantiateTeamData = true;
-		if (_teamInviteData != null) {
+		if (_teamInviteData != null && _teamInviteData.TeamID.Count > 0) {
 			_teamInviteDataIndex = 0;
-			// This assumes a non-null invite holds at least one team; an empty TeamID list would
-			// throw here.
 			_tempTeamID = _teamInviteData.TeamID[_teamInviteDataIndex];
 			_tempTeamName = _teamInviteData.TeamName[_teamInviteDataIndex];
 		} else {

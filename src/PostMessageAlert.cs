@@ -49,18 +49,20 @@ public class PostMessageAlert : UIAlert {
 	}
 
 	public void Confirm() {
-		// Closes before the callback runs, so a callback may open the alert again; clearing
-		// afterward stops a callback from firing twice.
+		// Closes and clears before the callback runs, so a callback may open the alert again with
+		// its own callbacks, and no callback fires twice.
 		Close();
-		if (confirm != null) confirm(_inputField.text);
+		Action<string> confirmed = confirm;
 		confirm = null;
 		cancel = null;
+		if (confirmed != null) confirmed(_inputField.text);
 	}
 
 	public void Cancel() {
 		Close();
-		if (cancel != null) cancel();
+		Action cancelled = cancel;
 		confirm = null;
 		cancel = null;
+		if (cancelled != null) cancelled();
 	}
 }
