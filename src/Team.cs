@@ -286,6 +286,7 @@ public class Team : UIListView {
 			if(_info.Feed != null)
 				_info.Feed.Clear ();
 			_prefixIndex = 0;
+			_prefixHasMore = false;
 			ContinueFeedGet ();
 		}
 	}
@@ -352,6 +353,7 @@ public class Team : UIListView {
 	public void LoadPrevChunk(){
 		StepFeedIterBack ();
 		StepFeedIterBack ();
+		ClearElements ();
 		PopulateFeed ();
 	}
 	
@@ -365,10 +367,12 @@ public class Team : UIListView {
 		if(LanlevexFitUser.CurrentUser != null && !LanlevexFitUser.CurrentUser.Guest && Application.internetReachability != NetworkReachability.NotReachable){
 			_info.Members.Add (LanlevexFitUser.CurrentUser.Username);
 			AWSBinding.Instance.UpdateTeam (_info);
-			GetFeed ();
 		}
+		// The next Activation fetches the joined team and its feed.
+		_teamChanged = true;
 	}
 	private void GetTeamData (TeamInfo info) {
+		_teamChanged = false;
 		InitInfo ();
 		_info.TeamID = info.TeamID;
 		if(info.Members != null){
@@ -391,6 +395,11 @@ public class Team : UIListView {
 		if(messages.Count < 1){
 			_prefixIndex++;
 			ContinueFeedGet ();
+			// No coroutine runs for an empty page, so a load that it ends is closed here.
+			if(_doneLoading){
+				_doneLoading = false;
+				LoadDone ();
+			}
 		}else{
 			StartCoroutine (DocumentToTeamMessage (messages));
 			_prefixHasMore = false;

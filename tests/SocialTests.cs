@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -73,11 +74,16 @@ namespace LanlevexFit.Tests
             Press("OK");
             Press("ADD FRIEND");
             Answer("bob");
+            AWSBinding.Instance.InviteFriend("carol", "bob");
+            Engine.Wait(0.2f);
 
-            // The request reaches bob's inbox at the next timed poll.
+            // The requests reach bob's inbox at the next timed poll; alice's is accepted second.
             Phone(bob, "bob");
             Open("Inbox");
             Engine.Wait(31);
+            Press("carol");
+            Press("ACCEPT");
+            Engine.Wait(1);
             Press("alice");
             Engine.Wait(0.1f);
             Shows("You have recieved a friend request from alice!");
@@ -94,6 +100,7 @@ namespace LanlevexFit.Tests
             Open("Team");
             Press("CREATE TEAM");
             Answer("Runners");
+            TeamView.PostMessage(new TeamMessage { MessagePrefix = "05-01-2024", Owner = "alice", Content = "ran" });
             Open("Friends");
             Press("bob");
             Shows("Invite bob to your team?");
@@ -107,6 +114,10 @@ namespace LanlevexFit.Tests
             Refresh();
             Press("Runners");
             Shows("You have been invited to joint team Runners!");
+            Press("ACCEPT");
+            Engine.Wait(1);
+            Open("Team");
+            Assert.Equal(new[] { "ran" }, Posts());
         }
 
         [Fact]
@@ -169,6 +180,8 @@ namespace LanlevexFit.Tests
             Shows("Team Name");
             Answer("Runners");
             Shows("( you have no updates )");
+            for (int i = 0; i < 27; i++)
+                TeamView.PostMessage(new TeamMessage { MessagePrefix = i < 15 ? "05-01-2024" : "05-02-2024", Owner = "alice", Content = "post " + i });
             Press("INVITE MEMBER");
             Answer("bob");
 
@@ -196,6 +209,18 @@ namespace LanlevexFit.Tests
             Engine.Wait(1);
             Shows("CREATE TEAM");
             Assert.Equal("", TeamId);
+
+            // Joining another team, as an accepted invite does, shows it at once with its own feed, not the rest of the old one's.
+            var walkers = new TeamInfo { TeamID = "walkers", TeamName = "Walkers", OwnerID = "carol", Members = { "carol" }, MessagePrefixes = { "walkers-05-03-2024" } };
+            AWSBinding.Instance.UpdateTeam(walkers);
+            for (int i = 0; i < 8; i++)
+                AWSBinding.Instance.UpdateMessage(new TeamMessage { MessagePrefix = "walkers-05-03-2024", Owner = "carol", Content = "walk " + i });
+            AWSBinding.Instance.SetTeamID("walkers");
+            Engine.Wait(1);
+            Shows("LEAVE TEAM");
+            Assert.NotEmpty(Posts());
+            Assert.All(Posts(), p => Assert.StartsWith("walk", p));
+            Assert.Equal(Posts().Distinct(), Posts());
         }
 
         [Fact]
@@ -228,6 +253,25 @@ namespace LanlevexFit.Tests
             Phone(alice, "alice");
             Open("Team");
             Shows("favoriteCountText: \"1\"");
+        }
+
+        [Fact]
+        public void PostMessageAlertShownAgainFromItsCallbackAnswersTheNewCaller()
+        {
+            Phone(alice, "alice", true);
+            var answers = new List<string>();
+            PostMessageAlert post = PostMessageAlert.Instance;
+            post.Present("Post", "A", "", text => {
+                answers.Add("A");
+                post.Present("Post", "B", "", null, () => {
+                    answers.Add("B cancelled");
+                    post.Present("Post", "C", "", t => answers.Add("C"), null);
+                }, true);
+            }, null);
+            Press("PostMessageAlert/Confirm");
+            Press("PostMessageAlert/Close");
+            Press("PostMessageAlert/Confirm");
+            Assert.Equal(new[] { "A", "B cancelled", "C" }, answers);
         }
 
         [Fact]
@@ -276,6 +320,16 @@ namespace LanlevexFit.Tests
                 Assert.True(TeamView._scrollRect.enabled);
                 Open("Calendar");
             }
+
+            // A day the team lists with no posts in it, loaded by the scroll, ends the load as well.
+            AWSBinding.Instance.UpdateTeam(new TeamInfo { TeamID = TeamId, TeamName = "Runners", OwnerID = "alice", Members = { "alice" },
+                MessagePrefixes = { TeamId + "-05-01-2024", TeamId + "-05-02-2024" } });
+            Engine.Wait(0.2f);
+            Phone(alice, "alice");
+            Open("Team");
+            Engine.Drag(540, 0, 540, 1900);
+            Engine.Wait(1);
+            Assert.True(TeamView._scrollRect.enabled);
         }
     }
 }
