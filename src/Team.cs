@@ -361,6 +361,11 @@ public class Team : UIListView {
 	// Team functions
 	
 	private void JoinTeam (TeamInfo info) {
+		// No team has the invite's ID any more (its last member left), so the stored ID is cleared.
+		if(info == null){
+			AWSBinding.Instance.LeaveCurrentTeam ();
+			return;
+		}
 		_info = info;
 		// Joining is kept locally but only written back for signed-in, non-guest users with a
 		// connection.

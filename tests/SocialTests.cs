@@ -210,6 +210,17 @@ namespace LanlevexFit.Tests
             Shows("CREATE TEAM");
             Assert.Equal("", TeamId);
 
+            // An invite to a team whose members have all left since joins nothing and leaves the screen working.
+            AWSBinding.Instance.InviteTeammate("bob", "gone", "Gone");
+            Open("Inbox");
+            Refresh();
+            Press("Gone");
+            Press("ACCEPT");
+            Engine.Wait(1);
+            Open("Team");
+            Shows("CREATE TEAM");
+            Assert.Equal("", TeamId);
+
             // Joining another team, as an accepted invite does, shows it at once with its own feed, not the rest of the old one's.
             var walkers = new TeamInfo { TeamID = "walkers", TeamName = "Walkers", OwnerID = "carol", Members = { "carol" }, MessagePrefixes = { "walkers-05-03-2024" } };
             AWSBinding.Instance.UpdateTeam(walkers);
