@@ -570,6 +570,13 @@ public class MessageView : UIListView {
 			PrivateMessageInfo temp = _messages[i];
 			ClearMessage(temp);
 		}
+		// The open message goes with the list, so its text and buttons go too.
+		MessageHeader.Text = string.Empty;
+		MessageBody.Text = string.Empty;
+		_currentMessage = null;
+		_viewMessage = false;
+		Accept.Deactivate();
+		Decline.Deactivate();
 	}
 	
 	private void LoadMessage(string guid) {

@@ -82,6 +82,10 @@ namespace LanlevexFit.Tests
             Open("Inbox");
             Engine.Wait(31);
             Press("carol");
+            // A refresh rebuilds the list, and the open message goes with it.
+            Refresh();
+            Assert.DoesNotContain("\"ACCEPT\"", Engine.Screen());
+            Press("carol");
             Press("ACCEPT");
             Engine.Wait(1);
             Press("alice");
