@@ -134,6 +134,9 @@ public class MessageView : UIListView {
 		if (_instantiateTeamData && _instantiateFriendsData) {
 			_instantiateFriendsData = false;
 			_instantiateTeamData = false;
+			// A list built from an earlier answer goes first, as when REFRESH was tapped again
+			// before that answer came.
+			ClearMessages();
 			
 			// Team items are appended first and friend items after them; each initializer gets the
 			// count from before its own items were added, so it indexes its data from zero.

@@ -160,6 +160,8 @@ namespace LanlevexFit.Tests
             Press("ACCEPT");
             Engine.Wait(1);
             Assert.Equal(runners, TeamId);
+            // REFRESH tapped twice before the answer comes.
+            Press("REFRESH");
             Refresh();
             Assert.DoesNotContain("\"alice\"", Engine.Screen());
             Assert.DoesNotContain("\"Runners\"", Engine.Screen());
