@@ -134,6 +134,9 @@ public class MessageView : UIListView {
 		if (_instantiateTeamData && _instantiateFriendsData) {
 			_instantiateFriendsData = false;
 			_instantiateTeamData = false;
+			// A list built from an earlier answer goes first, as when REFRESH was tapped again
+			// before that answer came.
+			ClearMessages();
 			
 			// Team items are appended first and friend items after them; each initializer gets the
 			// count from before its own items were added, so it indexes its data from zero.
@@ -250,16 +253,14 @@ public class MessageView : UIListView {
 	}
 	
 	/// <summary>
-	/// A null result is swapped for an empty TeamInvite, so later code can read its counts without
-	/// a null check.
+	/// A null result or a record with no teams is swapped for an empty TeamInvite, so later code can
+	/// read its counts without a null check.
 	/// </summary>
 	private void GetInviteData(TeamInvite inviteData) {
 		_teamInviteData = inviteData;
 		_instantiateTeamData = true;
-		if (_teamInviteData != null) {
+		if (_teamInviteData != null && _teamInviteData.TeamID.Count > 0) {
 			_teamInviteDataIndex = 0;
-			// This assumes a non-null invite holds at least one team; an empty TeamID list would
-			// throw here.
 			_tempTeamID = _teamInviteData.TeamID[_teamInviteDataIndex];
 			_tempTeamName = _teamInviteData.TeamName[_teamInviteDataIndex];
 		} else {
@@ -572,6 +573,13 @@ public class MessageView : UIListView {
 			PrivateMessageInfo temp = _messages[i];
 			ClearMessage(temp);
 		}
+		// The open message goes with the list, so its text and buttons go too.
+		MessageHeader.Text = string.Empty;
+		MessageBody.Text = string.Empty;
+		_currentMessage = null;
+		_viewMessage = false;
+		Accept.Deactivate();
+		Decline.Deactivate();
 	}
 	
 	private void LoadMessage(string guid) {
