@@ -632,8 +632,9 @@ public class AWSBinding : MonoBehaviour {
 	public void GetMessages(string prefix) {
 		//not yet ready, return
 		if(!DynamoisReady()) {return;}
-		//reset prefix done
+		//reset prefix done, and a new query is read from its start
 		_currentSearch.PrefixDone = false;
+		_currentSearch.SearchIndex = 0;
 		
 		//otherwise, load the table
 		if(_teamMessages == null) {	

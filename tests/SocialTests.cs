@@ -238,7 +238,7 @@ namespace LanlevexFit.Tests
             AWSBinding.Instance.SetTeamID("walkers");
             Engine.Wait(1);
             Shows("LEAVE TEAM");
-            Assert.NotEmpty(Posts());
+            Assert.Equal(8, Posts().Length);
             Assert.All(Posts(), p => Assert.StartsWith("walk", p));
             Assert.Equal(Posts().Distinct(), Posts());
         }
