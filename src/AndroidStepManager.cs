@@ -69,11 +69,11 @@ public class AndroidStepManager : MonoBehaviour
 	}
 
 
-	public static void GetStepItem(HealthItem steps)
+	public static void SetStepItem(HealthItem stepItem)
 	{
 		if (_instance != null)
 		{
-			_instance._dailySteps = steps;
+			_instance._dailySteps = stepItem;
 		}
 	}
 

@@ -73,7 +73,7 @@ public class HealthManager : MonoBehaviour
 
         GenerateInitialStatistics();
 
-        AndroidStepManager.GetStepItem(_stepsItem);
+        AndroidStepManager.SetStepItem(_stepsItem);
     }
 
     /// <summary>
@@ -103,11 +103,11 @@ public class HealthManager : MonoBehaviour
         _caloriesItem            = new HealthItem();
         _caloriesItem.UnitType   = HealthUnit.CALORIES;
 
-        int i = 0, j = 0, index = 0, totalWeeklyValue = 0;
-        List<HealthItem> weeklyItems;
+        int i = 0, j = 0, stepTotal = 0, calorieTotal = 0;
+        List<HealthItem> stepsInRange;
         // Rows are filtered by unit type, so steps and calories never mix in one sum.
         List<HealthItem> steps        = new List<HealthItem>(_database.Table<HealthItem>().Where(s => s.UnitType == HealthUnit.STEPS));
-        List<HealthItem> weeklyValues = new List<HealthItem>();
+        List<HealthItem> caloriesInRange = new List<HealthItem>();
         List<HealthItem> calories     = new List<HealthItem>(_database.Table<HealthItem>().Where(c => c.UnitType == HealthUnit.CALORIES));
         DateTime currentDate          = new DateTime();
         DateTime endBound             = new DateTime();
@@ -158,37 +158,30 @@ public class HealthManager : MonoBehaviour
             currentDate     = _stepsSet.WeeklyData[i].Date;
             endBound        = currentDate.EndOfWeek();
 
-            weeklyItems = new List<HealthItem>(
-                steps.Select(s => new { s, currentDate })
-                     .Select(a => new { a, endBound })
-                     .Where(a => a.a.s.Date.Date >= a.a.currentDate && a.a.s.Date.Date <= a.endBound)
-                     .Select(a => a.a.s)
+            stepsInRange = new List<HealthItem>(
+                steps.Where(s => s.Date.Date >= currentDate && s.Date.Date <= endBound)
             );
 
-            weeklyValues = new List<HealthItem>(
-                calories.Select(s => new { s, currentDate })
-                        .Select(a => new { a, endBound })
-                        .Where(a => a.a.s.Date.Date >= a.a.currentDate && a.a.s.Date.Date <= a.endBound)
-                        .Select(a => a.a.s)
+            caloriesInRange = new List<HealthItem>(
+                calories.Where(c => c.Date.Date >= currentDate && c.Date.Date <= endBound)
             );
 
-            // In these loops index holds the step sum and totalWeeklyValue holds the calorie sum.
-            totalWeeklyValue = index = 0;
-            for (j = 0 ; j < weeklyItems.Count ; j++)
+            calorieTotal = stepTotal = 0;
+            for (j = 0 ; j < stepsInRange.Count ; j++)
             {
-                    index += (int)weeklyItems[j].Value;
+                    stepTotal += (int)stepsInRange[j].Value;
             }
 
-            for (j = 0 ; j < weeklyValues.Count ; j++)
+            for (j = 0 ; j < caloriesInRange.Count ; j++)
             {
-                    totalWeeklyValue += (int)weeklyValues[j].Value;
+                    calorieTotal += (int)caloriesInRange[j].Value;
             }
 
             _stepsSet.WeeklyData[i].Clarifier = STEPS_CLARIFIER;
-            _stepsSet.WeeklyData[i].Value     = index;
+            _stepsSet.WeeklyData[i].Value     = stepTotal;
 
             _caloriesSet.WeeklyData[i].Clarifier = CALORIES_CLARIFIER;
-            _caloriesSet.WeeklyData[i].Value     = totalWeeklyValue;
+            _caloriesSet.WeeklyData[i].Value     = calorieTotal;
         }
 
         // Same summing as the weekly pass, with EndOfMonth as the inclusive upper bound.
@@ -197,39 +190,33 @@ public class HealthManager : MonoBehaviour
             currentDate     = _stepsSet.MonthlyData[i].Date;
             endBound        = currentDate.EndOfMonth();
 
-            weeklyItems = new List<HealthItem>(
-                steps.Select(s => new { s, currentDate })
-                     .Select(a => new { a, endBound })
-                     .Where(a => a.a.s.Date.Date >= a.a.currentDate && a.a.s.Date.Date <= a.endBound)
-                     .Select(a => a.a.s)
+            stepsInRange = new List<HealthItem>(
+                steps.Where(s => s.Date.Date >= currentDate && s.Date.Date <= endBound)
             );
 
-            weeklyValues = new List<HealthItem>(
-                calories.Select(s => new { s, currentDate })
-                        .Select(a => new { a, endBound })
-                        .Where(a => a.a.s.Date.Date >= a.a.currentDate && a.a.s.Date.Date <= a.endBound)
-                        .Select(a => a.a.s)
+            caloriesInRange = new List<HealthItem>(
+                calories.Where(c => c.Date.Date >= currentDate && c.Date.Date <= endBound)
             );
 
-            totalWeeklyValue = index = 0;
-            for (j = 0 ; j < weeklyItems.Count ; j++)
+            calorieTotal = stepTotal = 0;
+            for (j = 0 ; j < stepsInRange.Count ; j++)
             {
-                index += (int)weeklyItems[j].Value;
+                stepTotal += (int)stepsInRange[j].Value;
             }
 
-            for (j = 0 ; j < weeklyValues.Count ; j++)
+            for (j = 0 ; j < caloriesInRange.Count ; j++)
             {
-                totalWeeklyValue += (int)weeklyValues[j].Value;
+                calorieTotal += (int)caloriesInRange[j].Value;
             }
 
             _stepsSet.MonthlyData[i].Clarifier = STEPS_CLARIFIER;
-            _stepsSet.MonthlyData[i].Value     = index;
+            _stepsSet.MonthlyData[i].Value     = stepTotal;
 
             _caloriesSet.MonthlyData[i].Clarifier = CALORIES_CLARIFIER;
-            _caloriesSet.MonthlyData[i].Value     = totalWeeklyValue;
+            _caloriesSet.MonthlyData[i].Value     = calorieTotal;
         }
 
-        totalWeeklyValue = index = 0;
+        calorieTotal = stepTotal = 0;
         for (i = 0 ; i < steps.Count ; i++)
         {
              _stepsSet.LifeTimeTotal += (int)steps[i].Value;
@@ -252,13 +239,13 @@ public class HealthManager : MonoBehaviour
     /// </summary>
     private void UpdateStepItem()
     {
-        string query = ("UPDATE HealthItem SET Value = ? WHERE UID = ?");
+        string query = "UPDATE HealthItem SET Value = ? WHERE UID = ?";
         _database.Execute(query, _stepsItem.Value, _stepsItem.UID);
     }
 
     private void UpdateCalorieItem()
     {
-        string query = ("UPDATE HealthItem SET Value = ? WHERE UID = ?");
+        string query = "UPDATE HealthItem SET Value = ? WHERE UID = ?";
         _database.Execute(query, _caloriesItem.Value, _caloriesItem.UID);
     }
     #endregion
@@ -309,11 +296,11 @@ public class HealthManager : MonoBehaviour
                 Value       = steps,
                 UnitType    = HealthUnit.STEPS
             };
-            AndroidStepManager.GetStepItem(_stepsItem);
+            AndroidStepManager.SetStepItem(_stepsItem);
 
             _stepsSet.LifeTimeTotal += steps;
 
-            string query = ("INSERT INTO HealthItem (UID, Value, UnitType, Date) VALUES (?, ?, ?, ?)");
+            string query = "INSERT INTO HealthItem (UID, Value, UnitType, Date) VALUES (?, ?, ?, ?)";
 
             _caloriesItem = new HealthItem()
             {
@@ -333,10 +320,9 @@ public class HealthManager : MonoBehaviour
             _database.Commit();
 
 
-            int stepRewards = 0;
             // Every 1000 steps give 100 experience, rounded. 2500 steps give 250, and 1499 steps
             // give 150.
-            stepRewards = Mathf.RoundToInt((float)steps / STEPS_PER_UNIT * XP_PER_STEP_UNIT);
+            int stepRewards = Mathf.RoundToInt((float)steps / STEPS_PER_UNIT * XP_PER_STEP_UNIT);
 
             if (stepRewards > 0)
             {
@@ -383,10 +369,9 @@ public class HealthManager : MonoBehaviour
             int cal = Mathf.RoundToInt((float)Helper.CaloriesBurnedForSteps(diff));
             _caloriesSet.LifeTimeTotal += cal;
 
-            int stepRewards = 0;
             // Experience comes from the change alone. Going from 3000 to 4200 steps gives 1200, so
             // 120 experience.
-            stepRewards = Mathf.RoundToInt((float)diff / STEPS_PER_UNIT * XP_PER_STEP_UNIT);
+            int stepRewards = Mathf.RoundToInt((float)diff / STEPS_PER_UNIT * XP_PER_STEP_UNIT);
 
             if (stepRewards > 0)
             {
