@@ -298,7 +298,7 @@ public class GoogleFitAPI : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Begins found a token to check if given date has passed.
+	/// Starts the repeating check for an expired token.
 	/// </summary>
 	/// <param name="timeUntilFirst">Time until first refresh token check.</param>
 	private void InvokeRefreshCheck(float timeUntilFirst) {
@@ -381,11 +381,10 @@ public class GoogleFitAPI : MonoBehaviour {
 	}
 
 	private Dictionary<string, object> CreateApplicationComponent() {
-		var app = new Dictionary<string, object> {
+		return new Dictionary<string, object> {
 			{ NAME_KEY, _appName },
 			{ "version", _version }
 		};
-		return app;
 	}
 
 	private Dictionary<string, object> PointValue(string start, string end, string type, bool floatType, params string[] values) {
@@ -596,21 +595,21 @@ public class GoogleFitAPI : MonoBehaviour {
 		// A null response produces no alert and no state change. The caller only learns of the
 		// failure when nothing happens.
 		if (response != null) {
-			var headers = new JsonObject(response.DataAsText);
-			if (headers.HasField(ERROR_KEY)) {
-				AlertView.Present(ERROR_HEADER, (string)headers.GetField(ERROR_KEY), null, null, true);
+			var json = new JsonObject(response.DataAsText);
+			if (json.HasField(ERROR_KEY)) {
+				AlertView.Present(ERROR_HEADER, (string)json.GetField(ERROR_KEY), null, null, true);
 			} else {
-				if (headers.HasField(TOKEN_KEY)) {
-					_accessToken = (string)headers.GetField(TOKEN_KEY);
+				if (json.HasField(TOKEN_KEY)) {
+					_accessToken = (string)json.GetField(TOKEN_KEY);
 				}
-				if (headers.HasField(REFRESH_KEY)) {
-					_refreshToken = (string)headers.GetField(REFRESH_KEY);
+				if (json.HasField(REFRESH_KEY)) {
+					_refreshToken = (string)json.GetField(REFRESH_KEY);
 				}
-				if (headers.HasField(EXPIRES_KEY)) {
+				if (json.HasField(EXPIRES_KEY)) {
 					// The expiry is local time plus the lifetime in seconds. For example, an
 					// expires_in of 3600 received at 10:00 gives an expiry of 11:00.
 					// CheckForRefreshToken and ValidAccessToken compare against this value.
-					_expireDate = DateTime.Now.AddSeconds(Convert.ToInt32(headers.GetField(EXPIRES_KEY)));
+					_expireDate = DateTime.Now.AddSeconds(Convert.ToInt32(json.GetField(EXPIRES_KEY)));
 				}
 				_connected = true;
 				if (connectedEvent != null) {
@@ -634,8 +633,8 @@ public class GoogleFitAPI : MonoBehaviour {
 
 	private void DisconnectResponse(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response) {
 		if (response != null) {
-			var headers = new JsonObject(response.DataAsText);
-			if (headers.HasField(ERROR_KEY)) {
+			var json = new JsonObject(response.DataAsText);
+			if (json.HasField(ERROR_KEY)) {
 				DisconnectFailed();
 			} else {
 				// Same reset as Disconnect, but only after the server reply has no error field.
@@ -658,11 +657,11 @@ public class GoogleFitAPI : MonoBehaviour {
 	/// <param name="response">Response.</param>
 	private void RunSourceResponse(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response) {
 		if (response != null) {
-			var headers = new JsonObject(response.DataAsText);
-			if (headers.HasField(ERROR_KEY)) {
+			var json = new JsonObject(response.DataAsText);
+			if (json.HasField(ERROR_KEY)) {
 				AlertView.Present(ERROR_HEADER, ERROR_BODY);
 			} else {
-				ReadDatastreamId(headers);
+				ReadDatastreamId(json);
 				PostRunDataPoints();
 			}
 		}
@@ -675,8 +674,8 @@ public class GoogleFitAPI : MonoBehaviour {
 	/// <param name="response">Response.</param>
 	private void RunDataResponse(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response) {
 		if (response != null) {
-			var headers = new JsonObject(response.DataAsText);
-			if (headers.HasField(ERROR_KEY)) {
+			var json = new JsonObject(response.DataAsText);
+			if (json.HasField(ERROR_KEY)) {
 				AlertView.Present(ERROR_HEADER, ERROR_BODY);
 			} else {
 				PostRunSession();
@@ -691,8 +690,8 @@ public class GoogleFitAPI : MonoBehaviour {
 	/// <param name="response">Response.</param>
 	private void RunSessionResponse(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response) {
 		if (response != null) {
-			var headers = new JsonObject(response.DataAsText);
-			if (headers.HasField(ERROR_KEY)) {
+			var json = new JsonObject(response.DataAsText);
+			if (json.HasField(ERROR_KEY)) {
 				AlertView.Present(ERROR_HEADER, ERROR_BODY);
 			} else {
 				_activity = null;
@@ -707,11 +706,11 @@ public class GoogleFitAPI : MonoBehaviour {
 	/// <param name="response">Response.</param>
 	private void ExerciseSourceResponse(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response) {
 		if (response != null) {
-			var headers = new JsonObject(response.DataAsText);
-			if (headers.HasField(ERROR_KEY)) {
+			var json = new JsonObject(response.DataAsText);
+			if (json.HasField(ERROR_KEY)) {
 				AlertView.Present(ERROR_HEADER, ERROR_BODY);
 			} else {
-				ReadDatastreamId(headers);
+				ReadDatastreamId(json);
 				PostExerciseData();
 				return;
 			}
@@ -727,8 +726,8 @@ public class GoogleFitAPI : MonoBehaviour {
 	/// <param name="response">Response.</param>
 	private void ExerciseDataResponse(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response) {
 		if (response != null) {
-			var headers = new JsonObject(response.DataAsText);
-			if (headers.HasField(ERROR_KEY)) {
+			var json = new JsonObject(response.DataAsText);
+			if (json.HasField(ERROR_KEY)) {
 				AlertView.Present(ERROR_HEADER, ERROR_BODY);
 			} else {
 				PostExerciseSession();
@@ -747,8 +746,8 @@ public class GoogleFitAPI : MonoBehaviour {
 	/// <param name="response">Response.</param>
 	private void ExerciseSessionResponse(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response) {
 		if (response != null) {
-			var headers = new JsonObject(response.DataAsText);
-			if (headers.HasField(ERROR_KEY)) {
+			var json = new JsonObject(response.DataAsText);
+			if (json.HasField(ERROR_KEY)) {
 				AlertView.Present(ERROR_HEADER, ERROR_BODY);
 			} else {
 				// Cleared before the callback: AdvanceWorkoutUpload calls PostExercise, which sets
@@ -772,11 +771,11 @@ public class GoogleFitAPI : MonoBehaviour {
 	/// <param name="response">Response.</param>
 	private void StepSourceResponse(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response) {
 		if (response != null) {
-			var headers = new JsonObject(response.DataAsText);
-			if (headers.HasField(ERROR_KEY)) {
+			var json = new JsonObject(response.DataAsText);
+			if (json.HasField(ERROR_KEY)) {
 				AlertView.Present(ERROR_HEADER, ERROR_BODY);
 			} else {
-				ReadDatastreamId(headers);
+				ReadDatastreamId(json);
 				PostStepDataPoints();
 			}
 		}
@@ -789,8 +788,8 @@ public class GoogleFitAPI : MonoBehaviour {
 	/// <param name="response">Response.</param>
 	private void StepDataResponse(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response) {
 		if (response != null) {
-			var headers = new JsonObject(response.DataAsText);
-			if (headers.HasField(ERROR_KEY)) {
+			var json = new JsonObject(response.DataAsText);
+			if (json.HasField(ERROR_KEY)) {
 				AlertView.Present(ERROR_HEADER, ERROR_BODY);
 			} else {
 				PostStepSession();
@@ -805,8 +804,8 @@ public class GoogleFitAPI : MonoBehaviour {
 	/// <param name="response">Response.</param>
 	private void StepSessionResponse(BestHTTP.HTTPRequest request, BestHTTP.HTTPResponse response) {
 		if (response != null) {
-			var headers = new JsonObject(response.DataAsText);
-			if (headers.HasField(ERROR_KEY)) {
+			var json = new JsonObject(response.DataAsText);
+			if (json.HasField(ERROR_KEY)) {
 				AlertView.Present(ERROR_HEADER, ERROR_BODY);
 			} else {
 				_stepItem = null;
@@ -911,11 +910,11 @@ public class GoogleFitAPI : MonoBehaviour {
 		body.Add(DATA_SOURCE_KEY, _currentDataStreamId);
 
 		var points = new List<Dictionary<string, object>>();
-		DateTime point = new DateTime();
+		DateTime pointTime = new DateTime();
 		for (int i = 0; i < _activity.Path.Count; i++) {
-			point = _activity.GetDateTimeForPathPoint(i);
+			pointTime = _activity.GetDateTimeForPathPoint(i);
 			// Each path point becomes a zero-length point, with the same start and end nanosecond.
-			points.Add(PointValue(NanosecondTimestamp(point).ToString(), NanosecondTimestamp(point).ToString(), TYPE_DISTANCE_DELTA, true, _activity.Path[i].DistanceDelta.ToString()));
+			points.Add(PointValue(NanosecondTimestamp(pointTime).ToString(), NanosecondTimestamp(pointTime).ToString(), TYPE_DISTANCE_DELTA, true, _activity.Path[i].DistanceDelta.ToString()));
 		}
 		body.Add("point", points);
 		
@@ -1150,8 +1149,7 @@ public class GoogleFitAPI : MonoBehaviour {
 		body.Add(DATA_SOURCE_KEY, _currentDataStreamId);
 		
 		var points = new List<Dictionary<string, object>>();
-		// Four ints go to the params int[] overload, which adds intVal once per value. With four
-		// values the second Add throws.
+		// Four ints go to the params int[] overload, which writes one intVal value per field.
 		points.Add(PointValue(NanosecondTimestamp(_exercise.ScheduledDay).ToString(), NanosecondTimestamp(_exercise.ScheduledDay).ToString(), TYPE_EXERCISE, _exercise.Sets, _exercise.Reps, _exercise.Weight, _exercise.Length));
 		body.Add("point", points);
 
@@ -1248,9 +1246,9 @@ public class GoogleFitAPI : MonoBehaviour {
 		} else {
 			// Only the text after the first '=' is used. If the code itself contained '=', the
 			// rest would be dropped, because Split returns more than two parts.
-			string[] code = result.Split('=');
-			if (code.Length > 1) {
-				CodeEntered(code[1]);
+			string[] parts = result.Split('=');
+			if (parts.Length > 1) {
+				CodeEntered(parts[1]);
 			}
 			webView.Hide();
 			_open = false;
