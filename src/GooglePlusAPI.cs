@@ -3,6 +3,7 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using MiniJSON;
+using BestHTTP;
 
 public class GooglePlusAPI : APIConnection
 {
@@ -141,7 +142,7 @@ public class GooglePlusAPI : APIConnection
 			// Parsed with the current culture, matching the plain ToString used by Save.
 			if (dict.ContainsKey(EXPIRE_DATE)) {  _expireDate = System.DateTime.Parse((string)dict[EXPIRE_DATE]);}
 			if (dict.ContainsKey(ID_KEY)) { _idToken = (string)dict[ID_KEY]; }
-			if (dict.ContainsKey(CONNECTED_KEY)) { _connected = (Boolean)dict[CONNECTED_KEY]; }
+			if (dict.ContainsKey(CONNECTED_KEY)) { _connected = (bool)dict[CONNECTED_KEY]; }
 			if (connectedEvent != null) connectedEvent(_connected);
 			// Repeats every 3000 seconds; the first check runs at once so a token that expired
 			// while closed is renewed on load.
@@ -194,13 +195,13 @@ public class GooglePlusAPI : APIConnection
 		}
 	}
 
-	private void AppendAuthenticationHeaders(ref global::BestHTTP.HTTPRequest request)
+	private void AppendAuthenticationHeaders(ref HTTPRequest request)
 	{ 
 		request.AddHeader("Authorization", "Bearer " + _accessToken);
 		request.AddHeader("Content-Type", CONTENT_TYPE);
 	} 
 
-	private void AppendBody(ref global::BestHTTP.HTTPRequest request, string body)
+	private void AppendBody(ref HTTPRequest request, string body)
 	{
 		byte[] buffer = Encoding.UTF8.GetBytes(body);
 		request.AddHeader(CONTENT_LENGTH, buffer.Length.ToString());
@@ -259,7 +260,7 @@ public class GooglePlusAPI : APIConnection
 	public void Disconnect()
 	{
 		LoadAlert.Instance.StartLoad("Disconnecting...", DisconnectFailed, 1f, 10f, 0.15f);
-		global::BestHTTP.HTTPRequest request = new global::BestHTTP.HTTPRequest(new Uri(DEAUTHORIZE_URI + "?token=" + _accessToken), global::BestHTTP.HTTPMethods.Get, DisconnectResponse);
+		HTTPRequest request = new HTTPRequest(new Uri(DEAUTHORIZE_URI + "?token=" + _accessToken), HTTPMethods.Get, DisconnectResponse);
 		request.Send();
 	}
 
@@ -276,7 +277,7 @@ public class GooglePlusAPI : APIConnection
 	private void GetDiscoveryDocument (Action callback = null)
 	{
 		_discoveryCallback = callback;
-		global::BestHTTP.HTTPRequest request = new global::BestHTTP.HTTPRequest(new Uri(DISCOVERY_URI), global::BestHTTP.HTTPMethods.Get, DiscoveryDocumentResponse);
+		HTTPRequest request = new HTTPRequest(new Uri(DISCOVERY_URI), HTTPMethods.Get, DiscoveryDocumentResponse);
 		request.Send();
 	}
 	
@@ -285,7 +286,7 @@ public class GooglePlusAPI : APIConnection
 		// The token endpoint comes from the discovery document, so the first call fetches it and
 		// re-enters this method through the callback once the URLs are set.
 		if (!_hasURLs) { GetDiscoveryDocument(GetAccessToken); return; }
-		global::BestHTTP.HTTPRequest request = new global::BestHTTP.HTTPRequest(new Uri(TOKEN_URI), global::BestHTTP.HTTPMethods.Post, AccessTokenResponse);
+		HTTPRequest request = new HTTPRequest(new Uri(TOKEN_URI), HTTPMethods.Post, AccessTokenResponse);
 		request.AddField("code", _authCode);
 		request.AddField("redirect_uri", REDIRECT_URI);
 		request.AddField("client_id", CLIENT_ID);
@@ -296,7 +297,7 @@ public class GooglePlusAPI : APIConnection
 
 	private void RefreshToken()
 	{
-		global::BestHTTP.HTTPRequest request = new global::BestHTTP.HTTPRequest(new Uri(TOKEN_URI), global::BestHTTP.HTTPMethods.Post, AccessTokenResponse);
+		HTTPRequest request = new HTTPRequest(new Uri(TOKEN_URI), HTTPMethods.Post, AccessTokenResponse);
 		request.AddField("client_secret", CLIENT_SECRET);
 		request.AddField("grant_type", REFRESH_KEY);
 		request.AddField(REFRESH_KEY, _refreshToken);
@@ -309,7 +310,7 @@ public class GooglePlusAPI : APIConnection
 
 	#region Response Handlers
 
-	private void DiscoveryDocumentResponse(global::BestHTTP.HTTPRequest request, global::BestHTTP.HTTPResponse response)
+	private void DiscoveryDocumentResponse(HTTPRequest request, HTTPResponse response)
 	{
 		HandleResponse(request, response);
 		
@@ -334,7 +335,7 @@ public class GooglePlusAPI : APIConnection
 		}
 	}
 
-	private void AccessTokenResponse(global::BestHTTP.HTTPRequest request, global::BestHTTP.HTTPResponse response)
+	private void AccessTokenResponse(HTTPRequest request, HTTPResponse response)
 	{
 		// Closes the loading alert only for a returning user who is not yet connected.
 		if (!_connected && !LanlevexFitUser.CurrentUser.FirstTime) 
@@ -383,7 +384,7 @@ public class GooglePlusAPI : APIConnection
 		}
 	}
 
-	private void DisconnectResponse(global::BestHTTP.HTTPRequest request, global::BestHTTP.HTTPResponse response)
+	private void DisconnectResponse(HTTPRequest request, HTTPResponse response)
 	{
 		LoadAlert.Instance.Done();
 		
