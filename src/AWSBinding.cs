@@ -37,7 +37,7 @@ public class AWSBinding : MonoBehaviour {
 	private const string DELETE_KEY = "ShouldDelete";
 	private string _currentTeamName;
 	private string _currentTeamID;
-	private string _currentUser;
+	private string _currentInvitee;
 	private string _currentSender;
 	private string _currentReceiver;
 	private string _currentAccepter;
@@ -95,7 +95,7 @@ public class AWSBinding : MonoBehaviour {
 	/// </summary>
 	void Awake(){
 		if(Instance == null) {
-			Instance = this as AWSBinding;
+			Instance = this;
 			DontDestroyOnLoad(gameObject);
 		} else {
 			Destroy (gameObject);
@@ -141,14 +141,14 @@ public class AWSBinding : MonoBehaviour {
 		CreateUserData(LanlevexFitUser.CurrentUser.UserInfo);
 	}
 
-	public void CheckExistingUsername(string name, Action<bool> Callback) {
+	public void CheckExistingUsername(string name, Action<bool> callback) {
 
 		//if there is a callback keep it for NameScanCallback
-		if(Callback != null) {
+		if(callback != null) {
 			// Assigning the event replaces every earlier subscriber, so only one name check can be
 			// pending at a time. A second call before the scan returns takes over the first
 			// caller's callback.
-			UserExists = Callback;
+			UserExists = callback;
 		} else {
 			return;
 		}
@@ -157,7 +157,7 @@ public class AWSBinding : MonoBehaviour {
 			
 			Table.LoadTableAsync(_dynamoClient, USER_SYNC_KEY, delegate(AmazonDynamoDBResult<Table> result) {
 				if(result.Exception != null) {
-					PresentError(result.Exception.Message.ToString());
+					PresentError(result.Exception.Message);
 				}
 				//save the user data table
 				_userData = result.Result;
@@ -407,7 +407,7 @@ public class AWSBinding : MonoBehaviour {
 		if(!DynamoisReady()) {
 			return;
 		}
-		_currentUser = userName;
+		_currentInvitee = userName;
 		_currentTeamID = teamID;
 		_currentTeamName = teamName;
 		_context.LoadAsync<TeamInvite>(userName, SendTeamInviteCallback);
@@ -465,7 +465,7 @@ public class AWSBinding : MonoBehaviour {
 		}
 		if(result.Result == null) {
 			result.Result = new TeamInvite();
-			result.Result.UserName = _currentUser;
+			result.Result.UserName = _currentInvitee;
 		}
 		// Invites are de-duplicated by team name. TeamName and TeamID are appended together so
 		// that equal indexes describe the same team. If the name is already present, nothing is
@@ -517,13 +517,13 @@ public class AWSBinding : MonoBehaviour {
 	/// without saving. The caller's info gets this user as OwnerID and as the first added member.
 	/// </summary>
 	public void InitializeTeam(ref TeamInfo info) {
-		string _checkData = string.Empty;
+		string savedTeamId = string.Empty;
 		//check to see if this user has any team information saved
 		if(LanlevexFitUser.CurrentUser.DataSetHasData(TEAM_KEY)) {
-			_checkData = LanlevexFitUser.CurrentUser.GetDataFromDataSet(TEAM_KEY);
+			savedTeamId = LanlevexFitUser.CurrentUser.GetDataFromDataSet(TEAM_KEY);
 		}
 		//if they do, dont do anything
-		if(_checkData == string.Empty) {
+		if(savedTeamId == string.Empty) {
 			//save the team uuid to data
 			LanlevexFitUser.CurrentUser.SetDataInDataSet(TEAM_KEY, info.TeamID);
 		} else {
@@ -539,11 +539,11 @@ public class AWSBinding : MonoBehaviour {
 
 	public void GetTeam() {
 		//if there is no team, the saved team id is empty
-		string _teamID = LanlevexFitUser.CurrentUser.GetDataFromDataSet(TEAM_KEY);
+		string teamId = LanlevexFitUser.CurrentUser.GetDataFromDataSet(TEAM_KEY);
 		// LeaveCurrentTeam stores an empty string, and that is treated here the same as no team.
-		if(_teamID == null || _teamID == string.Empty || !DynamoisReady()) { return; }
+		if(teamId == null || teamId == string.Empty || !DynamoisReady()) { return; }
 		//load the corresponding team
-		_context.LoadAsync<TeamInfo>(_teamID, TeamDataCallback);
+		_context.LoadAsync<TeamInfo>(teamId, TeamDataCallback);
 	}
 
 	public void UpdateTeam(TeamInfo info) {
@@ -608,7 +608,7 @@ public class AWSBinding : MonoBehaviour {
 		if(_teamMessages == null) {
 			Table.LoadTableAsync(_dynamoClient, "MessageData", delegate(AmazonDynamoDBResult<Table> result) {
 				if(result.Exception != null) {
-					PresentError(result.Exception.Message.ToString());
+					PresentError(result.Exception.Message);
 					return;
 				}
 				//save the message table
@@ -640,7 +640,7 @@ public class AWSBinding : MonoBehaviour {
 		if(_teamMessages == null) {	
 			Table.LoadTableAsync(_dynamoClient, "MessageData", delegate(AmazonDynamoDBResult<Table> result) {
 				if(result.Exception != null) {
-					PresentError(result.Exception.Message.ToString());
+					PresentError(result.Exception.Message);
 					return;
 				}
 				//save the message table
@@ -726,11 +726,11 @@ public class AWSBinding : MonoBehaviour {
 				_currentSearch.SearchIndex = 0;
 			} else { //got more than enough, add what you need
 			//first of all, get the amount you need
-				int _tempAmount = 20 - _teamMessageData.Count;
+				int needed = 20 - _teamMessageData.Count;
 				//then just get the first 20 and add to the data
-				_teamMessageData.AddRange(_currentSearch.Set.GetRange(_currentSearch.SearchIndex, _tempAmount));
+				_teamMessageData.AddRange(_currentSearch.Set.GetRange(_currentSearch.SearchIndex, needed));
 				//and save the search index for later.
-				_currentSearch.SearchIndex += _tempAmount;
+				_currentSearch.SearchIndex += needed;
 			}
 			//if we got all of the messages that we need for this prefix, save it
 			if(_teamMessageData.Count == 20 && _initialMaxSearch == null) {
