@@ -621,14 +621,14 @@ public class LanlevexFitUser : MonoBehaviour
 
 		Experience += _temporaryExp;
 
-		var currentExp = CalculateExpForNextLevel(Level + 1);
-		while (Experience >= currentExp)
+		var expForNextLevel = CalculateExpForNextLevel(Level + 1);
+		while (Experience >= expForNextLevel)
 		{
-			currentExp = CalculateExpForNextLevel(Level + 1);
+			expForNextLevel = CalculateExpForNextLevel(Level + 1);
 
-			if (Experience >= currentExp)
+			if (Experience >= expForNextLevel)
 			{
-				Experience -= currentExp;
+				Experience -= expForNextLevel;
 				Level++;
 			}
 		}
@@ -647,14 +647,14 @@ public class LanlevexFitUser : MonoBehaviour
 		var currentExperience = Experience + _temporaryExp;
 		var currentLevel = Level;
 		
-		var currentExp = CalculateExpForNextLevel(currentLevel + 1);
-		while (currentExperience > currentExp)
+		var expForNextLevel = CalculateExpForNextLevel(currentLevel + 1);
+		while (currentExperience > expForNextLevel)
 		{
-			currentExp = CalculateExpForNextLevel(currentLevel + 1);
+			expForNextLevel = CalculateExpForNextLevel(currentLevel + 1);
 
-			if (currentExperience >= currentExp)
+			if (currentExperience >= expForNextLevel)
 			{
-				currentExperience -= currentExp;
+				currentExperience -= expForNextLevel;
 				++currentLevel;
 			}
 			else
@@ -669,14 +669,14 @@ public class LanlevexFitUser : MonoBehaviour
 		var currentExperience = Experience + _temporaryExp;
 		var currentLevel = Level;
 		
-		var currentExp = CalculateExpForNextLevel(currentLevel + 1);
-		while (currentExperience > currentExp)
+		var expForNextLevel = CalculateExpForNextLevel(currentLevel + 1);
+		while (currentExperience > expForNextLevel)
 		{
-			currentExp = CalculateExpForNextLevel(currentLevel + 1);
+			expForNextLevel = CalculateExpForNextLevel(currentLevel + 1);
 
-			if (currentExperience >= currentExp)
+			if (currentExperience >= expForNextLevel)
 			{
-				currentExperience -= currentExp;
+				currentExperience -= expForNextLevel;
 				++currentLevel;
 			}
 			else
@@ -822,8 +822,8 @@ public class LanlevexFitUser : MonoBehaviour
 
 	public int GoalComplete(int exp)
 	{
-		var returnVal = CalculateCoins(exp);
-		AddCoins(returnVal);
+		var earnedCoins = CalculateCoins(exp);
+		AddCoins(earnedCoins);
 
 		UpdateCoinsEvent();
 
@@ -832,7 +832,7 @@ public class LanlevexFitUser : MonoBehaviour
 			_userDataset.Synchronize();
 
 		Save();
-		return returnVal;
+		return earnedCoins;
 	}
 	public int CalculateCoins(int exp)
 	{
@@ -956,9 +956,9 @@ public class LanlevexFitUser : MonoBehaviour
 
 	private void ProcessHeight(string height, bool setData = false)
 	{
-		var val = 0.0;
-		if (double.TryParse(height, out val))
-			_height = new Height(val);
+		var centimeters = 0.0;
+		if (double.TryParse(height, out centimeters))
+			_height = new Height(centimeters);
 		else
 			_height = new Height();
 		StatisticsView.Instance.UpdateHeight(_height);
