@@ -243,7 +243,7 @@ public class WalgreensAPI : APIConnection
     private void RemoveOAuthEvent()
     {
 
-        OAuthManager.receivedAuthCode -= new Action<string>(ReceivedAuthCode);
+        OAuthManager.receivedAuthCode -= ReceivedAuthCode;
         _eventAdded = false;
     }
 
@@ -337,7 +337,7 @@ public class WalgreensAPI : APIConnection
 
         // The listener must be registered before the sign-in request starts, so the redirect is
         // not missed.
-        OAuthManager.AddListener(new Action<string>(ReceivedAuthCode));
+        OAuthManager.AddListener(ReceivedAuthCode);
 
         UriString uri = new UriString(AUTH_CODE_URI);
         uri.AddFirstField("client_id", CLIENT_ID);
@@ -659,7 +659,7 @@ public class WalgreensAPI : APIConnection
         var updates = new List<Dictionary<string, object>>();
         // The step count is truncated to an int and sent as a bare value rather than a dictionary,
         // which is why the object overload of MergeDictionaries is used.
-        updates.Add(MergeDictionaries(CreateRequestDicitonary(), CreateFieldDictionary(stepsRecord.UID, "total_steps", "true", DateTime.Now), (object)(int)stepsRecord.Value));
+        updates.Add(MergeDictionaries(CreateRequestDicitonary(), CreateFieldDictionary(stepsRecord.UID, "total_steps", "true", DateTime.Now), (int)stepsRecord.Value));
         // The update flag only changes the top-level key between "updates" and "creates"; the
         // entry itself is identical.
         req.Add(update ? "updates" : "creates", updates);
@@ -816,9 +816,7 @@ public class WalgreensAPI : APIConnection
     private HTTPRequest CreateBasePostRequest()
     {
 
-        HTTPRequest newrequest = new HTTPRequest(new Uri(ACTIVITY_URI + "?apiKey=" + API_KEY), HTTPMethods.Post, PostResponse);
-
-        return newrequest;
+        return new HTTPRequest(new Uri(ACTIVITY_URI + "?apiKey=" + API_KEY), HTTPMethods.Post, PostResponse);
     }
 
     private void PostResponse(HTTPRequest request, HTTPResponse response)
