@@ -123,7 +123,7 @@ public class LoginAlert : UIAlert {
     /// <summary>
     /// One login ends the wait: unsubscribe first, then close the alert.
     /// </summary>
-    private void LoggedIn(string token)
+    private void LoggedIn(string identityId)
     {
         DeveloperAPI.loggedIn -= LoggedIn;
         Close();

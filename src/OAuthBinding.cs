@@ -25,11 +25,11 @@ public class UriString {
 	/// Values are added without URL encoding, so they must already be encoded.
 	/// </summary>
 	public void AddFirstField(string field, string value) {
-		uri += '?'+field+'='+value;
+		uri += OAuthBinding.FIRST_FIELD_DELIM+field+OAuthBinding.FIELD_VALUE+value;
 	}
 	
 	public void AddField(string field, object value) {
-		uri += '&'+field+'='+value;
+		uri += OAuthBinding.FIELD_DELIM+field+OAuthBinding.FIELD_VALUE+value;
 	}
 	
 	public override string ToString() {

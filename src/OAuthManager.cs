@@ -81,10 +81,10 @@ public class OAuthManager : MonoBehaviour
     /// <summary>
     /// Replaces every earlier listener, so only the most recent caller receives the sign-in link.
     /// </summary>
-    public static void AddListener(Action<string> response)
+    public static void AddListener(Action<string> listener)
     {
         receivedAuthCode = null;
-        receivedAuthCode += response;
+        receivedAuthCode += listener;
     }
 
     private void SetupWebviewEvents()
