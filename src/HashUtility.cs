@@ -36,8 +36,8 @@ public class HashUtility : MonoBehaviour
         {
             _stringBuilder.Remove(0, _stringBuilder.Length);
         }
-        var result = _hashUtil.ComputeHash(Encoding.UTF8.GetBytes(input));
-        foreach(byte b in result)
+        var hash = _hashUtil.ComputeHash(Encoding.UTF8.GetBytes(input));
+        foreach(byte b in hash)
         {
             _stringBuilder.Append(b.ToString("x2"));
         }

@@ -371,8 +371,7 @@ public class HealthGraphAPI : APIConnection
 			HTTPRequest r = new HTTPRequest(new Uri(BASE_URI + HGUser.FitnessActivities_URI), HTTPMethods.Post, FitnessActivityPostResponse);
 			AppendAuthenticationHeaders(ref r, NEW_FITNESS_ACTIVITY_CONTENT);
 
-			string t = activity.GenerateJSONForPost();
-			Debug.Log (t);
+			Debug.Log (activity.GenerateJSONForPost());
 			byte[] raw = Encoding.UTF8.GetBytes(activity.GenerateJSONForPost());
 			r.AddHeader(CONTENT_LENGTH, raw.Length.ToString());
 			r.RawData = raw;

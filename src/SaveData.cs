@@ -61,14 +61,14 @@ public class SaveData
     /// Setting only updates existing keys, so a new key must go through AddData; getting a missing
     /// key gives null.
     /// </summary>
-    public object this[string index]
+    public object this[string key]
     {
-        set {if (data.ContainsKey(index))
+        set {if (data.ContainsKey(key))
         {
-            data[index] = value;
+            data[key] = value;
         }
         }
-        get { return (data.ContainsKey(index)) ? data[index] : null; }
+        get { return (data.ContainsKey(key)) ? data[key] : null; }
     }
 
     public void Save()
