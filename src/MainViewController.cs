@@ -315,33 +315,33 @@ public class MainViewController : UIViewController {
 
 		switch (_navState) {
 		case NavigationState.WORKOUT:
-			Color c;
-			Text t2 = _workoutButton._text;
-			ColorBlock cb = _workoutButton._button.colors;
-			c = cb.normalColor;
-			_workoutButton._button.image.color = c;
-			t2.color = c;
+			Color workoutColor;
+			Text workoutText = _workoutButton._text;
+			ColorBlock workoutColors = _workoutButton._button.colors;
+			workoutColor = workoutColors.normalColor;
+			_workoutButton._button.image.color = workoutColor;
+			workoutText.color = workoutColor;
 			break;
 		case NavigationState.GAMES:
-			Color c2;
-			Text t3 = _gamesButton._text;
-			c2 = _gamesButton._button.colors.normalColor;
-			_gamesButton._button.image.color = c2;
-			t3.color = c2;
+			Color gamesColor;
+			Text gamesText = _gamesButton._text;
+			gamesColor = _gamesButton._button.colors.normalColor;
+			_gamesButton._button.image.color = gamesColor;
+			gamesText.color = gamesColor;
 			break;
 		case NavigationState.MENU:
-			Color c3;
-			Text t4 = _menuButton._text;
-			c3 = _menuButton._button.colors.normalColor;
-			_menuButton._button.image.color = c3;
-			t4.color = c3;
+			Color menuColor;
+			Text menuText = _menuButton._text;
+			menuColor = _menuButton._button.colors.normalColor;
+			_menuButton._button.image.color = menuColor;
+			menuText.color = menuColor;
 			break;
 		case NavigationState.TEAM:
-			Color c4;
-			Text t5 = _teamButton._text;
-			c4 = _teamButton._button.colors.normalColor;
-			_teamButton._button.image.color = c4;
-			t5.color = c4;
+			Color teamColor;
+			Text teamText = _teamButton._text;
+			teamColor = _teamButton._button.colors.normalColor;
+			_teamButton._button.image.color = teamColor;
+			teamText.color = teamColor;
 			break;
 		}
 		_navState = NavigationState.NONE;
@@ -661,7 +661,7 @@ public class MainViewController : UIViewController {
 	public void GoToWorkoutActionView() {
 		if (PresentingView == true || _workoutActionView == _currentView) return;
 
-		dranevel.UI.UIViewController.PresentingView = true;
+		PresentingView = true;
 		PresentSingleView(_workoutActionView);
 	}
 
