@@ -55,9 +55,9 @@ public class ClampToListItem : UIListView
             _screenIndex++;
 
             _markerList.Add(Instantiate(MarkerPrefab, Vector3.zero, Quaternion.identity) as UIImage);
-            UIImage temp = _markerList[_markerList.Count-1];
-            temp.gameObject.transform.SetParent(MarkerGroup.transform, false);
-            AddUIElement(temp, false);
+            UIImage marker = _markerList[_markerList.Count-1];
+            marker.gameObject.transform.SetParent(MarkerGroup.transform, false);
+            AddUIElement(marker, false);
         }
 
        // _screenIndex served as the load counter above. It is reset so the first marker is filled.
@@ -154,7 +154,7 @@ public class ClampToListItem : UIListView
     
     void BeginTouch(Touch touch)
     {
-        _initTouchPos = (Vector3)touch.position;
+        _initTouchPos = touch.position;
     }
     
     void EndTouch(Touch touch)
