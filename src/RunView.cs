@@ -617,11 +617,11 @@ public class RunView : UIView
 
 	private void Accuracy (string accuracy)
 	{
-		float a = 0;
-		float.TryParse (accuracy, out a);
-		if (float.TryParse (accuracy, out a))
+		float reading = 0;
+		float.TryParse (accuracy, out reading);
+		if (float.TryParse (accuracy, out reading))
 		{
-			AdjustAccuracy (a);
+			AdjustAccuracy (reading);
 		}
 	}
 
@@ -640,12 +640,12 @@ public class RunView : UIView
 		// Increment distance
 		if (newPoint.Type != "start")
 		{
-			double dis = 0;
+			double distance = 0;
 			if (data.ContainsKey (FitnessActivity.TOTAL_DISTANCE))
 			{
-				dis = Convert.ToDouble (data[FitnessActivity.TOTAL_DISTANCE]);
+				distance = Convert.ToDouble (data[FitnessActivity.TOTAL_DISTANCE]);
 			}
-			activity.Total_distance += dis;
+			activity.Total_distance += distance;
 			_distanceText.text = Helper.GenerateDisplayDistance (activity.Total_distance).ToString ();
 		}
 		
