@@ -16,14 +16,14 @@ public class SocialShareText
     private string _text;
 
     /// <summary>
-    /// Throws if the resource is missing, since ts would be null.
+    /// Throws if the resource is missing, since textAsset would be null.
     /// </summary>
     public SocialShareText(string fileName)
     {
         _templateStrings = new List<string>();
-        TextAsset ts = (TextAsset)Resources.Load(fileName);
-        var sr = new StringReader(ts.text);
-        using (XmlReader reader = XmlReader.Create(sr))
+        TextAsset textAsset = (TextAsset)Resources.Load(fileName);
+        var stringReader = new StringReader(textAsset.text);
+        using (XmlReader reader = XmlReader.Create(stringReader))
         {
             while (reader.ReadToFollowing("template"))
             {
@@ -38,8 +38,8 @@ public class SocialShareText
     public void GenerateText(double distance)
     {
         // Picks a random template; an empty template list makes the index 0 invalid.
-        int targetString = UnityEngine.Random.Range(0, _templateStrings.Count);
-        string[] split = _templateStrings[targetString].Split(DISTANCE_DELIM);
+        int templateIndex = UnityEngine.Random.Range(0, _templateStrings.Count);
+        string[] split = _templateStrings[templateIndex].Split(DISTANCE_DELIM);
         if (split.Length > 1)
         {
             string[] points = split[0].Split(POINT_DELIM);
@@ -69,7 +69,7 @@ public class SocialShareText
             }
             else
             {
-                _text = _templateStrings[targetString];
+                _text = _templateStrings[templateIndex];
                 return;
             }
         }
