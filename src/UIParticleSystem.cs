@@ -83,24 +83,24 @@ public class UIParticle : MonoBehaviour
         return _recalculate;
     }
 
-    public void UpdateVelocity(Vector2 v)
+    public void UpdateVelocity(Vector2 velocity)
     {
-        _velocity = new Vector2(v.x, v.y);
+        _velocity = new Vector2(velocity.x, velocity.y);
     }
 
-    public void SetDecay(float d)
+    public void SetDecay(float decay)
     {
-        _decay = d;
+        _decay = decay;
     }
 
-    public void SetVelocityDecay(float vD)
+    public void SetVelocityDecay(float velocityDecay)
     {
-        _velocityDecay = vD;
+        _velocityDecay = velocityDecay;
     }
 
-    public void SetRecalculateTime(float t)
+    public void SetRecalculateTime(float time)
     {
-        _recalculateTimer = t;
+        _recalculateTimer = time;
         _recalculateTime = 0.0f;
         _recalculate = false;
     }
@@ -221,8 +221,8 @@ public class UIParticleSystem : MonoBehaviour
         }
 
         // Min 0.5 and max 0.9 give 0.5 to 0.9.
-        float vDecay = ConstantVelDecay ? MaxVelDecay : Random.Range(MinVelDecay, MaxVelDecay);
-        particle.SetVelocityDecay(vDecay);
+        float velocityDecay = ConstantVelDecay ? MaxVelDecay : Random.Range(MinVelDecay, MaxVelDecay);
+        particle.SetVelocityDecay(velocityDecay);
     }
     
     protected virtual Vector2 CalculateVelocity()
