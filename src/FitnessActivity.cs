@@ -268,7 +268,7 @@ public class FitnessActivity {
 	}
 
 	public double GetDistanceInKilometers() {
-		return total_distance/(double)1000;
+		return total_distance/1000d;
 	}
 
 	public double GetCaloriesBurned() {

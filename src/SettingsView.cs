@@ -114,7 +114,7 @@ public class SettingsView : UIView
         }
     }
 
-    private void DeveloperLoggedIn(string str)
+    private void DeveloperLoggedIn(string identityId)
     {
         UserLoggedIn();
     }
