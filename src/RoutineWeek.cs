@@ -94,13 +94,13 @@ public class RoutineWeek
                     result.Add(Days[i].ExerciseValues[j].ExerciseId);
                 }
             }
-            var result2 = FitnessDatabase.Instance.GetUniqueCircuitExerciseIds(Days[i].Circuits);
+            var circuitExerciseIds = FitnessDatabase.Instance.GetUniqueCircuitExerciseIds(Days[i].Circuits);
 
-            for(int j = 0; j < result2.Count; ++j)
+            for(int j = 0; j < circuitExerciseIds.Count; ++j)
             {
-                if (!result.Contains(result2[j]))
+                if (!result.Contains(circuitExerciseIds[j]))
                 {
-                    result.Add(result2[j]);
+                    result.Add(circuitExerciseIds[j]);
                 }
             }
         }
@@ -219,9 +219,9 @@ public class RoutineWeek
     {
         set
         {
-            if ((int)day < Days.Length)
+            if (day < Days.Length)
             {
-                Days[(int)day] = value;
+                Days[day] = value;
             }
         }
         get

@@ -105,7 +105,7 @@ public class RoutineWeekDay
 
     /// <summary>
     /// Circuit exercises come first; a standalone exercise is added only if its ID is not there
-    /// yet. The flag named unique is actually true when a duplicate is found.
+    /// yet.
     /// </summary>
     public List<ExerciseValue> GetUniqueExercises()
     {
@@ -113,16 +113,16 @@ public class RoutineWeekDay
         result.AddRange(FitnessDatabase.Instance.GetUniqueCircuitValues(Circuits));
         for(int i = 0; i < ExerciseValues.Count; ++i)
         {
-            bool unique = false;
+            bool duplicate = false;
             for(int j =0; j < result.Count; ++j)
             {
                 if(result[j].ExerciseId == ExerciseValues[i].ExerciseId)
                 {
-                    unique = true;
+                    duplicate = true;
                     break;
                 }
             }
-            if(!unique)
+            if(!duplicate)
             {
                 result.Add(ExerciseValues[i]);
             }
