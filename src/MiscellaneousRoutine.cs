@@ -39,11 +39,11 @@ public class MiscellaneousRoutine : ScheduledRoutine
     public override void Initialize()
     {   
         ActiveDays = new List<DateTime>();
-        CalculateStartDate();
+        CalculateLastDate();
         CalculateActiveDays();
     }
 
-    protected override void CalculateStartDate()
+    protected override void CalculateLastDate()
     {   
         for(int i = 0; i < ExerciseItems.Count; i++)
         {

@@ -149,19 +149,19 @@ public class ScheduledRoutine
 
         // The fire time is 7:00 on the given date, regardless of REMINDER_TIME.
         date = date.Date.AddHours(7);
-        var not = new ELANNotification();
-        not.fullClassName = "com.unity3d.player.UnityPlayerNativeActivity";
-        not.message = Helper.InsertValuesIntoString(RoutineManager.NOTIFICATION_BODY, new object[] { _routine.Name });
-        not.title = RoutineManager.NOTIFICATION_ACTION;
-        not.repetition = 0;
-        not.delay = 0;
-        not.useSound = false;
-        not.useVibration = true;
-        not.setFireDate(date);
+        var notification = new ELANNotification();
+        notification.fullClassName = "com.unity3d.player.UnityPlayerNativeActivity";
+        notification.message = Helper.InsertValuesIntoString(RoutineManager.NOTIFICATION_BODY, new object[] { _routine.Name });
+        notification.title = RoutineManager.NOTIFICATION_ACTION;
+        notification.repetition = 0;
+        notification.delay = 0;
+        notification.useSound = false;
+        notification.useVibration = true;
+        notification.setFireDate(date);
 
-        not.send();
+        notification.send();
 
-        return not.ID;
+        return notification.ID;
     }
 
     public virtual void Initialize()
@@ -172,7 +172,7 @@ public class ScheduledRoutine
     /// <summary>
     /// _lastDate is the last active weekday in the final week, counted from the start date.
     /// </summary>
-    protected virtual void CalculateStartDate()
+    protected virtual void CalculateLastDate()
     {
         int lastDay = 0;
         for (int i = 0; i < _routine.Week.Days.Length; ++i)
@@ -208,7 +208,7 @@ public class ScheduledRoutine
 
         if(_routine != null)
         {
-            CalculateStartDate();
+            CalculateLastDate();
             CalculateActiveDays();
         }
         else
