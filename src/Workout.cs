@@ -43,24 +43,24 @@ public class Workout
         SingleExercises = routine.Week.Days[(int)date.DayOfWeek].ExerciseValues;
         for (int i = 0; i < SingleExercises.Count; ++i )
         {
-            Exercise val = FitnessDatabase.Instance.GetExercise(SingleExercises[i].ExerciseId);
-            if (val != null)
+            Exercise exercise = FitnessDatabase.Instance.GetExercise(SingleExercises[i].ExerciseId);
+            if (exercise != null)
             {
-                toughness += (int)val.Toughness;
+                toughness += (int)exercise.Toughness;
             }
         }
         Circuits = routine.Week.Days[(int)date.DayOfWeek].Circuits;
         _totalExercises = new List<ExerciseValue>();
-        var unique = FitnessDatabase.Instance.GetUniqueCircuitExercises(Circuits);
+        var circuitExercises = FitnessDatabase.Instance.GetUniqueCircuitExercises(Circuits);
 
-        for (int i = 0; i < unique.Count; ++i)
+        for (int i = 0; i < circuitExercises.Count; ++i)
         {
-            toughness += (int)unique[i].Toughness;
+            toughness += (int)circuitExercises[i].Toughness;
         }
 
         // Average difficulty over single and unique circuit exercises, e.g. 1+2+2 over 3 rounds to
         // 2. Zero exercises makes the divisor 0.
-        Toughness =(Exercise.Difficulty)Mathf.RoundToInt((float)toughness / (float)(SingleExercises.Count + unique.Count));
+        Toughness =(Exercise.Difficulty)Mathf.RoundToInt((float)toughness / (float)(SingleExercises.Count + circuitExercises.Count));
     }
 
     public Workout(string uid, Routine routine, DateTime date, List<ScheduledExercise> exercises, List<ScheduledCustomExercise> customs)
@@ -84,10 +84,10 @@ public class Workout
 
         for (int i = 0; i < SingleExercises.Count; ++i)
         {
-            Exercise val = FitnessDatabase.Instance.GetExercise(SingleExercises[i].ExerciseId);
-            if (val != null)
+            Exercise exercise = FitnessDatabase.Instance.GetExercise(SingleExercises[i].ExerciseId);
+            if (exercise != null)
             {
-                toughness += (int)val.Toughness;
+                toughness += (int)exercise.Toughness;
             }
         }
         Circuits = new List<Circuit>();
