@@ -29,11 +29,8 @@ public class SetRoutineWeekdaysView : UIView
 	[LocalizationKey ("Monday")]
 	private string MONDAY_TEXT = "MON";
 	
-	/// <summary>
-	/// The field is named TUESDAY_TEST, and LanguageChanged uses that name.
-	/// </summary>
 	[LocalizationKey ("Tuesday")]
-	private string TUESDAY_TEST = "TUE";
+	private string TUESDAY_TEXT = "TUE";
 	
 	[LocalizationKey ("Wednesday")]
 	private string WEDNESDAY_TEXT = "WED";
@@ -52,7 +49,7 @@ public class SetRoutineWeekdaysView : UIView
 		_header.text = HEADER_TEXT;
 		_sundayText.text = SUNDAY_TEXT;
 		_mondayText.text = MONDAY_TEXT;
-		_tuesdayText.text = TUESDAY_TEST;
+		_tuesdayText.text = TUESDAY_TEXT;
 		_wednesdayText.text = WEDNESDAY_TEXT;
 		_thursdayText.text = THURSDAY_TEXT;
 		_fridayText.text = FRIDAY_TEXT;
