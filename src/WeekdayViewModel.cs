@@ -58,14 +58,7 @@ public class WeekdayViewModel : UIBase
     {
         _toggled = false;
         _flowState = flow;
-        if(_flowState == RoutineManager.UIFlow.CREATION_CUSTOM)
-        {
-            _canToggle = true;
-        }
-        else
-        {
-            _canToggle = false;
-        }
+        _canToggle = _flowState == RoutineManager.UIFlow.CREATION_CUSTOM;
     }
 
     public void Setup()
@@ -159,14 +152,7 @@ public class WeekdayViewModel : UIBase
     /// </summary>
     public void EnableToggle()
     {
-        if(_exercises.Count == 0)
-        {
-            _canToggle = true;
-        }
-        else
-        {
-            _canToggle = false;
-        }
+        _canToggle = _exercises.Count == 0;
     }
 
     /// <summary>
