@@ -567,8 +567,7 @@ public class RoutineManager : MonoBehaviour
 	{
 		_monthlyWorkouts.Clear();
 
-		int i = 0;
-		for(i = 0; i < _scheduledRoutines.Count; ++i)
+		for(int i = 0; i < _scheduledRoutines.Count; ++i)
 		{
 			// Get completed exercises for the scheduled routine
 			var completed = GetCompletedExercises(_scheduledRoutines[i].RoutineItem.UID);
@@ -676,8 +675,6 @@ public class RoutineManager : MonoBehaviour
 	/// </summary>
 	public void ScheduleProgram()
 	{
-		int i = 0;
-
 		LoadAlert.Instance.StartLoad(LOADING_SCHEDULE, null, 1f, 20f, 0.15f);
 
 		// Check if we're scheduling a custom routine
@@ -1330,22 +1327,22 @@ public class RoutineManager : MonoBehaviour
 	private void PopulateProgramSummaryList(List<string> exerciseIds)
 	{
 		int i = 0;
-		List<UIBase> ExerciseItems = new List<UIBase>();
+		List<UIBase> summaryItems = new List<UIBase>();
 		
 		if(_currentFlow == UIFlow.CREATION_CUSTOM)
 		{
-			ExerciseItems = _customRoutineSummaryView._listItems;
+			summaryItems = _customRoutineSummaryView._listItems;
 		}
 		else
 		{
-			ExerciseItems = _presetRoutineSummaryView._listItems;
+			summaryItems = _presetRoutineSummaryView._listItems;
 		}
 		
-		if(ExerciseItems.Count != exerciseIds.Count)
+		if(summaryItems.Count != exerciseIds.Count)
 		{
-			if(ExerciseItems.Count < exerciseIds.Count)
+			if(summaryItems.Count < exerciseIds.Count)
 			{
-				for(i = ExerciseItems.Count; i < exerciseIds.Count; ++i)
+				for(i = summaryItems.Count; i < exerciseIds.Count; ++i)
 				{
 					RoutineSummaryExercise routineExercise = (RoutineSummaryExercise)Instantiate(_summaryExercisePrefab, Vector3.zero, Quaternion.identity);
 					
@@ -1363,11 +1360,11 @@ public class RoutineManager : MonoBehaviour
 			{
 				if(_currentFlow == UIFlow.CREATION_CUSTOM)
 				{
-					_customRoutineSummaryView.RemoveElements(ExerciseItems.Count - exerciseIds.Count);
+					_customRoutineSummaryView.RemoveElements(summaryItems.Count - exerciseIds.Count);
 				}
 				else
 				{
-					_presetRoutineSummaryView.RemoveElements(ExerciseItems.Count - exerciseIds.Count);
+					_presetRoutineSummaryView.RemoveElements(summaryItems.Count - exerciseIds.Count);
 				}
 			}
 		}
@@ -2339,7 +2336,7 @@ public class RoutineManager : MonoBehaviour
 			}
 			else
 			{
-				circuitText = circuitText = CIRCUIT_NAME + " " + (i+1) + " - X" + _currentWorkout.Circuits[i].Repetitions;
+				circuitText = CIRCUIT_NAME + " " + (i+1) + " - X" + _currentWorkout.Circuits[i].Repetitions;
 			}
 
 			circuitElement.Initialize(circuitText);
@@ -2557,8 +2554,8 @@ public class RoutineManager : MonoBehaviour
 
 			for(i = 0; i < routines.Count; ++i)
 			{
-				RoutineListButton routine = (RoutineListButton)Instantiate(_routineListButtonPrefab, Vector3.zero, Quaternion.identity);
-				_listView.AddElement(routine);
+				RoutineListButton button = (RoutineListButton)Instantiate(_routineListButtonPrefab, Vector3.zero, Quaternion.identity);
+				_listView.AddElement(button);
 			}
 			
 			if(routines.Count == 0)
@@ -2634,13 +2631,13 @@ public class RoutineManager : MonoBehaviour
 			{
 				if(category == Exercise.Category.CUSTOM)
 				{
-					CustomExerciseListButton exercise = (CustomExerciseListButton)Instantiate(_customExercisePrefab, Vector3.zero, Quaternion.identity);
-					_listView.AddElement(exercise);
+					CustomExerciseListButton button = (CustomExerciseListButton)Instantiate(_customExercisePrefab, Vector3.zero, Quaternion.identity);
+					_listView.AddElement(button);
 				}
 				else
 				{
-					ExerciseListButton exercise = (ExerciseListButton)Instantiate(_exerciseListButtonPrefab, Vector3.zero, Quaternion.identity);
-					_listView.AddElement(exercise);
+					ExerciseListButton button = (ExerciseListButton)Instantiate(_exerciseListButtonPrefab, Vector3.zero, Quaternion.identity);
+					_listView.AddElement(button);
 				}
 			}
 			
@@ -2670,23 +2667,23 @@ public class RoutineManager : MonoBehaviour
 	{
 		if(category == Exercise.Category.CUSTOM)
 		{
-			CustomExerciseListButton exercise = (CustomExerciseListButton)Instantiate(_customExercisePrefab, Vector3.zero, Quaternion.identity);
-			_listView.AddElement(exercise);
+			CustomExerciseListButton button = (CustomExerciseListButton)Instantiate(_customExercisePrefab, Vector3.zero, Quaternion.identity);
+			_listView.AddElement(button);
 			
 			if(setup)
 			{
-				exercise.Initialize(id, name);
+				button.Initialize(id, name);
 			}
 		}
 		else
 		{
-			ExerciseListButton exercise = (ExerciseListButton)Instantiate(_exerciseListButtonPrefab, Vector3.zero, Quaternion.identity);
-			_listView.AddElement(exercise);
+			ExerciseListButton button = (ExerciseListButton)Instantiate(_exerciseListButtonPrefab, Vector3.zero, Quaternion.identity);
+			_listView.AddElement(button);
 			
 			if(setup)
 			{
-				exercise.Initialize(id, name);
-				exercise.SetIcon(CategoryIconUtility.Instance.GetIcon(category));
+				button.Initialize(id, name);
+				button.SetIcon(CategoryIconUtility.Instance.GetIcon(category));
 			}
 		}
 	}
