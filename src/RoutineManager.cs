@@ -392,7 +392,6 @@ public class RoutineManager : MonoBehaviour
 		_monthlyWorkouts = new List<Workout>();
 		_scheduledRoutines = new List<ScheduledRoutine>();
 		_storedExercises = new List<ExerciseValue>();
-		_scheduledRoutines = new List<ScheduledRoutine>();
 		// These tables are created before LoadScheduledRoutines reads them.
 		_database.CreateTable<ScheduledRoutineTableItem>();
 		_database.CreateTable<ScheduledExercise>();
