@@ -447,56 +447,49 @@ public class Calendar : MonoBehaviour
 	/// </summary>
 	private void LoadMonth()
 	{
-		bool flag = true;
-		int num = -1;
-		// Hides the today highlight when leaving the current month; flag then stops today from
+		bool highlightToday = true;
+		int todayIndex = -1;
+		// Hides the today highlight when leaving the current month; highlightToday then stops today from
 		// being re-highlighted below.
 		if (_highlight.enabled && (currentDate.Month != _currentDisplayDate.Month || currentDate.Year != _currentDisplayDate.Year))
 		{
-			flag = false;
+			highlightToday = false;
 			_highlight.enabled = false;
 		}
 		_monthLabel.text = LocalizationDictionary.Instance.DateInfo.GetMonthName(_currentDisplayDate.Month).ToUpper() + " " + _currentDisplayDate.Year.ToString();
-		DateTime dateTime = new DateTime(_currentDisplayDate.Year, _currentDisplayDate.Month, 1);
-		int num2 = (int)dateTime.DayOfWeek;
-		int num3 = DateTime.DaysInMonth(_currentDisplayDate.Year, _currentDisplayDate.Month) + num2;
+		DateTime firstOfMonth = new DateTime(_currentDisplayDate.Year, _currentDisplayDate.Month, 1);
+		int firstCell = (int)firstOfMonth.DayOfWeek;
+		int endCell = DateTime.DaysInMonth(_currentDisplayDate.Year, _currentDisplayDate.Month) + firstCell;
 		int i = 0;
-		for (i = 0; i < num2; i++)
+		for (i = 0; i < firstCell; i++)
 		{
 			_calendarButtons[i].Deactivate();
 		}
-		List<Workout> workoutsForMonth = RoutineManager.Instance.GetWorkoutsForMonth(dateTime);
-		int num4 = 1;
-		DateTime dateTime2 = DateTime.Now;
-		for (i = num2; i < num3; i++)
+		List<Workout> workoutsForMonth = RoutineManager.Instance.GetWorkoutsForMonth(firstOfMonth);
+		int day = 1;
+		DateTime date = DateTime.Now;
+		for (i = firstCell; i < endCell; i++)
 		{
-			dateTime2 = dateTime.AddDays(num4 - 1);
+			date = firstOfMonth.AddDays(day - 1);
 			// One entry per workout that day, true when completed, in the order the month list
 			// returns them.
-			List<bool> list = new List<bool>();
+			List<bool> workoutCompletion = new List<bool>();
 			for (int j = 0; j < workoutsForMonth.Count; j++)
 			{
-				if (DateTimeExtensions.EqualityBasedOnDay(workoutsForMonth[j].Date, dateTime2))
+				if (DateTimeExtensions.EqualityBasedOnDay(workoutsForMonth[j].Date, date))
 				{
-					if (workoutsForMonth[j].Completed)
-					{
-						list.Add(true);
-					}
-					else
-					{
-						list.Add(false);
-					}
+					workoutCompletion.Add(workoutsForMonth[j].Completed);
 				}
 			}
-			_calendarButtons[i].SetInformation(num4, dateTime2, list);
+			_calendarButtons[i].SetInformation(day, date, workoutCompletion);
 			_calendarButtons[i].Activate();
-			if (flag && DateTimeExtensions.EqualityBasedOnDay(dateTime2, currentDate))
+			if (highlightToday && DateTimeExtensions.EqualityBasedOnDay(date, currentDate))
 			{
 				_highlight.enabled = true;
 				_highlight.rectTransform.anchoredPosition = (_calendarButtons[i].transform as RectTransform).anchoredPosition;
-				num = i;
+				todayIndex = i;
 			}
-			num4++;
+			day++;
 		}
 		for (; i < _calendarButtons.Length; i++)
 		{
@@ -504,9 +497,9 @@ public class Calendar : MonoBehaviour
 		}
 		// Selecting today's cell raises CalendarButton.selected, which loads that day's list while
 		// in calendar mode.
-		if (num != -1)
+		if (todayIndex != -1)
 		{
-			_calendarButtons[num].Selected();
+			_calendarButtons[todayIndex].Selected();
 		}
 		// Then loads the list for the displayed date, which may override the selection above.
 		LoadDay(_currentDisplayDate, _calendarView);
