@@ -19,7 +19,7 @@ public class Calendar : MonoBehaviour
 
 	private const string DATE_KEY = "8Bit_Date";
 
-	private const string WEEK_DATE = "8Bit_Week";
+	private const string WEEK_KEY = "8Bit_Week";
 
 	public Color _inProgressColor;
 
@@ -315,13 +315,13 @@ public class Calendar : MonoBehaviour
 			// Re-anchors to the Sunday on or before the new date, not to startOfWeek plus 7, so
 			// skipped weeks collapse into one event.
 			startOfWeek = CalculateStartOfWeek(currentDate);
-			if (saveData["8Bit_Week"] != null)
+			if (saveData[WEEK_KEY] != null)
 			{
-				saveData["8Bit_Week"] = startOfWeek.ToShortDateString();
+				saveData[WEEK_KEY] = startOfWeek.ToShortDateString();
 			}
 			else
 			{
-				saveData.AddData("8Bit_Week", startOfWeek.ToShortDateString());
+				saveData.AddData(WEEK_KEY, startOfWeek.ToShortDateString());
 			}
 		}
 	}
@@ -348,17 +348,17 @@ public class Calendar : MonoBehaviour
 	private void Load()
 	{
 		saveData = new SaveData("8Bit_Calendar");
-		if (saveData["8Bit_Date"] != null)
+		if (saveData[DATE_KEY] != null)
 		{
-			currentDate = DateTime.Parse((string)saveData["8Bit_Date"]);
+			currentDate = DateTime.Parse((string)saveData[DATE_KEY]);
 		}
 		else
 		{
 			currentDate = DateTime.Now;
 		}
-		if (saveData["8Bit_Week"] != null)
+		if (saveData[WEEK_KEY] != null)
 		{
-			startOfWeek = DateTime.Parse((string)saveData["8Bit_Week"]);
+			startOfWeek = DateTime.Parse((string)saveData[WEEK_KEY]);
 		}
 		else
 		{
@@ -369,8 +369,8 @@ public class Calendar : MonoBehaviour
 
 	private void Save()
 	{
-		saveData["8Bit_Date"] = currentDate.ToShortDateString();
-		saveData["8Bit_Week"] = startOfWeek.ToShortDateString();
+		saveData[DATE_KEY] = currentDate.ToShortDateString();
+		saveData[WEEK_KEY] = startOfWeek.ToShortDateString();
 		saveData.Save();
 	}
 
@@ -520,7 +520,7 @@ public class Calendar : MonoBehaviour
 				{
 					WorkoutButton workoutButton = (WorkoutButton)UnityEngine.Object.Instantiate(_workoutPrefab, Vector3.zero, Quaternion.identity);
 					view.AddElement(workoutButton);
-					if (view.name == "Calendar View")
+					if (view.name == CALENDAR_VIEW)
 					{
 						_normalBottom._uiElements.Add(workoutButton);
 					}
@@ -530,7 +530,7 @@ public class Calendar : MonoBehaviour
 			{
 				int num = view._listItems.Count - workoutsForDate.Count;
 				view.RemoveElements(num);
-				if (view.name == "Calendar View")
+				if (view.name == CALENDAR_VIEW)
 				{
 					_normalBottom._uiElements.RemoveRange(_normalBottom._uiElements.Count - num, num);
 				}
