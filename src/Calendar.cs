@@ -70,7 +70,7 @@ public class Calendar : MonoBehaviour
 	/// <summary>
 	/// Saturday has value 6, the last index of a Sunday-first week.
 	/// </summary>
-	private const DayOfWeek DAYS_IN_WEEK = DayOfWeek.Saturday;
+	private const DayOfWeek LAST_DAY_OF_WEEK = DayOfWeek.Saturday;
 
 	private static DateTime currentDate;
 
@@ -195,8 +195,8 @@ public class Calendar : MonoBehaviour
 	/// </summary>
 	public static DateTime CalculateStartOfWeek(DateTime dateTime)
 	{
-		int num = (int)dateTime.DayOfWeek;
-		TimeSpan timeSpan = dateTime.TimeOfDay + new TimeSpan(num * 24, 0, 0);
+		int daysSinceSunday = (int)dateTime.DayOfWeek;
+		TimeSpan timeSpan = dateTime.TimeOfDay + new TimeSpan(daysSinceSunday * 24, 0, 0);
 		return dateTime - timeSpan;
 	}
 
@@ -304,9 +304,9 @@ public class Calendar : MonoBehaviour
 	/// Only fires once at least seven whole days have passed since the stored week start, so a day
 	/// change inside the same week raises no week event.
 	/// </summary>
-	private void SendNewWeekEvent(DateTime currentDate)
+	private void SendNewWeekEvent(DateTime date)
 	{
-		if ((currentDate - startOfWeek).Days >= 7)
+		if ((date - startOfWeek).Days >= 7)
 		{
 			if (Calendar.newWeekEvent != null)
 			{
@@ -314,7 +314,7 @@ public class Calendar : MonoBehaviour
 			}
 			// Re-anchors to the Sunday on or before the new date, not to startOfWeek plus 7, so
 			// skipped weeks collapse into one event.
-			startOfWeek = CalculateStartOfWeek(currentDate);
+			startOfWeek = CalculateStartOfWeek(date);
 			if (saveData[WEEK_KEY] != null)
 			{
 				saveData[WEEK_KEY] = startOfWeek.ToShortDateString();
@@ -528,11 +528,11 @@ public class Calendar : MonoBehaviour
 			}
 			else
 			{
-				int num = view._listItems.Count - workoutsForDate.Count;
-				view.RemoveElements(num);
+				int surplus = view._listItems.Count - workoutsForDate.Count;
+				view.RemoveElements(surplus);
 				if (view.name == CALENDAR_VIEW)
 				{
-					_normalBottom._uiElements.RemoveRange(_normalBottom._uiElements.Count - num, num);
+					_normalBottom._uiElements.RemoveRange(_normalBottom._uiElements.Count - surplus, surplus);
 				}
 			}
 		}
