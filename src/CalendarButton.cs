@@ -48,29 +48,29 @@ public class CalendarButton : UIButton
 		_text.text = day.ToString();
 		_workouts = workoutCompletion.Count;
 		_date = date;
-		int num = 0;
-		int num2 = Mathf.Min(_workouts, _goalImages.Length);
-		for (num = 0; num < num2; num++)
+		int i = 0;
+		int shownDots = Mathf.Min(_workouts, _goalImages.Length);
+		for (i = 0; i < shownDots; i++)
 		{
-			_goalImages[num].Activate();
-			if (workoutCompletion[num])
+			_goalImages[i].Activate();
+			if (workoutCompletion[i])
 			{
-				_goalImages[num]._image.color = CompleteColor;
+				_goalImages[i]._image.color = CompleteColor;
 			}
 			else if (DateTime.Now.Date <= date.Date)
 			{
-				_goalImages[num]._image.color = InProgressColor;
+				_goalImages[i]._image.color = InProgressColor;
 			}
 			else
 			{
-				_goalImages[num]._image.color = FailedColor;
+				_goalImages[i]._image.color = FailedColor;
 			}
 		}
 		// Walks from the end down to the workout count, hiding unused dots; none are hidden when
 		// the workouts fill every image.
-		for (num = _goalImages.Length - 1; num >= _workouts; num--)
+		for (i = _goalImages.Length - 1; i >= _workouts; i--)
 		{
-			_goalImages[num].Deactivate();
+			_goalImages[i].Deactivate();
 		}
 	}
 
