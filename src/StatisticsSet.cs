@@ -219,7 +219,7 @@ public class StatisticsSet
             int diff = (today.Year - MonthlyData[LAST_ITEM].Date.Year) * 12 + today.Month - MonthlyData[LAST_ITEM].Date.Month;
             int i = 0;
 
-            if (diff > 6 || diff < 0)
+            if (diff > LAST_ITEM || diff < 0)
             {
                 // When every bucket is out of range, or the clock was set back, the older buckets
                 // are re-dated back from the previous month, starting at slot 5, and zeroed.
