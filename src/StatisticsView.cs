@@ -165,9 +165,9 @@ public class StatisticsView : UIView
     /// Entry point for choosing a metric. Unlike the parameterless overload, it always reloads the
     /// daily view even if the state is already DAILY.
     /// </summary>
-    public void LoadDailyData(int data)
+    public void LoadDailyData(int index)
     {
-        _dataIndex = data;
+        _dataIndex = index;
 
         StatisticsSet set = GetSetForIndex(_dataIndex);
         SetupDailyData(GetSetForIndex(_dataIndex));
