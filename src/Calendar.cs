@@ -19,7 +19,7 @@ public class Calendar : MonoBehaviour
 
 	private const string DATE_KEY = "8Bit_Date";
 
-	private const string WEEK_DATE = "8Bit_Week";
+	private const string WEEK_KEY = "8Bit_Week";
 
 	public Color _inProgressColor;
 
@@ -70,7 +70,7 @@ public class Calendar : MonoBehaviour
 	/// <summary>
 	/// Saturday has value 6, the last index of a Sunday-first week.
 	/// </summary>
-	private const DayOfWeek DAYS_IN_WEEK = DayOfWeek.Saturday;
+	private const DayOfWeek LAST_DAY_OF_WEEK = DayOfWeek.Saturday;
 
 	private static DateTime currentDate;
 
@@ -195,8 +195,8 @@ public class Calendar : MonoBehaviour
 	/// </summary>
 	public static DateTime CalculateStartOfWeek(DateTime dateTime)
 	{
-		int num = (int)dateTime.DayOfWeek;
-		TimeSpan timeSpan = dateTime.TimeOfDay + new TimeSpan(num * 24, 0, 0);
+		int daysSinceSunday = (int)dateTime.DayOfWeek;
+		TimeSpan timeSpan = dateTime.TimeOfDay + new TimeSpan(daysSinceSunday * 24, 0, 0);
 		return dateTime - timeSpan;
 	}
 
@@ -304,9 +304,9 @@ public class Calendar : MonoBehaviour
 	/// Only fires once at least seven whole days have passed since the stored week start, so a day
 	/// change inside the same week raises no week event.
 	/// </summary>
-	private void SendNewWeekEvent(DateTime currentDate)
+	private void SendNewWeekEvent(DateTime date)
 	{
-		if ((currentDate - startOfWeek).Days >= 7)
+		if ((date - startOfWeek).Days >= 7)
 		{
 			if (Calendar.newWeekEvent != null)
 			{
@@ -314,14 +314,14 @@ public class Calendar : MonoBehaviour
 			}
 			// Re-anchors to the Sunday on or before the new date, not to startOfWeek plus 7, so
 			// skipped weeks collapse into one event.
-			startOfWeek = CalculateStartOfWeek(currentDate);
-			if (saveData["8Bit_Week"] != null)
+			startOfWeek = CalculateStartOfWeek(date);
+			if (saveData[WEEK_KEY] != null)
 			{
-				saveData["8Bit_Week"] = startOfWeek.ToShortDateString();
+				saveData[WEEK_KEY] = startOfWeek.ToShortDateString();
 			}
 			else
 			{
-				saveData.AddData("8Bit_Week", startOfWeek.ToShortDateString());
+				saveData.AddData(WEEK_KEY, startOfWeek.ToShortDateString());
 			}
 		}
 	}
@@ -348,17 +348,17 @@ public class Calendar : MonoBehaviour
 	private void Load()
 	{
 		saveData = new SaveData("8Bit_Calendar");
-		if (saveData["8Bit_Date"] != null)
+		if (saveData[DATE_KEY] != null)
 		{
-			currentDate = DateTime.Parse((string)saveData["8Bit_Date"]);
+			currentDate = DateTime.Parse((string)saveData[DATE_KEY]);
 		}
 		else
 		{
 			currentDate = DateTime.Now;
 		}
-		if (saveData["8Bit_Week"] != null)
+		if (saveData[WEEK_KEY] != null)
 		{
-			startOfWeek = DateTime.Parse((string)saveData["8Bit_Week"]);
+			startOfWeek = DateTime.Parse((string)saveData[WEEK_KEY]);
 		}
 		else
 		{
@@ -369,8 +369,8 @@ public class Calendar : MonoBehaviour
 
 	private void Save()
 	{
-		saveData["8Bit_Date"] = currentDate.ToShortDateString();
-		saveData["8Bit_Week"] = startOfWeek.ToShortDateString();
+		saveData[DATE_KEY] = currentDate.ToShortDateString();
+		saveData[WEEK_KEY] = startOfWeek.ToShortDateString();
 		saveData.Save();
 	}
 
@@ -447,56 +447,49 @@ public class Calendar : MonoBehaviour
 	/// </summary>
 	private void LoadMonth()
 	{
-		bool flag = true;
-		int num = -1;
-		// Hides the today highlight when leaving the current month; flag then stops today from
+		bool highlightToday = true;
+		int todayIndex = -1;
+		// Hides the today highlight when leaving the current month; highlightToday then stops today from
 		// being re-highlighted below.
 		if (_highlight.enabled && (currentDate.Month != _currentDisplayDate.Month || currentDate.Year != _currentDisplayDate.Year))
 		{
-			flag = false;
+			highlightToday = false;
 			_highlight.enabled = false;
 		}
 		_monthLabel.text = LocalizationDictionary.Instance.DateInfo.GetMonthName(_currentDisplayDate.Month).ToUpper() + " " + _currentDisplayDate.Year.ToString();
-		DateTime dateTime = new DateTime(_currentDisplayDate.Year, _currentDisplayDate.Month, 1);
-		int num2 = (int)dateTime.DayOfWeek;
-		int num3 = DateTime.DaysInMonth(_currentDisplayDate.Year, _currentDisplayDate.Month) + num2;
+		DateTime firstOfMonth = new DateTime(_currentDisplayDate.Year, _currentDisplayDate.Month, 1);
+		int firstCell = (int)firstOfMonth.DayOfWeek;
+		int endCell = DateTime.DaysInMonth(_currentDisplayDate.Year, _currentDisplayDate.Month) + firstCell;
 		int i = 0;
-		for (i = 0; i < num2; i++)
+		for (i = 0; i < firstCell; i++)
 		{
 			_calendarButtons[i].Deactivate();
 		}
-		List<Workout> workoutsForMonth = RoutineManager.Instance.GetWorkoutsForMonth(dateTime);
-		int num4 = 1;
-		DateTime dateTime2 = DateTime.Now;
-		for (i = num2; i < num3; i++)
+		List<Workout> workoutsForMonth = RoutineManager.Instance.GetWorkoutsForMonth(firstOfMonth);
+		int day = 1;
+		DateTime date = DateTime.Now;
+		for (i = firstCell; i < endCell; i++)
 		{
-			dateTime2 = dateTime.AddDays(num4 - 1);
+			date = firstOfMonth.AddDays(day - 1);
 			// One entry per workout that day, true when completed, in the order the month list
 			// returns them.
-			List<bool> list = new List<bool>();
+			List<bool> workoutCompletion = new List<bool>();
 			for (int j = 0; j < workoutsForMonth.Count; j++)
 			{
-				if (DateTimeExtensions.EqualityBasedOnDay(workoutsForMonth[j].Date, dateTime2))
+				if (DateTimeExtensions.EqualityBasedOnDay(workoutsForMonth[j].Date, date))
 				{
-					if (workoutsForMonth[j].Completed)
-					{
-						list.Add(true);
-					}
-					else
-					{
-						list.Add(false);
-					}
+					workoutCompletion.Add(workoutsForMonth[j].Completed);
 				}
 			}
-			_calendarButtons[i].SetInformation(num4, dateTime2, list);
+			_calendarButtons[i].SetInformation(day, date, workoutCompletion);
 			_calendarButtons[i].Activate();
-			if (flag && DateTimeExtensions.EqualityBasedOnDay(dateTime2, currentDate))
+			if (highlightToday && DateTimeExtensions.EqualityBasedOnDay(date, currentDate))
 			{
 				_highlight.enabled = true;
 				_highlight.rectTransform.anchoredPosition = (_calendarButtons[i].transform as RectTransform).anchoredPosition;
-				num = i;
+				todayIndex = i;
 			}
-			num4++;
+			day++;
 		}
 		for (; i < _calendarButtons.Length; i++)
 		{
@@ -504,9 +497,9 @@ public class Calendar : MonoBehaviour
 		}
 		// Selecting today's cell raises CalendarButton.selected, which loads that day's list while
 		// in calendar mode.
-		if (num != -1)
+		if (todayIndex != -1)
 		{
-			_calendarButtons[num].Selected();
+			_calendarButtons[todayIndex].Selected();
 		}
 		// Then loads the list for the displayed date, which may override the selection above.
 		LoadDay(_currentDisplayDate, _calendarView);
@@ -527,7 +520,7 @@ public class Calendar : MonoBehaviour
 				{
 					WorkoutButton workoutButton = (WorkoutButton)UnityEngine.Object.Instantiate(_workoutPrefab, Vector3.zero, Quaternion.identity);
 					view.AddElement(workoutButton);
-					if (view.name == "Calendar View")
+					if (view.name == CALENDAR_VIEW)
 					{
 						_normalBottom._uiElements.Add(workoutButton);
 					}
@@ -535,11 +528,11 @@ public class Calendar : MonoBehaviour
 			}
 			else
 			{
-				int num = view._listItems.Count - workoutsForDate.Count;
-				view.RemoveElements(num);
-				if (view.name == "Calendar View")
+				int surplus = view._listItems.Count - workoutsForDate.Count;
+				view.RemoveElements(surplus);
+				if (view.name == CALENDAR_VIEW)
 				{
-					_normalBottom._uiElements.RemoveRange(_normalBottom._uiElements.Count - num, num);
+					_normalBottom._uiElements.RemoveRange(_normalBottom._uiElements.Count - surplus, surplus);
 				}
 			}
 		}
