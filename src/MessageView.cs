@@ -140,18 +140,18 @@ public class MessageView : UIListView {
 			
 			// Team items are appended first and friend items after them; each initializer gets the
 			// count from before its own items were added, so it indexes its data from zero.
-			int tempLIcount = _listItems.Count;
+			int startIndex = _listItems.Count;
 			InstantiateTeamListObjects();
 			
-			InitializeTeamListObjects(tempLIcount);
+			InitializeTeamListObjects(startIndex);
 			
 			
-			tempLIcount = _listItems.Count;
+			startIndex = _listItems.Count;
 
 			InstantiateFriendsListObjects();
 			
 			
-			InitializeFriendsListObjects(tempLIcount);
+			InitializeFriendsListObjects(startIndex);
 			
 			// The notification pass relies on the data indexes being set by GetInviteData and
 			// GetFriendInviteData.
@@ -350,8 +350,7 @@ public class MessageView : UIListView {
 				
 		// The inbox entry keeps the same GUID that RemoveFriendInvite used, so Accept, Decline and
 		// Delete can find it by that GUID.
-		PrivateMessageInfo temp = new PrivateMessageInfo(_senderName, header, message, _currentGuid, isInvite);
-		_messages.Add(temp);
+		_messages.Add(new PrivateMessageInfo(_senderName, header, message, _currentGuid, isInvite));
 		
 		// Device notifications go out only on timed polls, so manual refreshes do not notify
 		// again.
@@ -382,8 +381,7 @@ public class MessageView : UIListView {
 		string header = TEAM_INVITE_KEY;
 		string message = Helper.InsertValuesIntoString(TEAM_INVITE_BODY, _tempTeamName);
 			
-		PrivateMessageInfo temp = new PrivateMessageInfo(_tempTeamName, header, message, _currentGuid, true);
-		_messages.Add(temp);
+		_messages.Add(new PrivateMessageInfo(_tempTeamName, header, message, _currentGuid, true));
 		
 		if (_timerPoll) {
 			ELANNotification notification = new ELANNotification();
@@ -406,10 +404,10 @@ public class MessageView : UIListView {
 		// group's own count.
 		if (_listItems.Count < _teamInviteData.TeamName.Count+_friendInviteData.Sender.Count+_friendInviteData.AcceptedList.Count) {
 			for (int i = 0; i < _friendInviteData.Sender.Count+_friendInviteData.AcceptedList.Count; i++) {
-				UIMessage temp = (UIMessage)GameObject.Instantiate(_messagePrefab, Vector3.zero, Quaternion.identity);
-				temp.loadMessage += LoadMessage;
-				temp.deleteMessage += DeleteMessage;
-				AddElement(temp);
+				UIMessage listItem = (UIMessage)GameObject.Instantiate(_messagePrefab, Vector3.zero, Quaternion.identity);
+				listItem.loadMessage += LoadMessage;
+				listItem.deleteMessage += DeleteMessage;
+				AddElement(listItem);
 			}
 		} else if (_listItems.Count > _teamInviteData.TeamName.Count+_friendInviteData.Sender.Count+_friendInviteData.AcceptedList.Count) {
 			RemoveElements(_listItems.Count-(_teamInviteData.TeamName.Count+_friendInviteData.Sender.Count+_friendInviteData.AcceptedList.Count));
@@ -420,10 +418,10 @@ public class MessageView : UIListView {
 		if (_listItems.Count < _teamInviteData.TeamName.Count+_friendInviteData.Sender.Count+_friendInviteData.AcceptedList.Count) {
 			// Adds one list item per team name, each wired to load and delete through its GUID.
 			for (int i = 0; i < _teamInviteData.TeamName.Count; i++) {
-				UIMessage temp = (UIMessage)GameObject.Instantiate(_messagePrefab, Vector3.zero, Quaternion.identity);
-				temp.loadMessage += LoadMessage;
-				temp.deleteMessage += DeleteMessage;
-				AddElement(temp);
+				UIMessage listItem = (UIMessage)GameObject.Instantiate(_messagePrefab, Vector3.zero, Quaternion.identity);
+				listItem.loadMessage += LoadMessage;
+				listItem.deleteMessage += DeleteMessage;
+				AddElement(listItem);
 			}
 		} else if (_listItems.Count > _teamInviteData.TeamName.Count+_friendInviteData.Sender.Count+_friendInviteData.AcceptedList.Count) {
 			RemoveElements(_listItems.Count-(_teamInviteData.TeamName.Count+_friendInviteData.Sender.Count+_friendInviteData.AcceptedList.Count));
@@ -436,18 +434,18 @@ public class MessageView : UIListView {
 				_emptyListItem.Activate();	
 			}
 		} else {
-			string message = string.Empty;
+			string sender = string.Empty;
 			bool evenIndex = true;
 			for (int i = startIndex; i < _listItems.Count; i++) {
 				evenIndex = (i%2 == 0);
 				// Matches the ordering of ContinueFriendInviteGetData: Sender entries come first,
 				// then AcceptedList entries.
-				message = ((i-startIndex) < _friendInviteData.Sender.Count) ? _friendInviteData.Sender[i-startIndex] : _friendInviteData.AcceptedList[(i-startIndex) - _friendInviteData.Sender.Count];
+				sender = ((i-startIndex) < _friendInviteData.Sender.Count) ? _friendInviteData.Sender[i-startIndex] : _friendInviteData.AcceptedList[(i-startIndex) - _friendInviteData.Sender.Count];
 				// A fresh GUID is made per item and appended to the data's GUID list, tying the
 				// list row to its message.
 				string guid = Guid.NewGuid().ToString();
 				_friendInviteData.GUID.Add(guid);
-				(_listItems[i] as UIMessage).Initialize(guid, message);
+				(_listItems[i] as UIMessage).Initialize(guid, sender);
 				(_listItems[i] as UIMessage).SetBackground(evenIndex ? _evenItem : _oddITem, evenIndex ? 1.0f : 0.15f);
 			}
 		}
@@ -459,14 +457,14 @@ public class MessageView : UIListView {
 				_emptyListItem.Activate();	
 			}
 		} else {
-			string message = string.Empty;
+			string teamName = string.Empty;
 			bool evenIndex = true;
 			for (int i = startIndex; i < _listItems.Count; i++) {
 				evenIndex = (i%2 == 0);
-				message = _teamInviteData.TeamName[i-startIndex];
+				teamName = _teamInviteData.TeamName[i-startIndex];
 				string guid = Guid.NewGuid().ToString();
 				_teamInviteData.GUID.Add(guid);
-				(_listItems[i] as UIMessage).Initialize(guid, message);
+				(_listItems[i] as UIMessage).Initialize(guid, teamName);
 				(_listItems[i] as UIMessage).SetBackground(evenIndex ? _evenItem : _oddITem, evenIndex ? 1.0f : 0.15f);
 			}
 		}
@@ -570,8 +568,7 @@ public class MessageView : UIListView {
 		// Goes backwards because ClearMessage removes entries from _messages during the loop.
 		for (int i = _messages.Count - 1; i >= 0; i--)
 		{
-			PrivateMessageInfo temp = _messages[i];
-			ClearMessage(temp);
+			ClearMessage(_messages[i]);
 		}
 		// The open message goes with the list, so its text and buttons go too.
 		MessageHeader.Text = string.Empty;
@@ -598,17 +595,17 @@ public class MessageView : UIListView {
 	/// The tapped message stands in as the current one while its invite is removed.
 	/// </summary>
 	private void DeleteMessage(string guid) {
-		PrivateMessageInfo temp = _messages.First(x=>x.GUID == guid);
+		PrivateMessageInfo message = _messages.First(x=>x.GUID == guid);
 		PrivateMessageInfo shown = _currentMessage;
-		_currentMessage = temp;
-		if (temp.MessageHeader == FRIEND_REQUEST_KEY) {
+		_currentMessage = message;
+		if (message.MessageHeader == FRIEND_REQUEST_KEY) {
 			RemoveFriendInvite();
-		} else if (temp.MessageHeader == TEAM_INVITE_KEY && LanlevexFitUser.CurrentUser != null) {
+		} else if (message.MessageHeader == TEAM_INVITE_KEY && LanlevexFitUser.CurrentUser != null) {
 			MarkTeamInviteForDeletion();
 		}
-		_currentMessage = shown == temp ? null : shown;
+		_currentMessage = shown == message ? null : shown;
 		
-		ClearMessage(temp);
+		ClearMessage(message);
 	    
 		if (_listItems.Count == 0) {
 			if (_emptyListItem) {
@@ -623,11 +620,11 @@ public class MessageView : UIListView {
 	/// </summary>
 	private void ClearMessage(PrivateMessageInfo message) {
 		_messages.Remove(message);
-		UIMessage tempMessage = (UIMessage)_listItems.First(x => ((UIMessage)x).GUID == message.GUID);
-		tempMessage.loadMessage -= LoadMessage;
-		tempMessage.deleteMessage -= DeleteMessage;
-		_listItems.Remove(tempMessage);
-		GameObject.Destroy(tempMessage.gameObject);
+		UIMessage listItem = (UIMessage)_listItems.First(x => ((UIMessage)x).GUID == message.GUID);
+		listItem.loadMessage -= LoadMessage;
+		listItem.deleteMessage -= DeleteMessage;
+		_listItems.Remove(listItem);
+		GameObject.Destroy(listItem.gameObject);
 	}
 	
 	void LanguageChanged() {
