@@ -85,7 +85,7 @@ public class Team : UIListView {
 	/// True only when the index is past two chunks, e.g. 37 or more with chunks of 18; 36 gives
 	/// exactly 2 and is false.
 	/// </summary>
-	public bool ShouldLoadPrev { get { return _feedItemIndex > 0 && (_feedItemIndex/(float)ITEMS_PER_FEED_CHUNK) > 2f ; } }
+	public bool ShouldLoadPrev { get { return _feedItemIndex > 0 && (_feedItemIndex/(float)ITEMS_PER_FEED_CHUNK) > MAX_FEED_CHUNKS ; } }
 	private const float BOTTOM_FLIP_POS = 0.06f;
 	private const string OWNER_KEY = "Owner";
 	private const string MESSAGE_KEY = "Content";
@@ -157,7 +157,7 @@ public class Team : UIListView {
 		// On re-entry, trim the feed back to the first 20 items and rewind the prefix cursor to
 		// where the first full load ended. RemoveRange throws if fewer than 20 items are held.
 		if(_initialMaxPrefix != -1){
-			_info.Feed.RemoveRange(20, _info.Feed.Count-20);
+			_info.Feed.RemoveRange(ITEMS_PER_LOAD, _info.Feed.Count-ITEMS_PER_LOAD);
 			_prefixIndex = _initialMaxPrefix;
 			_prefixHasMore = _previousPrefixStatus;
 			AWSBinding.Instance.ResetSearch();
@@ -485,15 +485,15 @@ public class Team : UIListView {
 
 	private void LeaveConfirm () {
 		if(_info != null && _info.Members != null && LanlevexFitUser.CurrentUser != null){
-			string _userID = LanlevexFitUser.CurrentUser.Username;
-			Debug.Log ("UserID: "+_userID);
-			_info.Members.Remove (_userID);
+			string username = LanlevexFitUser.CurrentUser.Username;
+			Debug.Log ("UserID: "+username);
+			_info.Members.Remove (username);
 			Debug.Log ("Member Count: "+_info.Members.Count);
 			// The last member out clears the owner; if the owner leaves, ownership passes to the
 			// first remaining member.
 			if(_info.Members.Count < 1)
 				_info.OwnerID = string.Empty;
-			else if(_info.OwnerID == _userID)
+			else if(_info.OwnerID == username)
 				_info.OwnerID = _info.Members[0];
 			AWSBinding.Instance.UpdateTeam (_info);
 			// Delete local store of the team
