@@ -430,7 +430,7 @@ namespace RoutineEditor
 		{
 			// Empty or invalid input gives a one-week program.
 			if(length == string.Empty || length == null || !int.TryParse(length, out _routineLength)) {
-				_routineLength = 1;
+				_routineLength = DEFAULT_LENGTH;
 			}
 
 			if(_routineIndex != INVALID) {
@@ -499,7 +499,7 @@ namespace RoutineEditor
 			newRoutine.GUID = Guid.NewGuid().ToString();
 			newRoutine.Description = string.Empty;
 			newRoutine.ProductId = string.Empty;
-			_routineLength = 1;
+			_routineLength = DEFAULT_LENGTH;
 			_routineData.AddRoutine(newRoutine);
 			
 			CreateRoutineListElement(newRoutine);
@@ -1288,7 +1288,7 @@ namespace RoutineEditor
 			ExerciseValue value = null;
 
 			// With no program selected, values go to _tempRoutine instead of RoutineData.
-			if(_routineIndex == -1) {
+			if(_routineIndex == INVALID) {
 				value = _tempRoutine.Week[_currentDayOfWeek].GetValueForIndex(index);
 			} else {
 				value = _routineData.Routines[_routineIndex].Week[_currentDayOfWeek].GetValueForIndex(index);
@@ -1355,7 +1355,7 @@ namespace RoutineEditor
 				_routineData.Cycles[_circuitIndex].ExerciseValues.Add(value);
 				InstantiateCircuitExercise(value);
 			} else {
-				if(_routineIndex == -1) {
+				if(_routineIndex == INVALID) {
 					_tempRoutine.Week[_currentDayOfWeek].AddValue(value);
 				} else {
 					_routineData.Routines[_routineIndex].Week[_currentDayOfWeek].AddValue(value);
@@ -1384,7 +1384,7 @@ namespace RoutineEditor
 				// The rows are rebuilt, so each keeps the position of its value.
 				LoadCircuit(_routineData.Cycles[_circuitIndex]);
 			} else {
-				if(_routineIndex == -1) {
+				if(_routineIndex == INVALID) {
 					_tempRoutine.Week[_currentDayOfWeek].RemoveValue(_orderedIndex);
 				} else {
 					_routineData.Routines[_routineIndex].Week[_currentDayOfWeek].RemoveValue(_orderedIndex);
@@ -1402,7 +1402,7 @@ namespace RoutineEditor
 			if(_flowState == UIFlow.CIRCUIT) {
 				_routineData.Cycles[_circuitIndex].SetValue(value, _circuitOrderIndex);
 			} else {
-				if(_routineIndex == -1) {
+				if(_routineIndex == INVALID) {
 					_tempRoutine.Week[_currentDayOfWeek].SetValue(_orderedIndex, value);
 				} else {
 					_routineData.Routines[_routineIndex].Week[_currentDayOfWeek].SetValue(_orderedIndex, value);
