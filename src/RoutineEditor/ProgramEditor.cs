@@ -634,11 +634,11 @@ namespace RoutineEditor
 
 		private void InstantiateCircuitElement(Cycle circuit)
 		{
-			var routineElement = Instantiate(_exercisePrefab, Vector3.zero, Quaternion.identity) as ListElement;
-			routineElement.Initialize(circuit.Name, circuit.UID);
-			routineElement.selected += CircuitSelected;
-			_circuitView.AddElement(routineElement);
-			_circuitElements.Add(circuit.UID, routineElement);
+			var circuitElement = Instantiate(_exercisePrefab, Vector3.zero, Quaternion.identity) as ListElement;
+			circuitElement.Initialize(circuit.Name, circuit.UID);
+			circuitElement.selected += CircuitSelected;
+			_circuitView.AddElement(circuitElement);
+			_circuitElements.Add(circuit.UID, circuitElement);
 		}
 		#endregion
 
@@ -835,47 +835,47 @@ namespace RoutineEditor
 			exercise.Description = reader.ReadString();
 
 			reader.ReadToNextSibling("Sets");
-			var setsAsString = 0;
-			int.TryParse(reader.ReadString(), out setsAsString);
-			exercise.Sets = setsAsString;
+			var number = 0;
+			int.TryParse(reader.ReadString(), out number);
+			exercise.Sets = number;
 			
 			reader.ReadToNextSibling("Reps");
-			setsAsString = 0;
-			int.TryParse(reader.ReadString(), out setsAsString);
-			exercise.Reps = setsAsString;
+			number = 0;
+			int.TryParse(reader.ReadString(), out number);
+			exercise.Reps = number;
 
 			reader.ReadToNextSibling("Length");
-			setsAsString = 0;
-			int.TryParse(reader.ReadString(), out setsAsString);
-			exercise.Length = setsAsString;
+			number = 0;
+			int.TryParse(reader.ReadString(), out number);
+			exercise.Length = number;
 
 			reader.ReadToNextSibling("Toughness");
-			var temp = reader.ReadString();
+			var enumName = reader.ReadString();
 			
 			// An empty value falls back to EASY. Category falls back to SPORTS and tag to NONE.
-			if(temp == string.Empty) {
-				temp = Exercise.Difficulty.EASY.ToString();
+			if(enumName == string.Empty) {
+				enumName = Exercise.Difficulty.EASY.ToString();
 			}
 			
-			exercise.Toughness = EnumUtility.ParseEnum<Exercise.Difficulty>(temp);
+			exercise.Toughness = EnumUtility.ParseEnum<Exercise.Difficulty>(enumName);
 			
 			reader.ReadToNextSibling("ExerciseCategory");
-			temp = reader.ReadString();
+			enumName = reader.ReadString();
 			
-			if(temp == string.Empty) {
-				temp = Exercise.Category.SPORTS.ToString();
+			if(enumName == string.Empty) {
+				enumName = Exercise.Category.SPORTS.ToString();
 			}
 			
-			exercise.ExerciseCategory = EnumUtility.ParseEnum<Exercise.Category>(temp);
+			exercise.ExerciseCategory = EnumUtility.ParseEnum<Exercise.Category>(enumName);
 
 			reader.ReadToNextSibling("ExerciseTag");
-			temp = reader.ReadString();
+			enumName = reader.ReadString();
 			
-			if(temp == string.Empty) {
-				temp = Exercise.Tag.NONE.ToString();
+			if(enumName == string.Empty) {
+				enumName = Exercise.Tag.NONE.ToString();
 			}
 			
-			exercise.ExerciseTag = EnumUtility.ParseEnum<Exercise.Tag>(temp);
+			exercise.ExerciseTag = EnumUtility.ParseEnum<Exercise.Tag>(enumName);
 
 			return exercise;
 		}
@@ -1172,16 +1172,16 @@ namespace RoutineEditor
 		{
 			// Selecting the program already shown skips rebuilding the week elements.
 			if(_lastRoutineId != guid) {
-				var routineData = _routineData.GetRoutineWithId(guid);
-				_routineIndex = routineData.Index;
-				_routineNameField.text = routineData.Routine.Name;
-				_routineDescriptionField.text = routineData.Routine.Description;
-				_routineLengthField.text = routineData.Routine.Length.ToString();
-				_routineLength = routineData.Routine.Length;
+				var routineInfo = _routineData.GetRoutineWithId(guid);
+				_routineIndex = routineInfo.Index;
+				_routineNameField.text = routineInfo.Routine.Name;
+				_routineDescriptionField.text = routineInfo.Routine.Description;
+				_routineLengthField.text = routineInfo.Routine.Length.ToString();
+				_routineLength = routineInfo.Routine.Length;
 				
-				_routineProductIdField.text = routineData.Routine.ProductId;
+				_routineProductIdField.text = routineInfo.Routine.ProductId;
 				
-				switch(routineData.Routine.Category) {
+				switch(routineInfo.Routine.Category) {
 				case Exercise.Category.ABS:
 					_routineAbsToggle.isOn = true;
 					break;
