@@ -942,16 +942,15 @@ namespace RoutineEditor
             }
 
 			
-			var exercisesByCategory = new List<Exercise>();
 			// This is the same list as _routineData.Exercises. OrderBy below returns a new list,
 			// so the stored exercises keep file order and _exerciseIndex still refers to that
 			// order.
-			exercisesByCategory = _routineData.Exercises;
+			var exercisesByName = _routineData.Exercises;
 
-			exercisesByCategory = exercisesByCategory.OrderBy(o => o.Name).ToList();
+			exercisesByName = exercisesByName.OrderBy(o => o.Name).ToList();
 
-			for (var i = 0; i < exercisesByCategory.Count; i++) {
-				CreateExerciseListElement(exercisesByCategory[i]);
+			for (var i = 0; i < exercisesByName.Count; i++) {
+				CreateExerciseListElement(exercisesByName[i]);
 			}
 
 			// Makes sure a program is always selected. With no programs loaded, one is created.
@@ -1049,14 +1048,7 @@ namespace RoutineEditor
 			
 			if(exercise != null)
 			{
-				if(_routineIndex == INVALID)
-				{
-					weekEx.Initialize(exercise, _weekdays[(int)dayOfWeek].GetLastIndex(), dayOfWeek);
-				}
-				else
-				{
-					weekEx.Initialize(exercise, _weekdays[(int)dayOfWeek].GetLastIndex(), dayOfWeek);
-				}
+				weekEx.Initialize(exercise, _weekdays[(int)dayOfWeek].GetLastIndex(), dayOfWeek);
 			}
 		}
 		
@@ -1303,11 +1295,7 @@ namespace RoutineEditor
 		{
 			_exerciseCategoryAlert.Close();
 
-			var exercisesByCategory = new List<Exercise>((from e in _routineData.Exercises select new
-			                                              {
-				e,
-				cat = category
-			} into a where a.e.ExerciseCategory == a.cat select a.e));
+			var exercisesByCategory = new List<Exercise>(from e in _routineData.Exercises where e.ExerciseCategory == category select e);
 
 			exercisesByCategory = exercisesByCategory.OrderBy(x => x.Name).ToList();
 
