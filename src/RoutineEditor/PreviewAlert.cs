@@ -101,7 +101,7 @@ namespace RoutineEditor
         {
             if (confirmed != null)
             {
-                // If ExerciseValue is a struct, listeners get a copy of the edited value.
+                // Listeners get the same ExerciseValue the fields wrote into, not a copy.
                 confirmed(_value);
             }
 
