@@ -430,7 +430,7 @@ namespace RoutineEditor
 		{
 			// Empty or invalid input gives a one-week program.
 			if(length == string.Empty || length == null || !int.TryParse(length, out _routineLength)) {
-				_routineLength = 1;
+				_routineLength = DEFAULT_LENGTH;
 			}
 
 			if(_routineIndex != INVALID) {
@@ -499,7 +499,7 @@ namespace RoutineEditor
 			newRoutine.GUID = Guid.NewGuid().ToString();
 			newRoutine.Description = string.Empty;
 			newRoutine.ProductId = string.Empty;
-			_routineLength = 1;
+			_routineLength = DEFAULT_LENGTH;
 			_routineData.AddRoutine(newRoutine);
 			
 			CreateRoutineListElement(newRoutine);
@@ -634,11 +634,11 @@ namespace RoutineEditor
 
 		private void InstantiateCircuitElement(Cycle circuit)
 		{
-			var routineElement = Instantiate(_exercisePrefab, Vector3.zero, Quaternion.identity) as ListElement;
-			routineElement.Initialize(circuit.Name, circuit.UID);
-			routineElement.selected += CircuitSelected;
-			_circuitView.AddElement(routineElement);
-			_circuitElements.Add(circuit.UID, routineElement);
+			var circuitElement = Instantiate(_exercisePrefab, Vector3.zero, Quaternion.identity) as ListElement;
+			circuitElement.Initialize(circuit.Name, circuit.UID);
+			circuitElement.selected += CircuitSelected;
+			_circuitView.AddElement(circuitElement);
+			_circuitElements.Add(circuit.UID, circuitElement);
 		}
 		#endregion
 
@@ -835,47 +835,47 @@ namespace RoutineEditor
 			exercise.Description = reader.ReadString();
 
 			reader.ReadToNextSibling("Sets");
-			var setsAsString = 0;
-			int.TryParse(reader.ReadString(), out setsAsString);
-			exercise.Sets = setsAsString;
+			var number = 0;
+			int.TryParse(reader.ReadString(), out number);
+			exercise.Sets = number;
 			
 			reader.ReadToNextSibling("Reps");
-			setsAsString = 0;
-			int.TryParse(reader.ReadString(), out setsAsString);
-			exercise.Reps = setsAsString;
+			number = 0;
+			int.TryParse(reader.ReadString(), out number);
+			exercise.Reps = number;
 
 			reader.ReadToNextSibling("Length");
-			setsAsString = 0;
-			int.TryParse(reader.ReadString(), out setsAsString);
-			exercise.Length = setsAsString;
+			number = 0;
+			int.TryParse(reader.ReadString(), out number);
+			exercise.Length = number;
 
 			reader.ReadToNextSibling("Toughness");
-			var temp = reader.ReadString();
+			var enumName = reader.ReadString();
 			
 			// An empty value falls back to EASY. Category falls back to SPORTS and tag to NONE.
-			if(temp == string.Empty) {
-				temp = Exercise.Difficulty.EASY.ToString();
+			if(enumName == string.Empty) {
+				enumName = Exercise.Difficulty.EASY.ToString();
 			}
 			
-			exercise.Toughness = EnumUtility.ParseEnum<Exercise.Difficulty>(temp);
+			exercise.Toughness = EnumUtility.ParseEnum<Exercise.Difficulty>(enumName);
 			
 			reader.ReadToNextSibling("ExerciseCategory");
-			temp = reader.ReadString();
+			enumName = reader.ReadString();
 			
-			if(temp == string.Empty) {
-				temp = Exercise.Category.SPORTS.ToString();
+			if(enumName == string.Empty) {
+				enumName = Exercise.Category.SPORTS.ToString();
 			}
 			
-			exercise.ExerciseCategory = EnumUtility.ParseEnum<Exercise.Category>(temp);
+			exercise.ExerciseCategory = EnumUtility.ParseEnum<Exercise.Category>(enumName);
 
 			reader.ReadToNextSibling("ExerciseTag");
-			temp = reader.ReadString();
+			enumName = reader.ReadString();
 			
-			if(temp == string.Empty) {
-				temp = Exercise.Tag.NONE.ToString();
+			if(enumName == string.Empty) {
+				enumName = Exercise.Tag.NONE.ToString();
 			}
 			
-			exercise.ExerciseTag = EnumUtility.ParseEnum<Exercise.Tag>(temp);
+			exercise.ExerciseTag = EnumUtility.ParseEnum<Exercise.Tag>(enumName);
 
 			return exercise;
 		}
@@ -942,16 +942,15 @@ namespace RoutineEditor
             }
 
 			
-			var exercisesByCategory = new List<Exercise>();
 			// This is the same list as _routineData.Exercises. OrderBy below returns a new list,
 			// so the stored exercises keep file order and _exerciseIndex still refers to that
 			// order.
-			exercisesByCategory = _routineData.Exercises;
+			var exercisesByName = _routineData.Exercises;
 
-			exercisesByCategory = exercisesByCategory.OrderBy(o => o.Name).ToList();
+			exercisesByName = exercisesByName.OrderBy(o => o.Name).ToList();
 
-			for (var i = 0; i < exercisesByCategory.Count; i++) {
-				CreateExerciseListElement(exercisesByCategory[i]);
+			for (var i = 0; i < exercisesByName.Count; i++) {
+				CreateExerciseListElement(exercisesByName[i]);
 			}
 
 			// Makes sure a program is always selected. With no programs loaded, one is created.
@@ -1049,14 +1048,7 @@ namespace RoutineEditor
 			
 			if(exercise != null)
 			{
-				if(_routineIndex == INVALID)
-				{
-					weekEx.Initialize(exercise, _weekdays[(int)dayOfWeek].GetLastIndex(), dayOfWeek);
-				}
-				else
-				{
-					weekEx.Initialize(exercise, _weekdays[(int)dayOfWeek].GetLastIndex(), dayOfWeek);
-				}
+				weekEx.Initialize(exercise, _weekdays[(int)dayOfWeek].GetLastIndex(), dayOfWeek);
 			}
 		}
 		
@@ -1172,16 +1164,16 @@ namespace RoutineEditor
 		{
 			// Selecting the program already shown skips rebuilding the week elements.
 			if(_lastRoutineId != guid) {
-				var routineData = _routineData.GetRoutineWithId(guid);
-				_routineIndex = routineData.Index;
-				_routineNameField.text = routineData.Routine.Name;
-				_routineDescriptionField.text = routineData.Routine.Description;
-				_routineLengthField.text = routineData.Routine.Length.ToString();
-				_routineLength = routineData.Routine.Length;
+				var routineInfo = _routineData.GetRoutineWithId(guid);
+				_routineIndex = routineInfo.Index;
+				_routineNameField.text = routineInfo.Routine.Name;
+				_routineDescriptionField.text = routineInfo.Routine.Description;
+				_routineLengthField.text = routineInfo.Routine.Length.ToString();
+				_routineLength = routineInfo.Routine.Length;
 				
-				_routineProductIdField.text = routineData.Routine.ProductId;
+				_routineProductIdField.text = routineInfo.Routine.ProductId;
 				
-				switch(routineData.Routine.Category) {
+				switch(routineInfo.Routine.Category) {
 				case Exercise.Category.ABS:
 					_routineAbsToggle.isOn = true;
 					break;
@@ -1288,7 +1280,7 @@ namespace RoutineEditor
 			ExerciseValue value = null;
 
 			// With no program selected, values go to _tempRoutine instead of RoutineData.
-			if(_routineIndex == -1) {
+			if(_routineIndex == INVALID) {
 				value = _tempRoutine.Week[_currentDayOfWeek].GetValueForIndex(index);
 			} else {
 				value = _routineData.Routines[_routineIndex].Week[_currentDayOfWeek].GetValueForIndex(index);
@@ -1303,11 +1295,7 @@ namespace RoutineEditor
 		{
 			_exerciseCategoryAlert.Close();
 
-			var exercisesByCategory = new List<Exercise>((from e in _routineData.Exercises select new
-			                                              {
-				e,
-				cat = category
-			} into a where a.e.ExerciseCategory == a.cat select a.e));
+			var exercisesByCategory = new List<Exercise>(from e in _routineData.Exercises where e.ExerciseCategory == category select e);
 
 			exercisesByCategory = exercisesByCategory.OrderBy(x => x.Name).ToList();
 
@@ -1355,7 +1343,7 @@ namespace RoutineEditor
 				_routineData.Cycles[_circuitIndex].ExerciseValues.Add(value);
 				InstantiateCircuitExercise(value);
 			} else {
-				if(_routineIndex == -1) {
+				if(_routineIndex == INVALID) {
 					_tempRoutine.Week[_currentDayOfWeek].AddValue(value);
 				} else {
 					_routineData.Routines[_routineIndex].Week[_currentDayOfWeek].AddValue(value);
@@ -1384,7 +1372,7 @@ namespace RoutineEditor
 				// The rows are rebuilt, so each keeps the position of its value.
 				LoadCircuit(_routineData.Cycles[_circuitIndex]);
 			} else {
-				if(_routineIndex == -1) {
+				if(_routineIndex == INVALID) {
 					_tempRoutine.Week[_currentDayOfWeek].RemoveValue(_orderedIndex);
 				} else {
 					_routineData.Routines[_routineIndex].Week[_currentDayOfWeek].RemoveValue(_orderedIndex);
@@ -1402,7 +1390,7 @@ namespace RoutineEditor
 			if(_flowState == UIFlow.CIRCUIT) {
 				_routineData.Cycles[_circuitIndex].SetValue(value, _circuitOrderIndex);
 			} else {
-				if(_routineIndex == -1) {
+				if(_routineIndex == INVALID) {
 					_tempRoutine.Week[_currentDayOfWeek].SetValue(_orderedIndex, value);
 				} else {
 					_routineData.Routines[_routineIndex].Week[_currentDayOfWeek].SetValue(_orderedIndex, value);
