@@ -8,11 +8,11 @@ public class PlayerMovement : MonoBehaviour
 
     public float speed;
 
-    private Vector3 _torque;
+    private Vector3 _force;
 
     private void Awake()
     {
-        _torque = Vector3.zero;
+        _force = Vector3.zero;
     }
 
     /// <summary>
@@ -23,7 +23,7 @@ public class PlayerMovement : MonoBehaviour
     {
         Vector2 input = GetMovementInput();
         
-        _torque = new Vector3(-input.x, 0, -input.y);
+        _force = new Vector3(-input.x, 0, -input.y);
     }
 
     /// <summary>
@@ -32,7 +32,7 @@ public class PlayerMovement : MonoBehaviour
     /// </summary>
     private void FixedUpdate()
     {
-        GetComponent<Rigidbody>().AddForce(_torque * speed);
-        _torque = Vector3.zero;
+        GetComponent<Rigidbody>().AddForce(_force * speed);
+        _force = Vector3.zero;
     }
 }
