@@ -8,7 +8,7 @@ public class Pong : MonoBehaviour {
 	private int[] delta = new int[2];
 	private bool[] findmouse = new bool[2];
 	private int[] mouseY = new int[2];
-	public bool[] buttons = new bool[4];
+	public bool[] buttons = new bool[NUM_BUTTONS];
 
 	private int[] score = new int[2];
 	private int[] paddle = new int[2];
@@ -183,26 +183,26 @@ public class Pong : MonoBehaviour {
 		}
         
         if(!twoplayer) {
-			int ngt = bally;
+			int target = bally;
             frame++; // Used to move the paddle on alternate frames to
             frame &= 1; // slow it down to a reasonable speed.
 
 			if(hideball != 0)
-				ngt = 130;
+				target = 130;
 			if(Difficulty <= 4)
-				ngt -= 2; // Under speed 5, aim for the same place, a tad above ball.
-			if(ngt < paddle[1]) {
+				target -= 2; // Under speed 5, aim for the same place, a tad above ball.
+			if(target < paddle[1]) {
 				// The computer paddle moves (Difficulty + frame)/2 pixels; e.g. Difficulty 3 gives
 				// 1 then 2 pixels on alternate frames.
 				paddle[1] -= (Difficulty + frame) >> 1;
 				// Clamped so it never overshoots the target.
-				if(ngt > paddle[1])
-					paddle[1] = ngt;
+				if(target > paddle[1])
+					paddle[1] = target;
 			}
-			if(ngt > paddle[1]) {
+			if(target > paddle[1]) {
 				paddle[1] += (Difficulty + frame) >> 1;
-				if(ngt < paddle[1])
-					paddle[1] = ngt;
+				if(target < paddle[1])
+					paddle[1] = target;
 			}
         }
         
