@@ -15,7 +15,7 @@ public class GameContainer : MonoBehaviour {
 	private const int CONTROL_TYPE_Digital    = 0;
 	private const int CONTROL_TYPE_Analog     = 1;
     private const int CONTROL_TYPE_PointOfContact = 2;
-	public int ControlType = 1;
+	public int ControlType = CONTROL_TYPE_Analog;
 
 	public InGameButton Fire;
 	public TrackBall TrackBall;
@@ -83,7 +83,7 @@ public class GameContainer : MonoBehaviour {
 				if(_playerHighScore < _currentScore && Social.localUser.authenticated) {
 					_playerHighScore = _currentScore;
 					PlayerPrefs.SetInt("PlayerHighScoreCentipede", _playerHighScore);
-					Social.ReportScore((long) _currentScore, "atarifit.centipede", ShowLeaderBoard);
+					Social.ReportScore(_currentScore, "atarifit.centipede", ShowLeaderBoard);
 				}
 			}
 		}
@@ -114,7 +114,7 @@ public class GameContainer : MonoBehaviour {
 
 		if(_playerHighScore < _currentScore) {
 			_playerHighScore = _currentScore;
-			Social.ReportScore((long) _currentScore, "atarifit.centipede", ShowLeaderBoard);
+			Social.ReportScore(_currentScore, "atarifit.centipede", ShowLeaderBoard);
 		}
 	}
 
