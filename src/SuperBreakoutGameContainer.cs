@@ -92,7 +92,6 @@ public class SuperBreakoutGameContainer : MonoBehaviour
     }
 
     float ySpeed = 0;
-    float xSpeed = 0;
 
     if (GetAnaloguePos != null)
     {
@@ -105,7 +104,7 @@ public class SuperBreakoutGameContainer : MonoBehaviour
     {
       StartImage.sprite = StartSprite;
       StartImage.rectTransform.anchoredPosition = new Vector2(7, 0);
-      int endScore = superBreakout.GetCurrentScore(SuperBreakout.GameModeDouble);
+      int endScore = superBreakout.GetCurrentScore(1);
 
       if (superBreakout.IsNewHighScore())
       {
@@ -179,7 +178,7 @@ public class SuperBreakoutGameContainer : MonoBehaviour
       {
         status = "Playing game";
       }
-      status += ", Current score: " + superBreakout.GetCurrentScore(SuperBreakout.GameModeDouble);
+      status += ", Current score: " + superBreakout.GetCurrentScore(1);
       status += ", Cavity high score: " + superBreakout.GetHighScore(2).ToString();
       status += ", Progressive high score: " + superBreakout.GetHighScore(0).ToString();
       status += ", Double high score: " + superBreakout.GetHighScore(SuperBreakout.GameModeDouble).ToString();
