@@ -187,10 +187,10 @@ public class PongGameContainer : MonoBehaviour {
 	}
 
 	void Play() {
-		// The computed ball position is not used.
-		Vector2 ballPos = Slider.GameButton.rectTransform.anchoredPosition;
-		ballPos = _pongTransform.InverseTransformPoint(ballPos);
-		ballPos.x /= 2.24f;
+		// The computed slider position is not used.
+		Vector2 sliderPos = Slider.GameButton.rectTransform.anchoredPosition;
+		sliderPos = _pongTransform.InverseTransformPoint(sliderPos);
+		sliderPos.x /= 2.24f;
 
 		pong.StartGame();
 		StartImage.sprite = PauseSprite;
