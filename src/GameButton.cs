@@ -65,6 +65,6 @@ public class GameButton : UIButton {
 			_gameTitleText.enabled = display;
 
 		if(_coinIcon)
-			_coinIcon.enabled = display;;
+			_coinIcon.enabled = display;
 	}
 }

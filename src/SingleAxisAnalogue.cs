@@ -16,7 +16,7 @@ public class SingleAxisAnalogue: MonoBehaviour {
 	
 	private void Awake() {
 		// Takes its size from the image rect. The center is moved to each new touch.
-		_analogueArea = new Bounds(AnalogueArea.rectTransform.position, (Vector3)AnalogueArea.rectTransform.rect.size);
+		_analogueArea = new Bounds(AnalogueArea.rectTransform.position, AnalogueArea.rectTransform.rect.size);
 		
 		_analoguePos = 0;
 		_canMove = false;
