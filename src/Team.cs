@@ -347,7 +347,7 @@ public class Team : UIListView {
 			LoadDone ();
 			return;
 		}
-		LoadAlert.Instance.StartLoad("Loading", null, 1, ITEMS_PER_LOAD, 0.15f);
+		LoadAlert.Instance.StartLoad("Loading", null, 1, 20, 0.15f);
 		ContinueFeedGet ();
 	}
 	public void LoadPrevChunk(){
